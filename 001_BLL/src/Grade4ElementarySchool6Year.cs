@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using IBLLStrategy;
+using Entity;
+
+namespace BLL
+{
+    /// <summary>
+    /// Grade list for a six-year primary school, from first grade to sixth grade. The list is in
+    /// grade order.
+    /// </summary>
+    public class Grade4ElementarySchool6Year : IGradeStrategy
+    {
+        /// <summary>
+        /// Each grade up gets a Year one lower than the grade below it. With ayyear 10, first grade
+        /// is 10 and sixth grade is 5.
+        /// </summary>
+        public IList<GradeInfo> Generate(int ayyear)
+        {
+            IList<GradeInfo> gradeInfoList = new List<GradeInfo>();
+
+            GradeInfo gradeInfo1 = new GradeInfo();
+            gradeInfo1.Year = ayyear;
+            gradeInfo1.GradeName = "一年级";
+            gradeInfoList.Add(gradeInfo1);
+
+            GradeInfo gradeInfo2 = new GradeInfo();
+            gradeInfo2.Year = ayyear-1;
+            gradeInfo2.GradeName = "二年级";
+            gradeInfoList.Add(gradeInfo2);
+
+            GradeInfo gradeInfo3 = new GradeInfo();
+            gradeInfo3.Year = ayyear -2;
+            gradeInfo3.GradeName = "三年级";
+            gradeInfoList.Add(gradeInfo3);
+
+            GradeInfo gradeInfo4 = new GradeInfo();
+            gradeInfo4.Year = ayyear -3;
+            gradeInfo4.GradeName = "四年级";
+            gradeInfoList.Add(gradeInfo4);
+
+            GradeInfo gradeInfo5 = new GradeInfo();
+            gradeInfo5.Year = ayyear -4;
+            gradeInfo5.GradeName = "五年级";
+            gradeInfoList.Add(gradeInfo5);
+
+            GradeInfo gradeInfo6 = new GradeInfo();
+            gradeInfo6.Year = ayyear - 5;
+            gradeInfo6.GradeName = "六年级";
+            gradeInfoList.Add(gradeInfo6);
+
+            return gradeInfoList;
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace ExameAnalysis
+{
+    public partial class Error
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

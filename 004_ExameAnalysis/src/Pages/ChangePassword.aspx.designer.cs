@@ -1,0 +1,7 @@
+namespace ExameAnalysis.Pages
+{
+    public partial class ChangePassword
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

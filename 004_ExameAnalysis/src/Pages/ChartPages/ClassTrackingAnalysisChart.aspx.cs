@@ -1,0 +1,56 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace ExameAnalysis.Pages.ChartPages
+{
+    public class ClassTrackingAnalysisChart : System.Web.UI.Page
+    {
+        protected System.Web.UI.HtmlControls.HtmlHead Head1;
+
+        protected System.Web.UI.HtmlControls.HtmlForm form1;
+
+        public String Ayid
+        {
+            get;
+            set;
+        }
+
+        public String Exids
+        {
+            get;
+            set;
+        }
+
+        public String Clids
+        {
+            get;
+            set;
+        }
+
+        public String Subid
+        {
+            get;
+            set;
+        }
+
+        public String Subname
+        {
+            get;
+            set;
+        }
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!Page.IsPostBack)
+            {
+                Ayid = Request.QueryString["ayid"];
+                Exids = Request.QueryString["exids"];
+                Clids = Request.QueryString["clids"];
+                Subid = Request.QueryString["subid"];
+                Subname = Request.QueryString["subname"];
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using Entity;
+
+namespace ExameAnalysis.Pages
+{
+    public class Default:BasePage.BasePage
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                AccountInfo accountinfo = (AccountInfo)Session["AccountInfo"];
+                if (accountinfo == null || (int)accountinfo.Roleinfo.RoleType != (int)RoleTypeEnum.ExaminationMaster)
+                    Response.Redirect("/Login.aspx");
+            }
+        }
+    }
+}

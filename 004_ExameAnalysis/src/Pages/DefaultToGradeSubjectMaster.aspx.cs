@@ -1,0 +1,24 @@
+using System;
+using Entity;
+
+namespace ExameAnalysis.Pages
+{
+    public class DefaultToGradeSubjectMaster : BasePage.BasePage
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                AccountInfo accountinfo = (AccountInfo)Session["AccountInfo"];
+                if (accountinfo == null)
+                {
+                    Response.Redirect("/Login.aspx");
+                    return;
+                }
+                RoleTypeEnum roletype = accountinfo.Roleinfo.RoleType;
+                if (roletype != RoleTypeEnum.GradeSubjectMaster)
+                    Response.Redirect("/Login.aspx", true);
+            }
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Entity;
+using BLL;
+using System.Text;
+
+namespace ExameAnalysis.Pages.QuickReports
+{
+    public class AvgratioScoreReport : BasePage.BasePage
+    {
+        public string ExamOpts { get; set; }
+        public string ClassOpts { get; set; }
+        public string SubjectOpts { get; set; }
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!Page.IsPostBack)
+            {
+                BindExam(base.Ayinfo.Ayid);
+            }
+        }
+
+        /// <summary>
+        /// Ayid绑定考试
+        /// </summary>
+        /// <param name="ayid"></param>
+        public void BindExam(Guid ayid)
+        {
+            IList<ExamInfo> list = new List<ExamInfo>();
+            int totalCount;
+            bool success = ExamBLL.Instance.GetExamByAyid(ayid, list, out totalCount);
+            if (success)
+            {
+                StringBuilder sb = new StringBuilder("");
+                for (int index = 0; index < list.Count; index++)
+                {
+                    ExamInfo item = list[index];
+                    AccountInfo account = (AccountInfo)Session["AccountInfo"];
+                    if (!account.Roleinfo.RoleType.Equals(RoleTypeEnum.领导角色))
+                    {
+                        if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.年级组长))
+                        {
+                            IList<int> gradeList = new List<int>();
+                            foreach (var gmInfo in account.Permissioninfo.GradeMasterList)
+                            {
+                                if (!gradeList.Contains(gmInfo.Grade))
+                                    gradeList.Add(gmInfo.Grade);
+                            }
+
+                            if (!gradeList.Contains(item.Grade))
+                            {
+                                list.Remove(item);
+                                index--;
+                            }
+                        }
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.学科组长))
+                        {
+
+                            IList<int> gradeList = new List<int>();
+
+                            foreach (var gsmInfo in account.Permissioninfo.GradeSubjectMasterList)
+                            {
+                                if (!gradeList.Contains(gsmInfo.Grade))
+                                    gradeList.Add(gsmInfo.Grade);
+                            }
+                            if (!gradeList.Contains(item.Grade))
+                            {
+                                list.Remove(item);
+                                index--;
+                            }
+                        }
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.班主任))
+                        {
+                            IList<int> gradeList = new List<int>();
+
+                            foreach (var htInfo in account.Permissioninfo.HeadTeacherList)
+                            {
+                                if (!gradeList.Contains(htInfo.Grade))
+                                    gradeList.Add(htInfo.Grade);
+                            }
+                            if (!gradeList.Contains(item.Grade))
+                            {
+                                list.Remove(item);
+                                index--;
+                            }
+                        }
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.科任老师))
+                        {
+                            IList<int> gradeList = new List<int>();
+
+                            foreach (var ntInfo in account.Permissioninfo.NormalTeacherList)
+                            {
+                                if (!gradeList.Contains(ntInfo.Grade))
+                                    gradeList.Add(ntInfo.Grade);
+                            }
+                            if (!gradeList.Contains(item.Grade))
+                            {
+                                list.Remove(item);
+                                index--;
+                            }
+                        }
+                    }
+
+                }
+                foreach (ExamInfo item in list)
+                {
+                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", item.Exid, item.Exname, item.Extype, item.Major, item.Grade);
+                }
+                ExamOpts = sb.ToString();
+            }
+        }
+    }
+}

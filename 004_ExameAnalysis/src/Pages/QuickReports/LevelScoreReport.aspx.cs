@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Entity;
+using BLL;
+using System.Text;
+
+namespace ExameAnalysis.Pages.QuickReports
+{
+    public class LevelScoreReport : BasePage.BasePage
+    {
+        public string ExamOpts { get; set; }
+
+        public string ClassOpts { get; set; }
+
+        public string SubjectOpts { get; set; }
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!this.Page.IsPostBack)
+            {
+                this.BindExam(Ayinfo.Ayid);
+            }
+        }
+
+        public void BindExam(Guid ayid)
+        {
+            IList<ExamInfo> exList = new List<ExamInfo>();
+
+            int cot;
+            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, exList, out cot))
+            {
+                StringBuilder htmlopt = new StringBuilder("");
+
+                for (int i = 0; i < exList.Count; i++)
+                {
+                    ExamInfo ex = exList[i];
+                    AccountInfo info = (AccountInfo)Session["AccountInfo"];
+                    if (info.Roleinfo.RoleType != RoleTypeEnum.信息管理员)
+                    {
+                        if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.年级组长))
+                        {
+                            IList<int> grList = new List<int>();
+                            foreach (GradeMasterInfo grm in info.Permissioninfo.GradeMasterList)
+                            {
+                                if (!grList.Contains(grm.Grade)) { grList.Add(grm.Grade); }
+                            }
+                            if (!grList.Contains(ex.Grade))
+                            {
+                                exList.Remove(ex);
+                                i--;
+                                continue;
+                            }
+                        }
+                        else if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.学科教研员))  //学科
+                        {
+                            IList<int> grList = new List<int>();
+                            foreach (GradeSubjectMasterInfo gsm in info.Permissioninfo.GradeSubjectMasterList)
+                            {
+                                if (!grList.Contains(gsm.Grade))
+                                {
+                                    grList.Add(gsm.Grade);
+                                }
+                            }
+                            if (!grList.Contains(ex.Grade))
+                            {
+                                exList.Remove(ex);
+                                i--;
+                                continue;
+                            }
+                        }
+                        else if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.班主任))
+                        {
+                            IList<int> grList = new List<int>();
+                            foreach (HeadTeacher ht in info.Permissioninfo.HeadTeacherList)
+                            {
+                                if (!grList.Contains(ht.Grade))
+                                {
+                                    grList.Add(ht.Grade);
+                                }
+                            }
+                            if (!grList.Contains(ex.Grade))
+                            {
+                                exList.Remove(ex);
+                                i--;
+                                continue;
+                            }
+                        }
+                        else if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.普通教师))
+                        {
+                            IList<int> grList = new List<int>();
+                            foreach (NormalTeacher nt in info.Permissioninfo.NormalTeacherList)
+                            {
+                                if (!grList.Contains(nt.Grade))
+                                {
+                                    grList.Add(nt.Grade);
+                                }
+                            }
+                            if (!grList.Contains(ex.Grade))
+                            {
+                                exList.Remove(ex);
+                                i--;
+                                continue;
+                            }
+                        }
+                    }
+                }
+                foreach (ExamInfo ex in exList)
+                {
+                    htmlopt.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>",
+                                                     ex.Exid, ex.Exname, ex.Extype, ex.Major, ex.Grade);
+                }
+                ExamOpts = htmlopt.ToString();
+            }
+        }
+    }
+}

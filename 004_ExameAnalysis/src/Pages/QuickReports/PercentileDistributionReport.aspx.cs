@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Web;
+using System.Web.UI;
+using ExameAnalysis.BasePage;
+using Entity;
+using BLL;
+
+namespace ExameAnalysis.Pages.QuickReports
+{
+    public partial class PercentileDistributionReport : BasePage.BasePage
+    {
+        public string ExamOpts { get; set; }
+        public string ClassOpts { get; set; }
+        public string SubjectOpts { get; set; }
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!Page.IsPostBack)
+            {
+                BindExam(Ayinfo.Ayid);
+            }
+        }
+
+        public void BindExam(Guid ayid)
+        {
+            IList<ExamInfo> examList = new List<ExamInfo>();
+            int author;
+            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, examList, out author))
+            {
+                StringBuilder sb = new StringBuilder("");
+
+                for (int i = 0; i < examList.Count; i++)
+                {
+                    ExamInfo item = examList[i];
+
+                    AccountInfo accountnfo = (AccountInfo)Session["AccountInfo"];
+
+                    if (!accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.District))
+                    {
+                        if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Admin))
+                        {
+                            IList<int> gradeCol = new List<int>();
+
+                            foreach (GradeMasterInfo gradeInfo in accountnfo.Permissioninfo.GradeMasterList)
+                            {
+                                if (!gradeCol.Contains(gradeInfo.Grade))
+                                    gradeCol.Add(gradeInfo.Grade);
+                            }
+
+                            if (!gradeCol.Contains(item.Grade))
+                            {
+                                examList.Remove(item);
+                                i--;
+                            }
+                        }
+                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Teacher))
+                        {
+                            IList<int> gradeCol = new List<int>();
+
+                            foreach (GradeSubjectMasterInfo gradeInfo in accountnfo.Permissioninfo.GradeSubjectMasterList)
+                            {
+                                if (!gradeCol.Contains(gradeInfo.Grade))
+                                    gradeCol.Add(gradeInfo.Grade);
+                            }
+
+                            if (!gradeCol.Contains(item.Grade))
+                            {
+                                examList.Remove(item);
+                                i--;
+                            }
+                        }
+                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
+                        {
+                            IList<int> gradeCol = new List<int>();
+
+                            foreach (HeadTeacher gradeInfo in accountnfo.Permissioninfo.HeadTeacherList)
+                            {
+                                if (!gradeCol.Contains(gradeInfo.Grade))
+                                    gradeCol.Add(gradeInfo.Grade);
+                            }
+
+                            if (!gradeCol.Contains(item.Grade))
+                            {
+                                examList.Remove(item);
+                                i--;
+                            }
+                        }
+                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.ClassTeacher))
+                        {
+                            IList<int> gradeCol = new List<int>();
+
+                            foreach (NormalTeacher gradeInfo in accountnfo.Permissioninfo.NormalTeacherList)
+                            {
+                                if (!gradeCol.Contains(gradeInfo.Grade))
+                                    gradeCol.Add(gradeInfo.Grade);
+                            }
+
+                            if (!gradeCol.Contains(item.Grade))
+                            {
+                                examList.Remove(item);
+                                i--;
+                            }
+                        }
+                    }
+                }
+
+                foreach (ExamInfo item in examList)
+                {
+                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>",item.Exid,item.Exname,item.Extype,item.Major,item.Grade);
+                }
+
+                ExamOpts = sb.ToString();
+            }
+        }
+    }
+}

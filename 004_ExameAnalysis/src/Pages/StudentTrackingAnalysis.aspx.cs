@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using BLL;
+
+using ExameAnalysis.BasePage;
+using Entity;
+using System.Text;
+namespace ExameAnalysis.Pages
+{
+    public class StudentTrackingAnalysis : BasePage.BasePage
+    {
+
+        public string ExamOpts
+        {
+            get;
+            set;
+        }
+
+        public string ClassOpts
+        {
+            get;
+            set;
+        }
+
+        public string SubjectOpts
+        {
+            get;
+            set;
+        }
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!Page.IsPostBack)
+            {
+                if (Session["AccountInfo"] == null)
+                {
+                    Response.Redirect("/Pages/Login.aspx");
+                }
+                BindExam(Ayinfo.Ayid);
+            }
+        }
+
+        /// <summary>
+        /// 绑定考试列表
+        /// </summary>
+        /// <param name="ayid"></param>
+        public void BindExam(Guid ayid) { 
+
+            IList<ExamInfo> exAinfoList=new List<ExamInfo> ();
+            int iTotalCount;
+            if (ExamBLL.Instance.GetExamByAyid(ayid, exAinfoList,out iTotalCount)) {
+                StringBuilder examOpts = new StringBuilder("");
+                for (int i = 0; i < exAinfoList.Count; i++)
+                {
+                    ExamInfo examInfoM = exAinfoList[i];
+                    AccountInfo accountInfo = (AccountInfo)Session["AccountInfo"];
+                    if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.年级组长)) {
+                        if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.学科教研员))
+                        {
+                            IList<int> graList = new List<int>();
+                            foreach (GradeMasterInfo gradeMasterInfo in accountInfo.Permissioninfo.GradeMasterList)
+                            {
+                                if (!graList.Contains(gradeMasterInfo.Grade))
+                                {
+                                    graList.Add(gradeMasterInfo.Grade);
+                                }
+                            }
+                            if (!graList.Contains(examInfoM.Grade))
+                            {
+                                exAinfoList.Remove(examInfoM);
+                                i--;
+                            }
+                        }
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.科任老师))
+                        {
+                            IList<int> graList = new List<int>();
+                            foreach (GradeSubjectMasterInfo gradeSubjectMasterInfo in accountInfo.Permissioninfo.GradeSubjectMasterList)
+                            {
+                                if (!graList.Contains(gradeSubjectMasterInfo.Grade))
+                                {
+                                    graList.Add(gradeSubjectMasterInfo.Grade);
+                                }
+                            }
+                            if (!graList.Contains(examInfoM.Grade))
+                            {
+                                exAinfoList.Remove(examInfoM);
+                                i--;
+                            }
+                        }
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.班主任))
+                        {
+                            IList<int> graList = new List<int>();
+                            foreach (HeadTeacher headTeacher in accountInfo.Permissioninfo.HeadTeacherList)
+                            {
+                                if (!graList.Contains(headTeacher.Grade))
+                                {
+                                    graList.Add(headTeacher.Grade);
+                                }
+                            }
+                            if (!graList.Contains(examInfoM.Grade))
+                            {
+                                exAinfoList.Remove(examInfoM);
+                                i--;
+                            }
+                        }
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.普通老师))
+                        {
+                            IList<int> graList = new List<int>();
+                            foreach (NormalTeacher normalTeacher in accountInfo.Permissioninfo.NormalTeacherList)
+                            {
+                                if (!graList.Contains(normalTeacher.Grade))
+                                {
+                                    graList.Add(normalTeacher.Grade);
+                                }
+                            }
+                            if (!graList.Contains(examInfoM.Grade))
+                            {
+                                exAinfoList.Remove(examInfoM);
+                                i--;
+                            }
+                        }
+                    }
+                }
+                foreach (ExamInfo exam in exAinfoList)
+                {
+                    examOpts.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", exam.Exid, exam.Exname, exam.Extype,exam.Major,exam.Grade);
+                }
+                this.ExamOpts = examOpts.ToString();
+            }
+        }
+    }
+}

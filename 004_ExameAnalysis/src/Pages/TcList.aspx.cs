@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+
+using BLL;
+using Entity;
+
+namespace ExameAnalysis.Pages
+{
+    public class TcList : BasePage.BasePage
+    {
+        protected System.Web.UI.WebControls.Repeater Repeater1;
+
+        public int RecordCount { get; set; }
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!this.Page.IsPostBack)
+            {
+                IList<TcInfo> list = new List<TcInfo>();
+                int count = 0;
+                string oper = "";
+                string code = "";
+                string keyword = "";
+                if (TcBLL.Instance.GetPagedTeacher(ref list, 1, PageSize, ref count, oper, code, keyword))
+                {
+                    Repeater1.DataSource = list;
+                    Repeater1.DataBind();
+                }
+                RecordCount = count;
+            }
+        }
+    }
+}

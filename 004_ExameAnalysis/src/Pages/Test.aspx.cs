@@ -1,0 +1,15 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using ExameAnalysis.BasePage;
+
+namespace ExameAnalysis.Pages
+{
+    public partial class Test : ExameAnalysis.BasePage.BasePage
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ExameAnalysis
+{
+    public partial class Setup
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlHead Head1;
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
