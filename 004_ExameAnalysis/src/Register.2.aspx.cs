@@ -7,8 +7,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Common.SoftReg;
 using System.Net;
-using Common.Encode;
-using Common.DESHelper;
 using ExameAnalysis.WebUtility;
 
 namespace ExameAnalysis

@@ -40,7 +40,7 @@ namespace SQLServerDAL
                     return CheckNormalTeacherLogin(ayid, ref accountInfo, userid, password, out errorcode);
                 case RoleTypeEnum.Student:
                     return CheckStudentLogin(ayid, ref accountInfo, userid, password, out errorcode);
-                case RoleTypeEnum.Administrator:
+                case RoleTypeEnum.SystemAdministrator:
                     return CheckAdministratorLogin(ayid, ref accountInfo, userid, password, out errorcode);
                 default:
                     errorcode = 1;
@@ -79,8 +79,8 @@ namespace SQLServerDAL
                     if (!DBNull.Value.Equals(dr[1]))
                         accountInfo.Userinfo.LastLoginDateTime = Convert.ToDateTime(dr[1]);
                     //设置角色的名称和类型
-                    accountInfo.Roleinfo.RoleName = EnumDescInfo<RoleTypeEnum>.GetFlagsEnumInfo(RoleTypeEnum.Administrator)[0].Desc;
-                    accountInfo.Roleinfo.RoleType = RoleTypeEnum.Administrator;
+                    accountInfo.Roleinfo.RoleName = EnumDescInfo<RoleTypeEnum>.GetFlagsEnumInfo(RoleTypeEnum.SystemAdministrator)[0].Desc;
+                    accountInfo.Roleinfo.RoleType = RoleTypeEnum.SystemAdministrator;
                     //修改用户的最后登录时间
                     UpdateLastLoginTime(userid);
                     errorcode = 0;
@@ -747,8 +747,8 @@ namespace SQLServerDAL
                     new SqlParameter("@sourcePassword",SqlDbType.VarChar),
                     new SqlParameter("password",SqlDbType.VarChar)
                 };
-            string sql = RoleTypeEnum.Administrator.Equals(roleTpe) ? sql2 : sql1;
-            string sql0 = RoleTypeEnum.Administrator.Equals(roleTpe) ? sql4 : sql3;
+            string sql = RoleTypeEnum.SystemAdministrator.Equals(roleTpe) ? sql2 : sql1;
+            string sql0 = RoleTypeEnum.SystemAdministrator.Equals(roleTpe) ? sql4 : sql3;
             try
             {
                 parms[0].Value = userid;

@@ -3649,11 +3649,11 @@ namespace SQLServerDAL
                 {
                     if (flag == 2)
                     {
-                        return InputScoreUser.Examtea;
+                        return InputScoreUser.ExaminationMaster;
                     }
                     else
                     {
-                        return InputScoreUser.Clstea;
+                        return InputScoreUser.NormalTeacher;
                     }
                 }
                 else
@@ -3693,11 +3693,11 @@ namespace SQLServerDAL
                 {
                     if (flag == 1)
                     {
-                        return ExamStatus.Forbidden;
+                        return ExamStatus.Close;
                     }
                     else
                     {
-                        return ExamStatus.OK;
+                        return ExamStatus.Open;
                     }
                 }
                 else

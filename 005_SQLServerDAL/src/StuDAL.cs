@@ -492,7 +492,7 @@ namespace SQLServerDAL
                 sbWhere.Append(" and e.userid is null ");
             }
             LockStatusEnum lockEnum = (LockStatusEnum)lockStatus;
-            if (LockStatusEnum.Unlocked.Equals(lockEnum))
+            if (LockStatusEnum.UnLocked.Equals(lockEnum))
             {
                 sbWhere.Append(" and e.islockedout = 2 ");
             }

@@ -58,7 +58,7 @@ namespace ExameAnalysis.Pages
                 string classid = "";
                 string stcode = "";
                 int count = 0;
-                if (BLL.StuBLL.Instance.GetPagedStudentAccount(ref list, 1, PageSize, ref count, examname, classid, grade, stcode, 0, 0))
+                if (BLL.StuBLL.Instance.GetPagedStudentAccount(ref list, 1, PageSize, out count, examname, classid, grade, stcode, 0, 0))
                 {
                     this.Repeater1.DataSource = list;
                     this.Repeater1.DataBind();

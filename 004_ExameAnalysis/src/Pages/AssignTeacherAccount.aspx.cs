@@ -36,7 +36,7 @@ namespace ExameAnalysis.Pages
                 String orderBy = "";
                 String schoolName = "";
 
-                if (TcBLL.Instance.GetPagedTeacherAccount(ref lists, 1, PageSize, ref count, likeVal, orderBy, schoolName, 0, 0))
+                if (TcBLL.Instance.GetPagedTeacherAccount(ref lists, 1, PageSize, out count, likeVal, orderBy, schoolName, 0, 0))
                 {
                     Repeater1.DataSource = lists;
                     Repeater1.DataBind();

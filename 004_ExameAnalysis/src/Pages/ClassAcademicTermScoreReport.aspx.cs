@@ -29,9 +29,9 @@ namespace ExameAnalysis.Pages
                     GradeInfo item = list[i];
                     AccountInfo accountinfo = (AccountInfo)Session["AccountInfo"];
                     if (accountinfo == null) Response.Redirect("/Login.aspx");
-                    if (!accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Admin))
+                    if (!accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.TeachingHead))
+                        if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> glist = new List<int>();
                             foreach (GradeMasterInfo gradeInfo in accountinfo.Permissioninfo.GradeMasterList)

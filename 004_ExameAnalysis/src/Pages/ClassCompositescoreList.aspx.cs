@@ -39,9 +39,9 @@ namespace ExameAnalysis.Pages
                      {
                          Response.Redirect("/Login.aspx");
                      }
-                     if (!acc.Roleinfo.RoleType.Equals(RoleTypeEnum.SYSTEMADMIN))
+                     if (!acc.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                      {
-                         if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GRADEADMIN))
+                         if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                          {
                              IList<int> gradeli = new List<int>();
                              foreach (var item in acc.Permissioninfo.GradeMasterList)
@@ -57,7 +57,7 @@ namespace ExameAnalysis.Pages
                                  i--;
                              }
                          }
-                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GRADESUBADMIN))
+                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                          {
                              IList<int> gradeli = new List<int>();
                              foreach (var item in acc.Permissioninfo.GradeSubjectMasterList)
@@ -73,7 +73,7 @@ namespace ExameAnalysis.Pages
                                  i--;
                              }
                          }
-                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.HEADTEACHER))
+                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                          {
                              IList<int> gradeli = new List<int>();
                              foreach (var item in acc.Permissioninfo.HeadTeacherList)
@@ -89,7 +89,7 @@ namespace ExameAnalysis.Pages
                                  i--;
                              }
                          }
-                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.NORMALTEACHER))
+                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                          {
                              IList<int> gradeli = new List<int>();
                              foreach (var item in acc.Permissioninfo.NormalTeacherList)

@@ -47,7 +47,7 @@ namespace ExameAnalysis.Pages
                     {
                         Response.Redirect("/Login.aspx");
                     }
-                    if (!(account.Roleinfo.RoleType).Equals(RoleTypeEnum.Admin))
+                    if (!(account.Roleinfo.RoleType).Equals(RoleTypeEnum.SchoolMaster))
                     {
                         if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.GradeMaster))
                         {
@@ -65,7 +65,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.SubjectMaster))
+                        else if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<int> grarr = new List<int>();
                             foreach (var sm in account.Permissioninfo.GradeSubjectMasterList)

@@ -55,9 +55,9 @@ namespace ExameAnalysis.Pages
                     {
                         Response.Redirect("/Login.aspx");
                     }
-                    if (!ai.Roleinfo.RoleType.Equals(RoleTypeEnum.进行权限检测))
+                    if (!ai.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (ai.Roleinfo.RoleType.Equals(RoleTypeEnum.年级组长))
+                        if (ai.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<Int32> li = new List<int>();
 
@@ -75,7 +75,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (ai.Roleinfo.RoleType.Equals(RoleTypeEnum.分科教师))
+                        else if (ai.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<Int32> li = new List<int>();
 
@@ -93,7 +93,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (ai.Roleinfo.RoleType.Equals(RoleTypeEnum.班主任))
+                        else if (ai.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<Int32> li = new List<int>();
 
@@ -111,7 +111,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (ai.Roleinfo.RoleType.Equals(RoleTypeEnum.非班主任老师))
+                        else if (ai.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             IList<Int32> li = new List<int>();
 

@@ -46,7 +46,7 @@ namespace ExameAnalysis.Pages
 
                     if (!accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Student))
                     {
-                        if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Headmaster))
+                        if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> grlist = new List<int>();
                             foreach (GradeMasterInfo gradeinfo in accountinfo.Permissioninfo.GradeMasterList)
@@ -59,7 +59,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GBTeacher))
+                        else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<int> grslist = new List<int>();
                             foreach (GradeSubjectMasterInfo grsinfo in accountinfo.Permissioninfo.GradeSubjectMasterList)
@@ -72,7 +72,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Teacher))
+                        else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<int> ctlist = new List<int>();
                             foreach (HeadTeacher cginfo in accountinfo.Permissioninfo.HeadTeacherList)

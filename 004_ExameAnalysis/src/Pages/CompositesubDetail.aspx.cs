@@ -31,7 +31,7 @@ namespace ExameAnalysis.Pages
                 CompositeFullscore = decimal.Parse(Request.QueryString["compositefullscore"]);
                 CompositesubInfo compositesub = new CompositesubInfo();
                 int total = 0;
-                CompositesubBLL.Instance.GetExamsubInfoByComsubname(ref compositesub, Guid.Parse(Exid),this.CompositesubName,ref total);
+                CompositesubBLL.Instance.GetExamsubInfoByComsubname(ref compositesub, Guid.Parse(Exid),this.CompositesubName,out total);
                 Comsubinfo = compositesub;
 
                 int intype;

@@ -25,7 +25,7 @@ namespace ExameAnalysis.Pages
                 this.Exid = exid;
                 IList<CompositesubInfo> list = new List<CompositesubInfo>();
                 int count = 0;
-                if (CompositesubBLL.Instance.GetCompositesubByExid(ref list, exid, ref count))
+                if (CompositesubBLL.Instance.GetCompositesubByExid(ref list, exid, out count))
                 {
                     this.Repeater1.DataSource = list;
                     this.Repeater1.DataBind();

@@ -49,7 +49,7 @@ namespace ExameAnalysis.Pages
                 }
                 IList<SubInfo> subList = new List<SubInfo>();
                 int count = 0;
-                BLL.SubBLL.Instance.GetAllList(ref subList, ref count);
+                BLL.SubBLL.Instance.GetAllList(ref subList, out count);
                 var tempBuilder = new StringBuilder("");
                 foreach (var sub in subList)
                 {

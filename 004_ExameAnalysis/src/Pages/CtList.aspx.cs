@@ -17,7 +17,7 @@ namespace ExameAnalysis.Pages
             {
                 IList<CtInfo> list = new List<CtInfo>();
                 int count = 0;
-                if (CtBLL.Instance.GetPagedCtList(ref list, 1, this.PageSize, ref count))
+                if (CtBLL.Instance.GetPagedCtList(ref list, 1, this.PageSize, out count))
                 {
                     this.Repeater1.DataSource = list;
                     this.Repeater1.DataBind();

@@ -31,7 +31,7 @@ namespace ExameAnalysis.Pages
 
                             break;
                         }
-                    case RoleTypeEnum.SubjectMaster:
+                    case RoleTypeEnum.GradeSubjectMaster:
                         {
                             break;
                         }

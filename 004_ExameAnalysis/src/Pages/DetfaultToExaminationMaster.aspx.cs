@@ -19,7 +19,7 @@ namespace ExameAnalysis.Pages
                     return;
                 }
                 RoleTypeEnum roletype = account.Roleinfo.RoleType;
-                if (roletype != RoleTypeEnum.AdminType)
+                if (roletype != RoleTypeEnum.SystemAdministrator)
                 {
                     this.Response.Redirect("/Login.aspx", true);
                 }

@@ -46,7 +46,7 @@ namespace ExameAnalysis.Pages
                 {
                     ExamInfo exam = examList[i];
                     AccountInfo account = (AccountInfo)this.Session["AccountInfo"];
-                    if (!(account.Roleinfo.RoleType).Equals(RoleTypeEnum.Admin))
+                    if (!(account.Roleinfo.RoleType).Equals(RoleTypeEnum.SchoolMaster))
                     {
                         if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.GradeMaster))
                         {
@@ -64,7 +64,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.SubjectMaster))
+                        else if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<int> grarr = new List<int>();
                             foreach (var sm in account.Permissioninfo.GradeSubjectMasterList)

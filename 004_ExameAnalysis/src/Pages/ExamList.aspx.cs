@@ -57,7 +57,7 @@ namespace ExameAnalysis.Pages
                 Guid ayid = this.Ayinfo.Ayid;
                 int count = 0;
 
-                if (BLL.ExamBLL.Instance.GetPagedExam(ref list, 1, PageSize, ref count, examname, ayid, grade))
+                if (BLL.ExamBLL.Instance.GetPagedExam(ref list, 1, PageSize, out count, examname, ayid, grade))
                 {
                     this.Repeater1.DataSource = list;
                     this.Repeater1.DataBind();

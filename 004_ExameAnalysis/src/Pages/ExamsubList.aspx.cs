@@ -136,15 +136,15 @@ namespace ExameAnalysis.Pages
             {
                 return "";
             }
-            else if (InputScoreUser.校登分员.Equals((InputScoreUser)Convert.ToInt32(o)))
+            else if (InputScoreUser.ExaminationMaster.Equals((InputScoreUser)Convert.ToInt32(o)))
             {
                 return "校登分员";
             }
-            else if (InputScoreUser.科任老师.Equals((InputScoreUser)Convert.ToInt32(o)))
+            else if (InputScoreUser.NormalTeacher.Equals((InputScoreUser)Convert.ToInt32(o)))
             {
                 return "任课老师";
             }
-            else if (InputScoreUser.未决定.Equals((InputScoreUser)Convert.ToInt32(o)))
+            else if (InputScoreUser.None.Equals((InputScoreUser)Convert.ToInt32(o)))
             {
                 return "";
             }

@@ -50,9 +50,9 @@ namespace ExameAnalysis.Pages
                 {
                     ExamInfo exam = examlist[i];
                     AccountInfo account = (AccountInfo)this.Session["AccountInfo"];
-                    if (!account.Roleinfo.RoleType.Equals(RoleTypeEnum.AdminType))
+                    if (!account.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.XiaoYiDuiZhangType))
+                        if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<Int32> gradelist = new List<Int32>();
                             foreach (GradeMasterInfo master in account.Permissioninfo.GradeMasterList)
@@ -68,7 +68,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMasterType))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<Int32> gradelist = new List<Int32>();
                             foreach (GradeSubjectMasterInfo master in account.Permissioninfo.GradeSubjectMasterList)
@@ -84,7 +84,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.BanZhuRenType))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<Int32> gradelist = new List<Int32>();
                             foreach (HeadTeacher master in account.Permissioninfo.HeadTeacherList)
@@ -101,7 +101,7 @@ namespace ExameAnalysis.Pages
                             }
 
                         }
-                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.TuanDuiTeacherType))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             IList<Int32> gradelist = new List<Int32>();
                             foreach (NormalTeacher master in account.Permissioninfo.NormalTeacherList)

@@ -46,35 +46,35 @@ namespace ExameAnalysis.Pages
                 #region 班级权限控制
                 IList<ClassInfo> clslist_accroot = new List<ClassInfo>();
                 AccountInfo acc = (AccountInfo)Session["AccountInfo"];
-                if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.Headmaster))
+                if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                 {
                     foreach (GradeMasterInfo groleinfo in acc.Permissioninfo.GradeMasterList)
                     {
                         foreach (ClassInfo classinfo in clsList)
                         {
-                            if (classinfo.Grade.Equals(groleinfo.Grade)) clslist_accroot.Add(classinfo);
+                            if (classinfo.Year.Equals(groleinfo.Grade)) clslist_accroot.Add(classinfo);
                         }
                     }
                     clsList = clslist_accroot;
                 }
-                else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GBTeacher) || acc.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
+                else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster) || acc.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                 {
                     foreach (GradeSubjectMasterInfo gradesubinfo in acc.Permissioninfo.GradeSubjectMasterList)
                     {
                         foreach (ClassInfo classinfo in clsList)
                         {
-                            if (classinfo.Grade.Equals(gradesubinfo.Grade)) clslist_accroot.Add(classinfo);
+                            if (classinfo.Year.Equals(gradesubinfo.Grade)) clslist_accroot.Add(classinfo);
                         }
                     }
                     clsList = clslist_accroot;
                 }
-                else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.Teacher))
+                else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                 {
                     foreach (HeadTeacher ctinfo in acc.Permissioninfo.HeadTeacherList)
                     {
                         foreach (ClassInfo classinfo in clsList)
                         {
-                            if (classinfo.Grade.Equals(ctinfo.Grade)) clslist_accroot.Add(classinfo);
+                            if (classinfo.Year.Equals(ctinfo.Grade)) clslist_accroot.Add(classinfo);
                         }
                     }
                     clsList = clslist_accroot;

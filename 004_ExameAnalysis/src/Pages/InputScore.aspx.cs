@@ -53,9 +53,9 @@ namespace ExameAnalysis.Pages
                 {
                     ExamInfo examInfoM=exAinfoList[i];
                     AccountInfo accountInfo = (AccountInfo)Session["AccountInfo"];
-                    if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.年级组长))
+                    if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.学科教研员))
+                        if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> graList = new List<int>();
                             foreach (GradeMasterInfo gradeMasterInfo in accountInfo.Permissioninfo.GradeMasterList)
@@ -71,7 +71,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.科任老师))
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<int> graList = new List<int>();
                             foreach (GradeSubjectMasterInfo gradeSubjectMasterInfo in accountInfo.Permissioninfo.GradeSubjectMasterList)
@@ -87,7 +87,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.班主任))
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<int> graList = new List<int>();
                             foreach (HeadTeacher headTeacher in accountInfo.Permissioninfo.HeadTeacherList)
@@ -103,7 +103,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.普通老师))
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             IList<int> graList = new List<int>();
                             foreach (NormalTeacher normalTeacher in accountInfo.Permissioninfo.NormalTeacherList)
@@ -123,7 +123,7 @@ namespace ExameAnalysis.Pages
                 }
                 foreach (ExamInfo exam in exAinfoList)
                 {
-                    if (ExamStatus.可登分.Equals(ExamBLL.Instance.GetExamStatus(exam.Exid)))
+                    if (ExamStatus.Open.Equals(ExamBLL.Instance.GetExamStatus(exam.Exid)))
                     {
                         examOpts.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", exam.Exid, exam.Exname, exam.Extype, exam.Major, exam.Grade);
                     }

@@ -32,14 +32,14 @@ namespace ExameAnalysis.Pages
         private void GenerateData()
         {
             int k = 1;
-            NPOI.SS.UserModel.Sheet sheet1 = hssfworkbook.CreateSheet("Sheet1");
+            NPOI.SS.UserModel.ISheet sheet1 = hssfworkbook.CreateSheet("Sheet1");
 
-            NPOI.SS.UserModel.Row row = sheet1.CreateRow(0);
+            NPOI.SS.UserModel.IRow row = sheet1.CreateRow(0);
             row.CreateCell(0).SetCellValue("This is a Sample");
 
             for (int i = 1; i <= 15; i++)
             {
-                NPOI.SS.UserModel.Row dataRow = sheet1.CreateRow(i);
+                NPOI.SS.UserModel.IRow dataRow = sheet1.CreateRow(i);
                 for (int j = 0; j < 15; j++)
                 {
                     dataRow.CreateCell(j).SetCellValue(k++);
@@ -49,8 +49,8 @@ namespace ExameAnalysis.Pages
 
         private void GenerateData1()
         {
-            NPOI.SS.UserModel.Sheet sheet1 = hssfworkbook.CreateSheet("Sheet1");
-            NPOI.SS.UserModel.Row row = sheet1.CreateRow(0);
+            NPOI.SS.UserModel.ISheet sheet1 = hssfworkbook.CreateSheet("Sheet1");
+            NPOI.SS.UserModel.IRow row = sheet1.CreateRow(0);
             row.CreateCell(1).SetCellValue("数值列");
 
             CellRangeAddressList regions = new CellRangeAddressList(1, 65535, 1, 1);
@@ -62,8 +62,8 @@ namespace ExameAnalysis.Pages
 
         private void GenerateData2()
         {
-            NPOI.SS.UserModel.Sheet sheet1 = hssfworkbook.CreateSheet("Sheet1");
-            NPOI.SS.UserModel.Row row = sheet1.CreateRow(0);
+            NPOI.SS.UserModel.ISheet sheet1 = hssfworkbook.CreateSheet("Sheet1");
+            NPOI.SS.UserModel.IRow row = sheet1.CreateRow(0);
 
             row.CreateCell(0).SetCellValue("教工编号");
 
@@ -98,8 +98,8 @@ namespace ExameAnalysis.Pages
 
         private void GenerateData3()
         {
-            NPOI.SS.UserModel.Sheet sheet1 = hssfworkbook.CreateSheet("Sheet1");
-            NPOI.SS.UserModel.Row row = sheet1.CreateRow(0);
+            NPOI.SS.UserModel.ISheet sheet1 = hssfworkbook.CreateSheet("Sheet1");
+            NPOI.SS.UserModel.IRow row = sheet1.CreateRow(0);
 
             //第一列，日期
             row.CreateCell(0).SetCellValue("日期列");

@@ -21,7 +21,7 @@ namespace ExameAnalysis.Pages
                 IList<NoticeInfo> noticeList = new List<NoticeInfo>();
 
                 int totalCount = 0;
-                NoticeBLL.Instance.GetPagedNoticeList(ref noticeList, 1, this.PageSize, ref totalCount);
+                NoticeBLL.Instance.GetPagedNoticeList(ref noticeList, 1, this.PageSize, out totalCount);
                 RecordCount = totalCount;
                 this.Repeater1.DataSource = noticeList;
                 this.Repeater1.DataBind();

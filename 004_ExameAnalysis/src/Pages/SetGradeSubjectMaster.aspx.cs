@@ -39,7 +39,7 @@ namespace ExameAnalysis.Pages
 
                 SubOptions = "<option value=''>---选择科目---</option>";
                 IList<SubInfo> subInfoList = new List<SubInfo>();
-                if (SubBLL.Instance.GetAllList(ref subInfoList, ref iTotalCount))
+                if (SubBLL.Instance.GetAllList(ref subInfoList, out iTotalCount))
                 {
                     foreach (SubInfo subInfo in subInfoList)
                     {

@@ -25,7 +25,7 @@ namespace ExameAnalysis.Pages
 
                 AccountInfo accountinfo = (AccountInfo)Session["AccountInfo"];
                 //班级权限控制
-                if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Headmaster))
+                if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                 {
                     IList<int> grlist = new List<int>();
                     foreach (GradeMasterInfo gradeinfo in accountinfo.Permissioninfo.GradeMasterList)
@@ -34,7 +34,7 @@ namespace ExameAnalysis.Pages
                     }
                     grade = string.Join(",", grlist.Select(p => p.ToString()).ToArray());
                 }
-                else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GBTeacher))
+                else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                 {
                     IList<int> grslist = new List<int>();
                     foreach (GradeSubjectMasterInfo grsinfo in accountinfo.Permissioninfo.GradeSubjectMasterList)
@@ -43,7 +43,7 @@ namespace ExameAnalysis.Pages
                     }
                     grade = string.Join(",", grslist.Select(p => p.ToString()).ToArray());
                 }
-                else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Teacher))
+                else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                 {
                     IList<int> ctlist = new List<int>();
                     foreach (HeadTeacher cginfo in accountinfo.Permissioninfo.HeadTeacherList)

@@ -40,7 +40,7 @@ namespace ExameAnalysis.Pages
                     AccountInfo accountinfo = (AccountInfo)Session["AccountInfo"];
                     if (!accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Student))
                     {
-                        if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Headmaster))
+                        if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> grlist = new List<int>();
                             foreach (GradeMasterInfo gradeinfo in accountinfo.Permissioninfo.GradeMasterList)
@@ -53,7 +53,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GBTeacher))
+                        else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<int> grslist = new List<int>();
                             foreach (GradeSubjectMasterInfo grsinfo in accountinfo.Permissioninfo.GradeSubjectMasterList)
@@ -66,7 +66,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Teacher))
+                        else if (accountinfo.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<int> ctlist = new List<int>();
                             foreach (HeadTeacher cginfo in accountinfo.Permissioninfo.HeadTeacherList)

@@ -33,9 +33,9 @@ namespace ExameAnalysis.Pages
                 {
                     ExamInfo item = examList[i];
                     AccountInfo accountInfo = (AccountInfo)Session["AccountInfo"];
-                    if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Admin))
+                    if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.TeachingHead))
+                        if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> list = new List<int>();
                             foreach (GradeMasterInfo gradeInfo in accountInfo.Permissioninfo.GradeMasterList)

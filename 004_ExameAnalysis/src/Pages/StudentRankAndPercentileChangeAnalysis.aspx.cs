@@ -38,9 +38,9 @@ namespace ExameAnalysis.Pages
                 {
                     ExamInfo ex = exList[i];
                     AccountInfo info = (AccountInfo)Session["AccountInfo"];
-                    if (info.Roleinfo.RoleType != RoleTypeEnum.信息管理员)
+                    if (info.Roleinfo.RoleType != RoleTypeEnum.SchoolMaster)
                     {
-                        if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.年级组长))
+                        if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> grList = new List<int>();
                             foreach (GradeMasterInfo grm in info.Permissioninfo.GradeMasterList)
@@ -54,7 +54,7 @@ namespace ExameAnalysis.Pages
                                 continue;
                             }
                         }
-                        else if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.学科教研员))  //学科
+                        else if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))  //学科
                         {
                             IList<int> grList = new List<int>();
                             foreach (GradeSubjectMasterInfo gsm in info.Permissioninfo.GradeSubjectMasterList)
@@ -71,7 +71,7 @@ namespace ExameAnalysis.Pages
                                 continue;
                             }
                         }
-                        else if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.班主任))
+                        else if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<int> grList = new List<int>();
                             foreach (HeadTeacher ht in info.Permissioninfo.HeadTeacherList)
@@ -88,7 +88,7 @@ namespace ExameAnalysis.Pages
                                 continue;
                             }
                         }
-                        else if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.普通教师))
+                        else if (info.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             IList<int> grList = new List<int>();
                             foreach (NormalTeacher nt in info.Permissioninfo.NormalTeacherList)

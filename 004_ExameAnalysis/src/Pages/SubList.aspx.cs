@@ -17,7 +17,7 @@ namespace ExameAnalysis.Pages
             {
                 IList<SubInfo> list = new List<SubInfo>();
                 int count = 0;
-                if (SubBLL.Instance.GetPagedList(ref list, 1, this.PageSize, ref count))
+                if (SubBLL.Instance.GetPagedList(ref list, 1, this.PageSize, out count))
                 {
                     this.Repeater1.DataSource = list;
                     this.Repeater1.DataBind();

@@ -20,7 +20,7 @@ namespace ExameAnalysis.Pages
                 string oper = "";
                 string code = "";
                 string keyword = "";
-                if (TcBLL.Instance.GetPagedTeacher(ref list, 1, PageSize, ref count, oper, code, keyword))
+                if (TcBLL.Instance.GetPagedTeacher(ref list, 1, PageSize, out count, oper, code, keyword))
                 {
                     Repeater1.DataSource = list;
                     Repeater1.DataBind();

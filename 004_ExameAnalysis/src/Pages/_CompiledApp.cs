@@ -106,7 +106,7 @@ namespace ExameAnalysis.Pages {
                                 i = (i - 1);
                             }
                         }
-                        else if (ment.Roleinfo.RoleType.Equals(Entity.RoleTypeEnum.SubjectLeader))
+                        else if (ment.Roleinfo.RoleType.Equals(Entity.RoleTypeEnum.GradeSubjectMaster))
                         {
                             System.Collections.Generic.IList<int> grades = new System.Collections.Generic.List<int>();
                             foreach (Entity.GradeSubjectMasterInfo info in ment.Permissioninfo.GradeSubjectMasterList)
@@ -281,7 +281,7 @@ namespace ExameAnalysis.Pages {
                                 i = (i - 1);
                             }
                         }
-                        else if (ment.Roleinfo.RoleType.Equals(Entity.RoleTypeEnum.SubjectLeader))
+                        else if (ment.Roleinfo.RoleType.Equals(Entity.RoleTypeEnum.GradeSubjectMaster))
                         {
                             System.Collections.Generic.IList<int> grades = new System.Collections.Generic.List<int>();
                             foreach (Entity.GradeSubjectMasterInfo info in ment.Permissioninfo.GradeSubjectMasterList)
@@ -698,7 +698,7 @@ namespace ExameAnalysis.Pages {
         public void BindExam(System.Guid ayid)
         {
             System.Collections.Generic.IList<Entity.ExamInfo> exlist = new System.Collections.Generic.List<Entity.ExamInfo>();
-            if (BLL.ExamBLL.Instance.GetExamsBySaid(ayid, this.Accountinfo.Userinfo.UserCode, out exlist))
+            if (BLL.ExamBLL.Instance.GetExamsBySaid(ayid, this.Accountinfo.Userinfo.UserCode, ref exlist))
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder("");
                 foreach (Entity.ExamInfo pair in exlist)
@@ -716,7 +716,7 @@ namespace ExameAnalysis.Pages {
         {
             int recordCount;
             System.Collections.Generic.IList<Entity.ClassInfo> classlist = new System.Collections.Generic.List<Entity.ClassInfo>();
-            if (BLL.ClBLL.Instance.GetAllClassByStcode(this.Accountinfo.Userinfo.UserCode, out classlist, out recordCount))
+            if (BLL.ClBLL.Instance.GetAllClassByStcode(this.Accountinfo.Userinfo.UserCode, ref classlist, out recordCount))
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder("");
                 foreach (Entity.ClassInfo pair in classlist)
@@ -799,7 +799,7 @@ namespace ExameAnalysis.Pages.QuickReports {
                                 i = (i - 1);
                             }
                         }
-                        else if (ment.Roleinfo.RoleType.Equals(Entity.RoleTypeEnum.SubjectLeader))
+                        else if (ment.Roleinfo.RoleType.Equals(Entity.RoleTypeEnum.GradeSubjectMaster))
                         {
                             System.Collections.Generic.IList<int> grades = new System.Collections.Generic.List<int>();
                             foreach (Entity.GradeSubjectMasterInfo info in ment.Permissioninfo.GradeSubjectMasterList)
@@ -1261,7 +1261,7 @@ namespace ExameAnalysis.Pages.QuickReports {
                                 i = (i - 1);
                             }
                         }
-                        else if (ment.Roleinfo.RoleType.Equals(Entity.RoleTypeEnum.SubjectLeader))
+                        else if (ment.Roleinfo.RoleType.Equals(Entity.RoleTypeEnum.GradeSubjectMaster))
                         {
                             System.Collections.Generic.IList<int> grades = new System.Collections.Generic.List<int>();
                             foreach (Entity.GradeSubjectMasterInfo info in ment.Permissioninfo.GradeSubjectMasterList)

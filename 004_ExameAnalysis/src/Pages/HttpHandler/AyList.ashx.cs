@@ -100,7 +100,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     AyBLL bll = AyBLL.Instance;
                     IList<AyInfo> aiList = new List<AyInfo>();
-                    if (bll.GetPagedAyList(ref aiList, pageIndex, pageSize, ref author))
+                    if (bll.GetPagedAyList(ref aiList, pageIndex, pageSize, out author))
                     {
                         StringBuilder json = new StringBuilder("[");
 

@@ -95,7 +95,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                     CtBLL bll = CtBLL.Instance;
                     IList<CtInfo> ctli = new List<CtInfo>();
                     int recordCount=0;
-                    if (bll.GetPagedCtList(ref ctli, pageIndex, pageSize, ref recordCount))
+                    if (bll.GetPagedCtList(ref ctli, pageIndex, pageSize, out recordCount))
                     {
                         StringBuilder sb = new StringBuilder("[");
                         foreach (CtInfo item in ctli)

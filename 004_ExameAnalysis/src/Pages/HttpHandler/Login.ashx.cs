@@ -31,7 +31,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 ayid = Guid.Parse(context.Request.Form["ayid"]);
                 role = (RoleTypeEnum)int.Parse(context.Request.Form["role"]);
                 string roleName = Common.EnumDescInfo<RoleTypeEnum>.GetFlagsEnumInfo(role)[0].Desc;
-                result = AccountBLL.Instance.CheckLogin(ayid, ref Account, role, userid, password);
+                if (AccountBLL.Instance.CheckLogin(ayid, ref Account, role, userid, password, out result))
 				context.Session["AccountInfo"]=Account;
                 System.Threading.Thread.Sleep(500);//延迟0.5秒，允许对话框等待，体验好
 				context.Response.Write(Convert.ToString(result));

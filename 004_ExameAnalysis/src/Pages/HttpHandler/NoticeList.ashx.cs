@@ -90,7 +90,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                     BLL.NoticeBLL noticeBll = BLL.NoticeBLL.Instance;
                     IList<NoticeInfo> noticelist = new List<NoticeInfo>();
                     int recordCount = 0;
-                    if (noticeBll.GetPagedNoticeList(ref noticelist, pageIndex, pageSize, ref recordCount))
+                    if (noticeBll.GetPagedNoticeList(ref noticelist, pageIndex, pageSize, out recordCount))
                     {
                         StringBuilder sb = new StringBuilder("[");
                         foreach (NoticeInfo notice in noticelist)

@@ -362,7 +362,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                     BLL.TcBLL tcBll = BLL.TcBLL.Instance;
                     IList<TcInfo> tclist = new List<TcInfo>();
                     int recordCount = 0;
-                    if (tcBll.GetPagedTeacher(ref tclist, pageIndex, pageSize, ref recordCount, tccode, tcname, edulevel))
+                    if (tcBll.GetPagedTeacher(ref tclist, pageIndex, pageSize, out recordCount, tccode, tcname, edulevel))
                     {
                         StringBuilder sb = new StringBuilder("[");
                         foreach (TcInfo tc in tclist)
@@ -451,7 +451,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                     BLL.TcBLL tcBll = BLL.TcBLL.Instance;
                     IList<AccountInfo> tclist = new List<AccountInfo>();
                     int recordCount = 0;
-                    if (tcBll.GetPagedTeacherAccount(ref tclist, pageIndex, pageSize, ref recordCount, tccode, tcname, edulevel, lockStatus, assignStatus))
+                    if (tcBll.GetPagedTeacherAccount(ref tclist, pageIndex, pageSize, out recordCount, tccode, tcname, edulevel, lockStatus, assignStatus))
                     {
                         StringBuilder sb = new StringBuilder("[");
                         foreach (AccountInfo account in tclist)

@@ -40,9 +40,9 @@ namespace ExameAnalysis.Pages.QuickReports
                 {
                     ExamInfo item = list[index];
                     AccountInfo account = (AccountInfo)Session["AccountInfo"];
-                    if (!account.Roleinfo.RoleType.Equals(RoleTypeEnum.领导角色))
+                    if (!account.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.年级组长))
+                        if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> gradeList = new List<int>();
                             foreach (var gmInfo in account.Permissioninfo.GradeMasterList)
@@ -57,7 +57,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 index--;
                             }
                         }
-                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.学科组长))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
 
                             IList<int> gradeList = new List<int>();
@@ -73,7 +73,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 index--;
                             }
                         }
-                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.班主任))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<int> gradeList = new List<int>();
 
@@ -88,7 +88,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 index--;
                             }
                         }
-                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.科任老师))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             IList<int> gradeList = new List<int>();
 

@@ -68,9 +68,9 @@ namespace ExameAnalysis.Pages.QuickReports
                     // reading Roleinfo throws.
                     AccountInfo account = (AccountInfo)(Session["AccountInfo"]);
                     // XZZRY keeps every exam, and so does any role not matched below.
-                    if (!account.Roleinfo.RoleType.Equals(RoleTypeEnum.XZZRY))
+                    if (!account.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.NJZZRY))
+                        if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             // Collect the distinct grades this account manages; an empty list
                             // removes every exam.
@@ -91,7 +91,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.Zhuren))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             // Same grade filter, taken from GradeSubjectMasterList.
                             IList<int> paramGradeList = new List<int>();
@@ -108,7 +108,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.BanJiLiuJiao))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             // Same grade filter, taken from HeadTeacherList.
                             IList<int> paramGradeList = new List<int>();
@@ -125,7 +125,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.Kemujiaoshi))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             // Same grade filter, taken from NormalTeacherList.
                             IList<int> paramGradeList = new List<int>();

@@ -37,9 +37,9 @@ namespace ExameAnalysis.Pages.QuickReports
 
                     AccountInfo accountnfo = (AccountInfo)Session["AccountInfo"];
 
-                    if (!accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.District))
+                    if (!accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Admin))
+                        if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> gradeCol = new List<int>();
 
@@ -55,7 +55,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.Teacher))
+                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<int> gradeCol = new List<int>();
 
@@ -87,7 +87,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.ClassTeacher))
+                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             IList<int> gradeCol = new List<int>();
 

@@ -35,9 +35,9 @@ namespace ExameAnalysis.Pages.QuickReports
                 {
                     ExamInfo exam = examIL[i];
                      AccountInfo acc = (AccountInfo)Session["AccountInfo"];
-                     if (!acc.Roleinfo.RoleType.Equals(RoleTypeEnum.SYSTEMADMIN))
+                     if (!acc.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                      {
-                         if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GRADEADMIN))
+                         if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                          {
                              IList<int> gradeli = new List<int>();
                              foreach (var item in acc.Permissioninfo.GradeMasterList)
@@ -53,7 +53,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                  i--;
                              }
                          }
-                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GRADESUBADMIN))
+                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                          {
                              IList<int> gradeli = new List<int>();
                              foreach (var item in acc.Permissioninfo.GradeSubjectMasterList)
@@ -69,7 +69,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                  i--;
                              }
                          }
-                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.HEADTEACHER))
+                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                          {
                              IList<int> gradeli = new List<int>();
                              foreach (var item in acc.Permissioninfo.HeadTeacherList)
@@ -85,7 +85,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                  i--;
                              }
                          }
-                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.NORMALTEACHER))
+                         else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                          {
                              IList<int> gradeli = new List<int>();
                              foreach (var item in acc.Permissioninfo.NormalTeacherList)

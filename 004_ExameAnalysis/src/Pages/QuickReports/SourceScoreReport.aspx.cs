@@ -56,9 +56,9 @@ namespace ExameAnalysis.Pages.QuickReports
                 {
                     ExamInfo examInfoM=exAinfoList[i];
                     AccountInfo accountInfo = (AccountInfo)Session["AccountInfo"];
-                    if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.年级组长))
+                    if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.学科教研员))
+                        if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> graList = new List<int>();
                             foreach (GradeMasterInfo gradeMasterInfo in accountInfo.Permissioninfo.GradeMasterList)
@@ -74,7 +74,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.科任老师))
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<int> graList = new List<int>();
                             foreach (GradeSubjectMasterInfo gradeSubjectMasterInfo in accountInfo.Permissioninfo.GradeSubjectMasterList)
@@ -90,7 +90,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.班主任))
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<int> graList = new List<int>();
                             foreach (HeadTeacher headTeacher in accountInfo.Permissioninfo.HeadTeacherList)
@@ -106,7 +106,7 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.普通老师))
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             IList<int> graList = new List<int>();
                             foreach (NormalTeacher normalTeacher in accountInfo.Permissioninfo.NormalTeacherList)

@@ -145,15 +145,15 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 ExportCompositeSubjectScoreAndRankReport(context);
             }
         }
-        private void CreateTeacherHeaderRow(Sheet sheet1, string strHeaderText)
+        private void CreateTeacherHeaderRow(ISheet sheet1, string strHeaderText)
         {
-            Row headerRow = sheet1.CreateRow(0);
+            IRow headerRow = sheet1.CreateRow(0);
             headerRow.HeightInPoints = 25;
             headerRow.CreateCell(0).SetCellValue(strHeaderText);
 
-            CellStyle headStyle = hssfworkbook.CreateCellStyle();
-            headStyle.Alignment = HorizontalAlignment.CENTER;
-            Font font = hssfworkbook.CreateFont();
+            ICellStyle headStyle = hssfworkbook.CreateCellStyle();
+            headStyle.Alignment = HorizontalAlignment.Center;
+            IFont font = hssfworkbook.CreateFont();
             font.FontHeightInPoints = 20;
             font.Boldweight = 700;
             headStyle.SetFont(font);
@@ -162,7 +162,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             //combine the cells
             sheet1.AddMergedRegion(new CellRangeAddress(0, 0, 0, 5));
             
-            Row headerRow2 = sheet1.CreateRow(1);
+            IRow headerRow2 = sheet1.CreateRow(1);
             headerRow2.CreateCell(0).SetCellValue("教工编号");
             headerRow2.CreateCell(1).SetCellValue("姓名");
             headerRow2.CreateCell(2).SetCellValue("生日");
@@ -170,9 +170,9 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             headerRow2.CreateCell(4).SetCellValue("状态");
             headerRow2.CreateCell(5).SetCellValue("序号");
             
-            CellStyle headStyle2 = hssfworkbook.CreateCellStyle();
-            headStyle2.Alignment = HorizontalAlignment.CENTER;
-            Font font2 = hssfworkbook.CreateFont();
+            ICellStyle headStyle2 = hssfworkbook.CreateCellStyle();
+            headStyle2.Alignment = HorizontalAlignment.Center;
+            IFont font2 = hssfworkbook.CreateFont();
             font2.FontHeightInPoints = 10;
             font2.Boldweight = 700;
             headStyle2.SetFont(font2);
@@ -197,15 +197,15 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             dataValidate2.CreateErrorBox("您输错啦", "只能输入1到65535的整数");
             ((HSSFSheet)sheet1).AddValidationData(dataValidate2);
         }
-        private void CreateScoreByExamineeNumberTemplate(Sheet sheet1, string strHeaderText)
+        private void CreateScoreByExamineeNumberTemplate(ISheet sheet1, string strHeaderText)
         {
-            Row headerRow = sheet1.CreateRow(0);
+            IRow headerRow = sheet1.CreateRow(0);
             headerRow.HeightInPoints = 25;
             headerRow.CreateCell(0).SetCellValue(strHeaderText);
 
-            CellStyle headStyle = hssfworkbook.CreateCellStyle();
-            headStyle.Alignment = HorizontalAlignment.CENTER;
-            Font font = hssfworkbook.CreateFont();
+            ICellStyle headStyle = hssfworkbook.CreateCellStyle();
+            headStyle.Alignment = HorizontalAlignment.Center;
+            IFont font = hssfworkbook.CreateFont();
             font.FontHeightInPoints = 20;
             font.Boldweight = 700;
             headStyle.SetFont(font);
@@ -215,15 +215,15 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             sheet1.AddMergedRegion(new CellRangeAddress(0, 0, 0, 5));
 
             //create col names row
-            Row headerRow2 = sheet1.CreateRow(1);
+            IRow headerRow2 = sheet1.CreateRow(1);
             headerRow2.CreateCell(0).SetCellValue("考号");
             headerRow2.CreateCell(1).SetCellValue("分数");
             headerRow2.CreateCell(2).SetCellValue("是否缺考");
             
             //设置样式
-            CellStyle headStyle2 = hssfworkbook.CreateCellStyle();
-            headStyle2.Alignment = HorizontalAlignment.CENTER;
-            Font font2 = hssfworkbook.CreateFont();
+            ICellStyle headStyle2 = hssfworkbook.CreateCellStyle();
+            headStyle2.Alignment = HorizontalAlignment.Center;
+            IFont font2 = hssfworkbook.CreateFont();
             font2.FontHeightInPoints = 10;
             font2.Boldweight = 700;
             headStyle2.SetFont(font2);
@@ -242,15 +242,15 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             dataValidate1.CreateErrorBox("您输错啦", "只能输入1到1000的数字");
             ((HSSFSheet)sheet1).AddValidationData(dataValidate1);
         }
-        private void CreateStudentHeaderRow(Sheet sheet1, string strHeaderText)
+        private void CreateStudentHeaderRow(ISheet sheet1, string strHeaderText)
         {
-            Row headerRow = sheet1.CreateRow(0);
+            IRow headerRow = sheet1.CreateRow(0);
             headerRow.HeightInPoints = 25;
             headerRow.CreateCell(0).SetCellValue(strHeaderText);
 
-            CellStyle headStyle = hssfworkbook.CreateCellStyle();
-            headStyle.Alignment = HorizontalAlignment.CENTER;
-            Font font = hssfworkbook.CreateFont();
+            ICellStyle headStyle = hssfworkbook.CreateCellStyle();
+            headStyle.Alignment = HorizontalAlignment.Center;
+            IFont font = hssfworkbook.CreateFont();
             font.FontHeightInPoints = 20;
             font.Boldweight = 700;
             headStyle.SetFont(font);
@@ -259,7 +259,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             //combine the cells
             sheet1.AddMergedRegion(new CellRangeAddress(0, 0, 0, 8));
 
-            Row headerRow2 = sheet1.CreateRow(1);
+            IRow headerRow2 = sheet1.CreateRow(1);
             headerRow2.CreateCell(0).SetCellValue("学号");
             headerRow2.CreateCell(1).SetCellValue("姓名");
             headerRow2.CreateCell(2).SetCellValue("生日");
@@ -270,9 +270,9 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             headerRow2.CreateCell(7).SetCellValue("性别");
             headerRow2.CreateCell(8).SetCellValue("地址");
 
-            CellStyle headStyle2 = hssfworkbook.CreateCellStyle();
-            headStyle2.Alignment = HorizontalAlignment.CENTER;
-            Font font2 = hssfworkbook.CreateFont();
+            ICellStyle headStyle2 = hssfworkbook.CreateCellStyle();
+            headStyle2.Alignment = HorizontalAlignment.Center;
+            IFont font2 = hssfworkbook.CreateFont();
             font2.FontHeightInPoints = 10;
             font2.Boldweight = 700;
             headStyle2.SetFont(font2);
@@ -308,13 +308,13 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
         }
 
 
-        private void CreateScoreHeaderRow(Sheet sheet, int inputtype, IList<ScoreInfo> list, decimal fullscore)
+        private void CreateScoreHeaderRow(ISheet sheet, int inputtype, IList<ScoreInfo> list, decimal fullscore)
         {
             //依成绩录入方式创建表头
             if (inputtype == (int)InputtypeEnum.logical)
             {
                 //create col names row
-                Row headerRow = sheet.CreateRow(0);
+                IRow headerRow = sheet.CreateRow(0);
                 headerRow.CreateCell(0).SetCellValue("学号");
                 headerRow.CreateCell(1).SetCellValue("姓名");
                 headerRow.CreateCell(2).SetCellValue("分数");
@@ -333,7 +333,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 for (int i = 0; i < list.Count; i++)
                 {
                     ScoreInfo scoreInfo = list[i] as ScoreInfo;
-                    Row dataRow = sheet.CreateRow(i + 1);
+                    IRow dataRow = sheet.CreateRow(i + 1);
                     dataRow.CreateCell(0).SetCellValue(scoreInfo.Stuinfo.Stcode);
                     dataRow.CreateCell(1).SetCellValue(scoreInfo.Stuinfo.Stname);
                     if (scoreInfo.Score != null) dataRow.CreateCell(2).SetCellValue(Convert.ToDouble(scoreInfo.Score));
@@ -344,7 +344,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             {
                 sheet.CreateFreezePane(3, 0, 3, 0);
                 //create col names row
-                Row headerRow = sheet.CreateRow(0);
+                IRow headerRow = sheet.CreateRow(0);
 
                 headerRow.CreateCell(0).SetCellValue("学号");
                 headerRow.CreateCell(1).SetCellValue("姓名");
@@ -352,7 +352,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 sheet.AddMergedRegion(new CellRangeAddress(0, 1, 0, 0));
                 sheet.AddMergedRegion(new CellRangeAddress(0, 1, 1, 1));
                 sheet.AddMergedRegion(new CellRangeAddress(0, 1, 2, 2));
-                Row headerRow2 = sheet.CreateRow(1);
+                IRow headerRow2 = sheet.CreateRow(1);
                 //添加下拉框、下拉列表
                 CellRangeAddressList rang2 = new CellRangeAddressList(1, 65535, 2, 2);
                 DVConstraint constraint = DVConstraint.CreateExplicitListConstraint(new string[] { "是", "否" });
@@ -383,7 +383,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                     #endregion
 
                     #region 添加记录
-                    Row dataRow = sheet.CreateRow(x + 2);
+                    IRow dataRow = sheet.CreateRow(x + 2);
                     dataRow.CreateCell(0).SetCellValue(scoreInfo.Stuinfo.Stcode);
                     dataRow.CreateCell(1).SetCellValue(scoreInfo.Stuinfo.Stname);
                     if (scoreInfo.IsAbsent != null) dataRow.CreateCell(2).SetCellValue(Convert.ToInt32(scoreInfo.IsAbsent) == (int)AbsenceEnum.no ? "否" : "是");
@@ -409,7 +409,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 context.Response.Clear();
 
                 this.InitializeWorkbook();
-                Sheet sheet1 = hssfworkbook.CreateSheet("教师列表");
+                ISheet sheet1 = hssfworkbook.CreateSheet("教师列表");
 
                 //make a header row
                 string strHeaderText = "教师导入模板";
@@ -441,7 +441,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 context.Response.Clear();
 
                 this.InitializeWorkbook();
-                Sheet sheet1 = hssfworkbook.CreateSheet("按考号录入成绩模板");
+                ISheet sheet1 = hssfworkbook.CreateSheet("按考号录入成绩模板");
 
                 //make a header row
                 string strHeaderText = "按考号录入成绩模板";
@@ -475,7 +475,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 context.Response.Clear();
 
                 this.InitializeWorkbook();
-                Sheet sheet1 = hssfworkbook.CreateSheet("学生列表");
+                ISheet sheet1 = hssfworkbook.CreateSheet("学生列表");
 
                 //make a header row
                 string strHeaderText = "学生导入模板";
@@ -513,7 +513,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         IList<TcInfo> list = new List<TcInfo>();
                         hssfworkbook = new HSSFWorkbook(file.InputStream);
 
-                        Sheet sheet = hssfworkbook.GetSheetAt(0);
+                        ISheet sheet = hssfworkbook.GetSheetAt(0);
                         System.Collections.IEnumerator rows = sheet.GetRowEnumerator();
                         int i = 0;
                         while (rows.MoveNext())
@@ -573,7 +573,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 context.Response.Clear();
 
                 this.InitializeWorkbook();
-                Sheet sheet1 = hssfworkbook.CreateSheet("教师列表");
+                ISheet sheet1 = hssfworkbook.CreateSheet("教师列表");
 
                 //make a header row
                 string strHeaderText = "教师列表" + edulevel;
@@ -584,7 +584,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 int[] maxlength = new int[6] { 0, 0, 0, 0, 0, 0 };
                 foreach (string str in new string[6] { "教工编号", "姓名", "生日", "教育水平", "状态", "序号" })
                 {
-                    maxlength[Array.IndexOf(new string[6] { "教工编号", "姓名", "生日", "教育水平", "状态", "序号" }, str)] = System.Text.Encoding.GetEncoding(936).GetBytes(str.ToString()).Length;
+                    maxlength[System.Array.IndexOf(new string[6] { "教工编号", "姓名", "生日", "教育水平", "状态", "序号" }, str)] = System.Text.Encoding.GetEncoding(936).GetBytes(str.ToString()).Length;
                 }
 
                 if (TcBLL.Instance.GetAllTeacher(ref list, (edulevel ?? "")))
@@ -592,7 +592,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                     for (int i = 0; i < list.Count; i++)
                     {
                         TcInfo row = list[i] as TcInfo;
-                        Row dataRow = sheet1.CreateRow(i + 2);
+                        IRow dataRow = sheet1.CreateRow(i + 2);
                         int length;
                         dataRow.CreateCell(0).SetCellValue(row.Tccode);
                         if ((length = System.Text.Encoding.GetEncoding(936).GetBytes(row.Tccode).Length) > maxlength[0])
@@ -659,7 +659,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 context.Response.Clear();
 
                 this.InitializeWorkbook();
-                Sheet sheet1 = hssfworkbook.CreateSheet(grname + (string.IsNullOrWhiteSpace(clid) ? "" : "--" + clname));
+                ISheet sheet1 = hssfworkbook.CreateSheet(grname + (string.IsNullOrWhiteSpace(clid) ? "" : "--" + clname));
 
                 //make a header row
                 string strHeaderText = "学生列表";
@@ -668,7 +668,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 int[] maxlength = new int[9] { 0, 0, 0, 0, 0, 0, 0, 0,0 };
                 foreach (string str in new string[9] { "学号", "姓名", "生日", "入学年份", "状态", "序号", "电话", "性别", "地址"})
                 {
-                    maxlength[Array.IndexOf(new string[9] { "学号", "姓名", "生日", "入学年份", "状态", "序号", "电话", "性别", "地址" }, str)] = System.Text.Encoding.GetEncoding(936).GetBytes(str.ToString()).Length;
+                    maxlength[System.Array.IndexOf(new string[9] { "学号", "姓名", "生日", "入学年份", "状态", "序号", "电话", "性别", "地址" }, str)] = System.Text.Encoding.GetEncoding(936).GetBytes(str.ToString()).Length;
                 }
                 IList<Entity.StuInfo> list = new List<StuInfo>();
                 if (StuBLL.Instance.GetAllStudents(ref list, year, clid))
@@ -677,7 +677,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                     {
                         int length;
                         Entity.StuInfo row = list[i] as Entity.StuInfo;
-                        Row dataRow = sheet1.CreateRow(i + 2);
+                        IRow dataRow = sheet1.CreateRow(i + 2);
                         dataRow.CreateCell(0).SetCellValue(row.Stcode);
                         if ((length = System.Text.Encoding.GetEncoding(936).GetBytes(row.Stcode).Length) > maxlength[0])
                             maxlength[0] = length;
@@ -748,7 +748,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         IList<StuInfo> list = new List<StuInfo>();
                         hssfworkbook = new HSSFWorkbook(file.InputStream);
 
-                        Sheet sheet = hssfworkbook.GetSheetAt(0);
+                        ISheet sheet = hssfworkbook.GetSheetAt(0);
                         System.Collections.IEnumerator rows = sheet.GetRowEnumerator();
                         int i = 0;
                         while (rows.MoveNext())
@@ -760,7 +760,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                             }
                             HSSFRow row1 = (HSSFRow)rows.Current;
                             StuInfo tcinfo = new StuInfo();
-                            tcinfo.Stcode = row1.GetCell(0).CellType == CellType.NUMERIC ? Convert.ToString(row1.GetCell(0).NumericCellValue) : row1.GetCell(0).StringCellValue;
+                            tcinfo.Stcode = row1.GetCell(0).CellType == CellType.Numeric ? Convert.ToString(row1.GetCell(0).NumericCellValue) : row1.GetCell(0).StringCellValue;
                             tcinfo.Stname = row1.GetCell(1).StringCellValue;
                             DateTime datetime;
                             if (row1.GetCell(2) != null && DateTime.TryParse(row1.GetCell(2).StringCellValue, out datetime)) tcinfo.Birthday = datetime;
@@ -830,7 +830,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 context.Response.Clear();
 
                 this.InitializeWorkbook();
-                Sheet sheet1 = hssfworkbook.CreateSheet(string.IsNullOrWhiteSpace(subname) ? "录入成绩" : subname);
+                ISheet sheet1 = hssfworkbook.CreateSheet(string.IsNullOrWhiteSpace(subname) ? "录入成绩" : subname);
 
                 IList<ScoreInfo> list = new List<ScoreInfo>();
                 decimal fullscore = 0.0m;
@@ -838,12 +838,12 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 inputtype = ExamBLL.Instance.GetInputtypeByEsid(exid, subid, out fullscore, out num);
                 if (inputtype == (int)InputtypeEnum.logical)
                 {
-                    ExamBLL.Instance.GetExamstuScoreTable(ref list, exid, clid, subid,ref num);
+                    ExamBLL.Instance.GetExamstuScoreTable(ref list, exid, clid, subid,out num);
                     this.CreateScoreHeaderRow(sheet1, inputtype, list, fullscore);
                 }
                 else if (inputtype == (int)InputtypeEnum.question)
                 {
-                    ExamBLL.Instance.GetExamstuQuestionScoreTable(ref list, exid, clid, subid, ref num);
+                    ExamBLL.Instance.GetExamstuQuestionScoreTable(ref list, exid, clid, subid, out num);
                     this.CreateScoreHeaderRow(sheet1, inputtype, list, fullscore);
                 }
                 else
@@ -885,7 +885,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                     if (file.ContentLength > 0 && System.IO.Path.GetExtension(file.FileName) == ".xls")
                     {
                         hssfworkbook = new HSSFWorkbook(file.InputStream);
-                        Sheet sheet = hssfworkbook.GetSheetAt(0);
+                        ISheet sheet = hssfworkbook.GetSheetAt(0);
                         decimal fullscore = 0.0m;
                         int inputtype, num;
                         IList<ScoreInfo> list = new List<ScoreInfo>();
@@ -927,7 +927,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                                 list.Add(scoreinfo);
                             }
                             int result2 = 0;
-                            ExamBLL.Instance.ImportExamstuScore(list, ref result2, ref num);
+                            ExamBLL.Instance.ImportExamstuScore(list, out result2, out num);
                             HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + (result2) + "条记录']";
                         }
                         else if (inputtype == (int)InputtypeEnum.question)
@@ -997,7 +997,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                                 list.Add(scoreinfo);
                             }
                             int result2 = 0;
-                            ExamBLL.Instance.ImportExamstuQuestionScore(list, ref result2, ref num);
+                            ExamBLL.Instance.ImportExamstuQuestionScore(list, out result2, out num);
                             HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + (result2) + "条记录']";
                         }
                         else
@@ -1041,11 +1041,11 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                     if (file.ContentLength > 0 && System.IO.Path.GetExtension(file.FileName) == ".xls")
                     {
                         hssfworkbook = new HSSFWorkbook(file.InputStream);
-                        Sheet sheet = hssfworkbook.GetSheetAt(0);
+                        ISheet sheet = hssfworkbook.GetSheetAt(0);
                         int num = 0;
                         IList<ExamstuInfo> listAll = new List<ExamstuInfo>();
                         IList<ExamstuInfo> listAbsent = new List<ExamstuInfo>();
-                        ExamBLL.Instance.GetStudentsByExid(exid, "", ref listAll, ref listAbsent, ref num);
+                        ExamBLL.Instance.GetStudentsByExid(exid, "", ref listAll, ref listAbsent, out num);
                         IList<ScoreInfo> list = new List<ScoreInfo>();
 
                         System.Collections.IEnumerator rows = sheet.GetRowEnumerator();
@@ -1099,7 +1099,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                             }
                         }
                         int result2 = 0;
-                        ExamBLL.Instance.ImportExamstuScore(list, ref result2, ref num);
+                        ExamBLL.Instance.ImportExamstuScore(list, out result2, out num);
                         HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + (result2) + "条记录']";
 
                         return;
@@ -2698,7 +2698,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 IList<ExamstuInfo> listAll = new List<ExamstuInfo>();
                 IList<ExamstuInfo> listAbsent = new List<ExamstuInfo>();
                 DataTable dt = new DataTable();
-                if (ExamBLL.Instance.GetStudentsByExid(exid, clid, ref listAll, ref listAbsent, ref num))
+                if (ExamBLL.Instance.GetStudentsByExid(exid, clid, ref listAll, ref listAbsent, out num))
                 {
                     if (target == "TakeinExam")
                     {
@@ -2840,7 +2840,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         IList<ExamstuInfo> list = new List<ExamstuInfo>();
                         hssfworkbook = new HSSFWorkbook(file.InputStream);
 
-                        Sheet sheet = hssfworkbook.GetSheetAt(0);
+                        ISheet sheet = hssfworkbook.GetSheetAt(0);
                         System.Collections.IEnumerator rows = sheet.GetRowEnumerator();
                         int i = 0;
                         while (rows.MoveNext())
