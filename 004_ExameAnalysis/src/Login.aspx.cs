@@ -10,7 +10,7 @@ namespace ExameAnalysis
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack && Session["CurrentUser"] != null)
+            if (!IsPostBack && Session["AccountInfo"] != null)
             {
                 Session.Abandon();
             }

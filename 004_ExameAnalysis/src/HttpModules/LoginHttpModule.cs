@@ -14,7 +14,7 @@ namespace ExameAnalysis.HttpModules
 
         public void Init(HttpApplication context)
         {
-            if (context.Context.Request.Url.AbsolutePath.EndsWith("aspx") || context.Context.Request.Url.AbsolutePath.EndsWith("ashx"))
+            // The request is not there yet in Init, so the paths are checked per request.
             {
                 context.BeginRequest += new EventHandler(context_BeginRequest);
                 context.AcquireRequestState += context_AcquireRequestState;
@@ -25,7 +25,7 @@ namespace ExameAnalysis.HttpModules
         {
             HttpApplication app = (System.Web.HttpApplication)sender;
             HttpContext context = app.Context;
-            context.SetSessionStateBehavior(SessionStateBehavior.ReadOnly);
+            if (!context.Request.Url.AbsolutePath.EndsWith("aspx") && !context.Request.Url.AbsolutePath.EndsWith("ashx")) return;
 
             if (!context.Request.Url.AbsolutePath.Equals("/Login.aspx") && !context.Request.Url.AbsolutePath.Equals("/Pages/HttpHandler/Login.ashx"))
             {

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" Inherits="ExameAnalysis.Pages.DefaultToHeadTeacher" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="DefaultToStudent.aspx.cs" Inherits="ExameAnalysis.Pages.DefaultToStudent" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="Account.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.Account" %>

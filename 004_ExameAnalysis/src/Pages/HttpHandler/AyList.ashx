@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="AyList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.AyList" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="DealChart.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.Chart.DealChart" %>

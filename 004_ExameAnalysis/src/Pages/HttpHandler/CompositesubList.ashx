@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="CompositesubList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.CompositesubList" %>

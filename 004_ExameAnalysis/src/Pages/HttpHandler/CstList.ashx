@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="CstList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.CstList" %>

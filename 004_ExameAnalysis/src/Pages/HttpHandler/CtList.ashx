@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="CtList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.CtList" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="ExamsubDetail.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.ExamsubDetail" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="ExamsubList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.ExamsubList" %>

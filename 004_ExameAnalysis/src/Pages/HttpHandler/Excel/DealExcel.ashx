@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="DealExcel.cs" Class="ExameAnalysis.Pages.HttpHandler.Excel.DealExcel" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="ImportState.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.ImportState" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="NoticeList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.NoticeList" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="QuestionList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.QuestionList" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="ScoreCalculate.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.ScoreCalculate" %>

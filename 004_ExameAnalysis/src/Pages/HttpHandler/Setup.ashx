@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="Setup.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.Setup" %>

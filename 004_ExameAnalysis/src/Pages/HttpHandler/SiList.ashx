@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="SiList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.SiList" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="TcList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.TcList" %>

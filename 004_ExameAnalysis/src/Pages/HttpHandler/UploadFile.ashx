@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="UploadFile.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.UploadFile" %>
