@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -19,6 +20,7 @@ namespace Tests
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
         private readonly Dictionary<string, string> env = new Dictionary<string, string>();
         public readonly string Url;
+        public readonly string ConnectionString;
         public readonly string WebRoot;
 
         public WebFixture()
@@ -36,6 +38,7 @@ namespace Tests
             env["WEB_PORT"] = webPort.ToString();
             env["FCGI_PORT"] = FreePort().ToString();
             Url = "http://127.0.0.1:" + webPort;
+            ConnectionString = "Data Source=127.0.0.1," + sqlPort + ";Initial Catalog=ExamAnalysis;User ID=sa;Password=ExamAnalysis";
             Run("");
         }
 
@@ -49,6 +52,16 @@ namespace Tests
         {
             HttpClientHandler handler = new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false };
             return new HttpClient(handler) { BaseAddress = new Uri(Url), Timeout = TimeSpan.FromMinutes(3) };
+        }
+
+        /// <summary>Data a test arranges directly in the database; returns the first column of the first row.</summary>
+        public object Sql(string sql)
+        {
+            using (SqlConnection conn = new SqlConnection(ConnectionString))
+            {
+                conn.Open();
+                return new SqlCommand(sql, conn).ExecuteScalar();
+            }
         }
 
         public static string Post(HttpClient client, string path, params string[] fields)

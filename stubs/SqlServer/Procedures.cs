@@ -1,8 +1,7 @@
 // Stand-in for Microsoft SQL Server for this project's tests and local runs (not a real database server).
 // Procedures: CREATE PROCEDURE texts are stored in the table __procs of the SQLite file. An RPC call
-// by name binds the arguments to the declared parameters and runs the body. For now only trivial
-// bodies run (plain select/insert/update/delete); a statement-by-statement T-SQL interpreter for
-// variables, set, if, begin/end and transactions is to replace RunBody.
+// by name binds the arguments to the declared parameters, runs the body statement by statement
+// (Interpreter.cs) and answers with the OUTPUT parameters' RETURNVALUEs and the RETURNSTATUS.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,7 +107,7 @@ namespace SqlServerStandIn
                 }
                 prms[d.Name] = a;
             }
-            if (!RunBody(s, w, name, body, prms)) return false;
+            if (!Interpreter.Run(s, w, name, decls, body, prms, out int status)) return false;
             foreach (var a in args.Where(p => p.Output))
             {
                 var col = ColFor(a);
@@ -116,7 +115,7 @@ namespace SqlServerStandIn
                 w.U8(0xAC).U16(a.Ordinal).BVarChar(Session.ParamKey(a.Name)).U8(1).I32(0).U16(0);
                 Tds.TypeInfo(w, col); Tds.Value(w, col, val);
             }
-            w.U8(0x79).I32(0);
+            w.U8(0x79).I32(status);
             return true;
         }
 
@@ -126,26 +125,6 @@ namespace SqlServerStandIn
             if (t.Count >= 1 && t[^1].K == TK.Num && long.TryParse(string.Concat(t.Select(x => x.T)), out long l)) return l;
             if (t.Count >= 1 && t[^1].K == TK.Num && double.TryParse(string.Concat(t.Select(x => x.T)), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double d)) return d;
             return null;
-        }
-
-        static readonly string[] ControlWords = { "declare", "if", "while", "begin", "exec", "execute", "return", "print", "raiserror", "goto", "cursor", "fetch", "deallocate", "try", "catch", "throw", "tran", "transaction", "commit", "rollback", "waitfor", "break", "continue" };
-
-        /// <summary>
-        /// Runs a procedure body. Only bodies of plain statements run for now; anything else is reported as
-        /// not supported. This is where the statement-by-statement interpreter will go.
-        /// </summary>
-        static bool RunBody(Session s, Wr w, string name, List<Tok> body, Dictionary<string, Param> prms)
-        {
-            if (body.Count >= 2 && body[0].Is("begin") && body[^1].Is("end")) body = body.GetRange(1, body.Count - 2);
-            if (body.Count >= 3 && body[0].Is("set") && body[1].Is("nocount")) body = body.Skip(3).ToList();
-            bool trivial = !body.Where((x, k) => x.K == TK.Word && ControlWords.Contains(x.T.ToLowerInvariant())
-                                         || x.Is("set") && k + 1 < body.Count && body[k + 1].K == TK.Param).Any();
-            if (!trivial)
-            {
-                Tds.Error(w, 50000, "Procedure '" + name + "': procedure not supported yet (this SQL Server stand-in does not run T-SQL procedure bodies yet).", 16, name);
-                return false;
-            }
-            return s.ExecText(w, Translator.Join(body), prms, true);
         }
 
         static Col ColFor(Param p)

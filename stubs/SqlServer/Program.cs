@@ -52,6 +52,8 @@ namespace SqlServerStandIn
                     return 1;
                 }
             }
+            using (var c = SqliteDb.Open(db)) Interpreter.CheckAll(c);   // logs procedure bodies this stand-in cannot run
+            SqliteConnection.ClearAllPools();
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start(100);
             Console.WriteLine("listening on 127.0.0.1:" + port);
@@ -77,6 +79,16 @@ namespace SqlServerStandIn
             c.CreateFunction("getdate", () => Tds.DateText(DateTime.Now), false);
             c.CreateFunction<object, object, object>("tsql_add", Add, true);
             c.CreateCollation("tsql_guid", CompareGuids);
+            // Math and statistics functions the procedures use, with SQL Server's results (the bundled SQLite may lack them).
+            c.CreateFunction<object, object>("sqrt", x => Num(x) is double d ? (d < 0 ? throw new InvalidOperationException("An invalid floating point operation occurred.") : Math.Sqrt(d)) : null, true);
+            c.CreateFunction<object, object, object>("power", Power, true);
+            c.CreateFunction<object, object>("floor", x => x is long ? x : Num(x) is double d ? Math.Floor(d) : null, true);
+            c.CreateFunction<object, object>("ceiling", x => x is long ? x : Num(x) is double d ? Math.Ceiling(d) : null, true);
+            c.CreateFunction<object, object>("square", x => Num(x) is double d ? d * d : null, true);
+            c.CreateAggregate<object, (long n, double mean, double m2), object>("stdevp", (0, 0, 0), Welford, a => a.n == 0 ? null : Math.Sqrt(a.m2 / a.n), true);
+            c.CreateAggregate<object, (long n, double mean, double m2), object>("stdev", (0, 0, 0), Welford, a => a.n < 2 ? null : Math.Sqrt(a.m2 / (a.n - 1)), true);
+            c.CreateAggregate<object, (long n, double mean, double m2), object>("varp", (0, 0, 0), Welford, a => a.n == 0 ? null : a.m2 / a.n, true);
+            c.CreateAggregate<object, (long n, double mean, double m2), object>("var", (0, 0, 0), Welford, a => a.n < 2 ? null : a.m2 / (a.n - 1), true);
             using (var cmd = c.CreateCommand())
             {
                 cmd.CommandText = "pragma busy_timeout = 30000; pragma foreign_keys = on;";
@@ -120,6 +132,25 @@ namespace SqlServerStandIn
             File.Move(tmp, path);
             using (var c = Open(path))
             using (var cmd = c.CreateCommand()) { cmd.CommandText = "pragma journal_mode = wal"; cmd.ExecuteNonQuery(); }
+        }
+
+        static double? Num(object x) => x is long l ? l : x is double d ? d
+            : x is string s && double.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double v) ? v : null;
+
+        // power(x, y) has the type of x in SQL Server: an int x gives an int (truncated).
+        static object Power(object x, object y)
+        {
+            if (!(Num(x) is double b) || !(Num(y) is double e)) return null;
+            double r = Math.Pow(b, e);
+            return x is long && Math.Abs(r) < 9e18 ? (object)(long)Math.Truncate(r) : r;
+        }
+
+        // One value into a running count, mean and sum of squared deviations (Welford); NULLs are skipped.
+        static (long n, double mean, double m2) Welford((long n, double mean, double m2) a, object x)
+        {
+            if (!(Num(x) is double v)) return a;
+            long n = a.n + 1; double delta = v - a.mean, mean = a.mean + delta / n;
+            return (n, mean, a.m2 + delta * (v - mean));
         }
 
         /// <summary>T-SQL '+': concatenates two strings, otherwise adds numbers (a numeric string is converted, as SQL Server does).</summary>

@@ -29,6 +29,8 @@ namespace SqlServerStandIn
         uint tdsVersion = 0x74000004;
 
         public SqliteConnection Db => db;
+        public bool InTran => tranId != 0;
+        public bool NoCount { get => nocount; set => nocount = value; }
 
         public Session(TcpClient client, string dbPath) { this.client = client; this.dbPath = dbPath; }
 
@@ -210,13 +212,13 @@ namespace SqlServerStandIn
         }
 
         // ---------------------------------------------------------------- transactions
-        void Begin(Wr w)
+        public void Begin(Wr w)
         {
             if (tranId == 0) { Exec("begin immediate"); tranId = Interlocked.Increment(ref tranCounter); }
             Tds.EnvChange(w, 8, BitConverter.GetBytes(tranId), new byte[0]);
         }
 
-        void Commit(Wr w)
+        public void Commit(Wr w)
         {
             long id = tranId;
             if (tranId != 0)
@@ -227,7 +229,7 @@ namespace SqlServerStandIn
             Tds.EnvChange(w, 9, new byte[0], BitConverter.GetBytes(id));
         }
 
-        void Rollback(Wr w)
+        public void Rollback(Wr w)
         {
             long id = tranId;
             if (tranId != 0) { tranId = 0; try { Exec("rollback"); } catch (SqliteException) { } }
@@ -263,7 +265,7 @@ namespace SqlServerStandIn
             return true;
         }
 
-        static (int, string) MapError(SqliteException e)
+        public static (int, string) MapError(SqliteException e)
         {
             string m = e.Message;
             int q = m.IndexOf(": '"); if (q >= 0 && m.EndsWith("'.")) m = m.Substring(q + 3, m.Length - q - 5);
@@ -296,9 +298,10 @@ namespace SqlServerStandIn
             Tds.Done(w, token, more, 0, 0);
         }
 
-        void RunDml(Wr w, Stmt s, Dictionary<string, Param> prms, byte token, ushort more)
+        /// <summary>A command for a translated statement with its parameters (or procedure variables) bound.</summary>
+        public SqliteCommand Command(Stmt s, Dictionary<string, Param> prms)
         {
-            using var cmd = db.CreateCommand();
+            var cmd = db.CreateCommand();
             cmd.CommandText = s.Sql;
             foreach (var name in s.Params)
             {
@@ -307,16 +310,24 @@ namespace SqlServerStandIn
                 if (p.IsDefault) throw new SqlError(8178, "The parameterized query expects the parameter '" + name + "', which was not supplied.");
                 cmd.Parameters.AddWithValue(name, p.Value ?? DBNull.Value);
             }
+            return cmd;
+        }
+
+        /// <summary>Runs one statement and writes its result and DONE; returns the rows affected or sent.</summary>
+        public long RunDml(Wr w, Stmt s, Dictionary<string, Param> prms, byte token, ushort more)
+        {
+            using var cmd = Command(s, prms);
             using var r = cmd.ExecuteReader();
             if (r.FieldCount == 0)
             {
                 int n = r.RecordsAffected;
                 bool count = !nocount && n >= 0 && s.CurCmd != 0xC6;
                 Tds.Done(w, token, (ushort)(more | (count ? Tds.DoneCount : 0)), s.CurCmd, count ? n : 0);
-                return;
+                return Math.Max(n, 0);
             }
             long rows = WriteResult(w, r);
             Tds.Done(w, token, (ushort)(more | (nocount ? 0 : Tds.DoneCount)), 0xC1, rows);
+            return rows;
         }
 
         // ---------------------------------------------------------------- results

@@ -1,6 +1,6 @@
 // Stand-in for Microsoft SQL Server for this project's tests and local runs (not a real database server).
 // Translator: turns T-SQL text into statements that SQLite runs, doing only the translations the
-// project's SQL needs (top n, isnull, + on strings, GUID literals, T-SQL column types in DDL).
+// project's SQL needs (top n, isnull, + on strings, GUID literals, cast as decimal, T-SQL column types in DDL).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,6 +31,7 @@ namespace SqlServerStandIn
 
     static class Translator
     {
+        static readonly Regex CastDecimalRx = new Regex(@"^\((.*)\s+as\s+(?:decimal|numeric)\s*(?:\(\s*\d+\s*(?:,\s*(\d+)\s*)?\))?\)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         static readonly Regex GuidRx = new Regex("^%?[0-9a-fA-F]{8}-[0-9a-fA-F]{4}-[0-9a-fA-F]{4}-[0-9a-fA-F]{4}-[0-9a-fA-F]{12}%?$");
         public static bool IsGuidText(string s) => s != null && s.Length <= 38 && GuidRx.IsMatch(s);
 
@@ -182,7 +183,7 @@ namespace SqlServerStandIn
                 case "alter": case "pragma":
                     s.Kind = SK.Dml; s.CurCmd = 0xC6; s.Sql = Expr(t, s.Params, isStr); return s;
             }
-            // Variables, control flow, exec, ...: for the statement-by-statement interpreter still to come.
+            // Variables and control flow run only inside procedures (Interpreter.cs), not in batches.
             s.Kind = SK.Unsupported;
             s.Sql = "T-SQL statement '" + (t[0].T) + "' is not supported by this SQL Server stand-in yet.";
             return s;
@@ -296,6 +297,9 @@ namespace SqlServerStandIn
             if (x.Tok != null && x.Tok.K == TK.Word && k + 1 < a.Count && a[k + 1].Group)
             {
                 string fn = x.Tok.T.ToLowerInvariant();
+                var dec = fn == "cast" ? CastDecimalRx.Match(a[k + 1].Text) : null;
+                // cast(x as decimal(p,s)) → round(cast(x as real), s): SQL Server rounds to the scale; the column's declared type types results.
+                if (dec != null && dec.Success) { sb.Append("round(cast(").Append(dec.Groups[1].Value).Append(" as real), ").Append(dec.Groups[2].Success ? dec.Groups[2].Value : "0").Append(')'); return k + 2; }
                 fn = fn == "isnull" ? "ifnull" : fn == "len" ? "length" : x.Tok.T;
                 sb.Append(fn).Append(a[k + 1].Text); k += 2;
                 if (k + 1 < a.Count && a[k].IsKw("over") && a[k + 1].Group) { sb.Append(" over").Append(a[k + 1].Text); k += 2; }
