@@ -91,5 +91,26 @@ namespace Tests
             Assert.NotEqual("0", WebFixture.Post(client, "/Pages/HttpHandler/ScoreCalculate.ashx", "action", "Calculate",
                 "exid", ids[0].ToString(), "subid", Guid.NewGuid().ToString()));
         }
+
+        [Fact]
+        public void CalculatingACompositeSubjectTotalsItsMembers()
+        {
+            Guid[] ids = ArrangeExam();
+            Guid english = Guid.NewGuid();
+            web.Sql(string.Format(@"insert into [tab_exam.subject] (exid, subid, exname, subname, fullscore) values ('{0}', '{1}', '期中', '英语', 100);
+                insert into [tab_exam.score] (exid, clid, subid, stid, score, isabsent)
+                    select exid, clid, '{1}', stid, score, isabsent from [tab_exam.score] where exid='{0}';
+                insert into [tab_compositesubject] (exid, exname, subid, subname, compositesubname, fullscore, compositefullscore) values ('{0}', '期中', '{2}', '数学', '数英', 100, 200);
+                insert into [tab_compositesubject] (exid, exname, subid, subname, compositesubname, fullscore, compositefullscore) values ('{0}', '期中', '{1}', '英语', '数英', 100, 200);",
+                ids[0], english, ids[1]));
+            HttpClient client = Admin();
+
+            Assert.Equal("0", WebFixture.Post(client, "/Pages/HttpHandler/ScoreCalculate.ashx", "action", "Calculate",
+                "exid", ids[0].ToString(), "subid", Guid.Empty.ToString(), "subname", "数英"));
+
+            Assert.Equal(180m, Convert.ToDecimal(web.Sql(string.Format("select max(score) from [tab_exam.compositescore] where exid='{0}' and subname='数英'", ids[0]))));
+            Assert.Equal(150m, Convert.ToDecimal(web.Sql(string.Format("select avgscore from [tab_exam.compositesubject.class.basickpi] where exid='{0}' and subname='数英' and clid='00000000-0000-0000-0000-000000000000'", ids[0]))));
+            Assert.Contains("'数英', '组合科目'", WebFixture.Post(client, "/Pages/HttpHandler/ScoreCalculate.ashx", "action", "GetScoreCalculateInfoByExid", "exid", ids[0].ToString()));
+        }
     }
 }
