@@ -16,7 +16,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
     /// <summary>
     /// DealChart 的摘要说明
     /// </summary>
-    public class DealChart : IHttpHandler
+    public class DealChart : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
     {
 
         public void ProcessRequest(HttpContext context)

@@ -17,7 +17,7 @@ using NPOI.SS.Util;
 
 namespace ExameAnalysis.Pages.HttpHandler.Excel
 {
-    public class DealExcel : IHttpHandler
+    public class DealExcel : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
     {
         private HSSFWorkbook hssfworkbook;
         
