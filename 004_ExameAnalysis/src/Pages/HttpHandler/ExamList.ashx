@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="ExamList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.ExamList" %>
