@@ -494,11 +494,11 @@ namespace SQLServerDAL
             LockStatusEnum lockEnum = (LockStatusEnum)lockStatus;
             if (LockStatusEnum.UnLocked.Equals(lockEnum))
             {
-                sbWhere.Append(" and e.islockedout = 2 ");
+                sbWhere.Append(" and e.islockedout = 1 ");
             }
             else if (LockStatusEnum.Locked.Equals(lockEnum))
             {
-                sbWhere.Append(" and e.islockedout = 1 ");
+                sbWhere.Append(" and e.islockedout = 2 ");
             }
             getRecordCountSql += sbWhere.ToString();
             SqlParameter[] countParms = new SqlParameter[3]{

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="StuList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.StuList" %>
