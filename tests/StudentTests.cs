@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using NPOI.HSSF.UserModel;
@@ -123,7 +124,7 @@ namespace Tests
 
         private static byte[] Download(HttpClient client, params string[] fields)
         {
-            System.Collections.Generic.Dictionary<string, string> form = new System.Collections.Generic.Dictionary<string, string>();
+            Dictionary<string, string> form = new Dictionary<string, string>();
             for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
             return client.PostAsync(Excel, new FormUrlEncodedContent(form)).Result.Content.ReadAsByteArrayAsync().Result;
         }
