@@ -165,6 +165,9 @@ namespace IDAL
         bool ShiftClass(Guid ayid, Guid[] stidArr, Guid destinationclid, string userCode, string remark, out int affectCount);
         bool GetPagedShiftClassStudent(ref IList<ShiftClassInfo> list, int pageIndex, int pageSize, out int recordCount, string stcode, string stname);
         bool Delete(Guid[] stidArr, out int errorcode);
+        bool GenerateBatchAccount(int generatetype, string preaccount, string[] stcodeArr);
+        bool ResetPassword(string[] usercodeArr);
+        bool SetLockStatus(string[] usercodeArr, int lockStatus);
     }
 
     public interface ISubDAL

@@ -202,16 +202,13 @@ namespace Tests
             this.web = web;
         }
 
-        /// <summary>
-        /// A student's account as StuDAL.GenerateBatchAccount writes it (account prefix + student code, appSettings
-        /// DefaultPassword, islockedout 1); StuBLL offers no call for it, so the test writes it.
-        /// </summary>
+        /// <summary>A student with an account generated on the account page (default password 123456).</summary>
         private string Account(HttpClient client, Guid clid, int locked)
         {
             string code = Students.NewCode();
             Assert.Equal("0", Students.Add(client, clid, code, "学生" + code));
-            web.Sql(string.Format("insert into tab_users (userid, usercode, password, islockedout, createdate) values ('xs{0}', '{0}', '{1}', {2}, getdate())",
-                code, "7C4A8D09CA3762AF61E59520943DC26494F8941B", locked));
+            Assert.Equal("0", WebFixture.Post(client, Students.Handler, "action", "GenerateAccount", "stcodes", code, "generatetype", "1", "preaccount", "xs"));
+            if (locked == 2) Assert.Equal("0", WebFixture.Post(client, Students.Handler, "action", "LockAccount", "stcodes", code));
             return code;
         }
 
@@ -234,8 +231,10 @@ namespace Tests
             Assert.Equal("0", WebFixture.Login(student, "xs" + code, "123456", 64));
             Assert.Equal(200, (int)student.GetAsync("/Pages/DefaultToStudent.aspx").Result.StatusCode);
 
-            web.Sql("update tab_users set islockedout=2 where usercode='" + code + "'");
+            Assert.Equal("0", WebFixture.Post(admin, Students.Handler, "action", "LockAccount", "stcodes", code));
             Assert.Equal("1", WebFixture.Login(web.NewClient(), "xs" + code, "123456", 64));
+            Assert.Equal("0", WebFixture.Post(admin, Students.Handler, "action", "UnLockAccount", "stcodes", code));
+            Assert.Equal("0", WebFixture.Login(web.NewClient(), "xs" + code, "123456", 64));
         }
 
         [Fact]

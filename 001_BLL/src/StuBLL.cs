@@ -110,5 +110,23 @@ namespace BLL
         {
             return dal.Delete(stidArr, out errorcode);
         }
+
+        /// <summary>
+        /// 为学生批量生成账户：generatetype 0 为删除后全部重建，其他为只补没有账户的
+        /// </summary>
+        public bool GenerateBatchAccount(int generatetype, string preaccount, string[] stcodeArr)
+        {
+            return dal.GenerateBatchAccount(generatetype, preaccount, stcodeArr);
+        }
+
+        public bool ResetPassword(string[] usercodeArr)
+        {
+            return dal.ResetPassword(usercodeArr);
+        }
+
+        public bool SetLockStatus(string[] usercodeArr, int lockStatus)
+        {
+            return dal.SetLockStatus(usercodeArr, lockStatus);
+        }
     }
 }

@@ -45,6 +45,10 @@ namespace ExameAnalysis.Pages.HttpHandler
             {
                 GetPagedAccount(context);
             }
+            else if ("GenerateAccount".Equals(action) || "ResetAccount".Equals(action) || "LockAccount".Equals(action) || "UnLockAccount".Equals(action))
+            {
+                SetAccount(context, action);
+            }
             //学生转班
             else if ("ShiftClass".Equals(action))
             {
@@ -187,6 +191,29 @@ namespace ExameAnalysis.Pages.HttpHandler
             catch (Exception)
             {
                 context.Response.Write("2");
+            }
+        }
+
+        /// <summary>
+        /// 所选学生（stcodes）的帐户：生成（默认密码）、重设密码、锁定、解锁；写出 0 成功，1 失败
+        /// </summary>
+        private void SetAccount(HttpContext context, string action)
+        {
+            try
+            {
+                string[] stcodes = context.Request.Form["stcodes"].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                bool ok;
+                if ("GenerateAccount".Equals(action))
+                    ok = StuBLL.Instance.GenerateBatchAccount(Convert.ToInt32(context.Request.Form["generatetype"]), Convert.ToString(context.Request.Form["preaccount"]).Trim(), stcodes);
+                else if ("ResetAccount".Equals(action))
+                    ok = StuBLL.Instance.ResetPassword(stcodes);
+                else
+                    ok = StuBLL.Instance.SetLockStatus(stcodes, "LockAccount".Equals(action) ? (int)LockStatusEnum.Locked : (int)LockStatusEnum.UnLocked);
+                context.Response.Write(ok ? "0" : "1");
+            }
+            catch (Exception)
+            {
+                context.Response.Write("1");
             }
         }
 
