@@ -23,7 +23,7 @@ namespace Tests
             Guid exid = Guid.NewGuid(), subid = Guid.NewGuid(), a = Guid.NewGuid(), b = Guid.NewGuid();
             string ay = Convert.ToString(web.Sql("select ayid from tab_academicyear where iscurrent=1"));
             web.Sql(string.Format(@"insert into tab_subject (subid, subname, fullscore) values ('{1}', '数学{1}', 100);
-                insert into tab_exam (exid, exname, ayid, grade, percentage, forbiddenstatus) values ('{0}', '期中{0}', '{2}', 2026, 100, 2);
+                insert into tab_exam (exid, exname, ayid, extype, grade, percentage, forbiddenstatus) values ('{0}', '期中{0}', '{2}', '期中考试', 2026, 100, 2);
                 insert into [tab_exam.subject] (exid, subid, exname, subname, fullscore, excellent, good, normal, poor, bad)
                     values ('{0}', '{1}', '期中', '数学', 100, 85, 75, 60, 40, 0);
                 insert into tab_class (clid, clname, year) values ('{3}', '一班{3}', 2026);

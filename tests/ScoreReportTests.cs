@@ -97,13 +97,8 @@ namespace Tests
             return client;
         }
 
-        /// <summary>
-        /// GETs a page that lists the current year's exams. GetExamByAyid reads extype with GetString, so one exam
-        /// arranged without a type (tests/ScoreCalculateTests arranges such) hides them all; the exam page always gives one.
-        /// </summary>
-        private string Page(HttpClient client, string path)
+        private static string Page(HttpClient client, string path)
         {
-            web.Sql("update tab_exam set extype='' where extype is null");
             return client.GetStringAsync(path).Result;
         }
 
@@ -228,7 +223,7 @@ namespace Tests
             Assert.Contains(e.ClassA, client.GetStringAsync("/Pages/ClassAcademicYearScoreReport.aspx?cgrade=2026").Result);
             string ayid = Guid.NewGuid().ToString(), exid = Guid.NewGuid().ToString();
             web.Sql(string.Format(@"insert into tab_academicyear (ayid, ayyear, ayname, ayterm) values ('{0}', 2026, '2026-2027学年', '下学期');
-                insert into tab_exam (exid, exname, ayid, grade, percentage, exsdate) values ('{1}', '期末{1}', '{0}', 2026, 60, '2027-06-01');
+                insert into tab_exam (exid, exname, ayid, extype, grade, percentage, exsdate) values ('{1}', '期末{1}', '{0}', '期末考试', 2026, 60, '2027-06-01');
                 insert into [tab_exam.class] (exid, clid) values ('{1}', '{2}');
                 insert into [tab_exam.score] (exid, clid, subid, stid, score, isabsent)
                     values ('{1}', '{2}', '{3}', (select stid from tab_student where stcode='{4}'), 100, 0);", ayid, exid, e.ClassA, e.Math, e.Codes[0]));
@@ -254,7 +249,8 @@ namespace Tests
             string[] query = { "ayid", ayid, "exid", e.Exid, "subid", e.Math, "clids", e.ClassA + "," + e.ClassB };
 
             string[] levels = WebFixture.Post(client, Chart, new[] { "action", "ExamSubjectAnalysisChart.levelkpi" }.Concat(query).ToArray()).Split('|');
-            Assert.Equal(new[] { "[1,0]", "[0,1]", "[1,0]" }, levels.Skip(2).Take(3));
+            bool aFirst = levels[0].IndexOf(e.ClassAName) < levels[0].IndexOf("二班");
+            Assert.Equal(aFirst ? new[] { "[1,0]", "[0,1]", "[1,0]" } : new[] { "[0,1]", "[1,0]", "[0,1]" }, levels.Skip(2).Take(3));
             string[] percentiles = WebFixture.Post(client, Chart, new[] { "action", "ExamSubjectAnalysisChart.percentilekpi" }.Concat(query).ToArray()).Split('|');
             Assert.Equal("[1,1]", percentiles[5]);
 

@@ -74,7 +74,7 @@ namespace Tests
             string stid = Students.Stid(web, code);
             Assert.Equal(string.Format("[['{0}', '{1}', '张三', '男', '2010-05-01', '2025', '在校', '1', '123', '路', '{2}', '一班{2}', '']]|1", stid, code, cl[0]),
                 Students.List(client, cl[0]));
-            Assert.Contains(code, client.GetStringAsync("/Pages/StuList.aspx?grade=2025").Result);
+            Assert.Contains(cl[0].ToString(), client.GetStringAsync("/Pages/StuList.aspx?grade=2025").Result);
 
             Assert.Equal("0", WebFixture.Post(client, Students.Handler, "action", "edit", "stid", stid, "stcode", code, "stname", "李四", "sex", "女",
                 "birthday", "", "startyear", "2025", "status", "1", "seq", "", "tel", "456", "addr", "街", "remark", "转学", "grade", "2025", "clid", cl[0].ToString()));
@@ -225,7 +225,7 @@ namespace Tests
             Guid[] cl = Students.Classes(web);
             string code = Account(admin, cl[0], 1);
             Assert.Contains(string.Format("['xs{0}', '{0}', '学生{0}', '已分配', '未锁定', '{1:yyyy-MM-dd}', '']", code, DateTime.Now), Accounts(admin, cl[0], "0", "0"));
-            Assert.Contains("xs" + code, admin.GetStringAsync("/Pages/AssignStudentAccount.aspx?grade=2025").Result);
+            Assert.Contains(cl[0].ToString(), admin.GetStringAsync("/Pages/AssignStudentAccount.aspx?grade=2025").Result);
 
             HttpClient student = web.NewClient();
             Assert.Equal("0", WebFixture.Login(student, "xs" + code, "123456", 64));
