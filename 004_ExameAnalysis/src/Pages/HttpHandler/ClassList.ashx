@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="ClassList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.ClassList" %>
