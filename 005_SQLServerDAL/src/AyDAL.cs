@@ -384,8 +384,8 @@ namespace SQLServerDAL
                     AyInfo ay = new AyInfo();
                     ay.Ayid = Guid.Parse(Convert.ToString(reader[0]));
                     ay.Ayyear = reader.GetInt32(1);
-                    ay.Ayname = reader.GetString(3);
-                    ay.Ayterm = reader.GetString(2);
+                    ay.Ayname = reader.GetString(2);
+                    ay.Ayterm = reader.GetString(3);
                     ay.Iscurrent = reader.GetInt32(4);
                     list.Add(ay);
                 }
