@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="SubList.ashx.cs" Class="ExameAnalysis.Pages.HttpHandler.SubList" %>
