@@ -57,6 +57,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 #endregion
                 IList<GradeInfo> gradeList = BLL.GradeBLL.Instance.Generate(2014);
                 GenerateRoles(gradeList);
+                HttpRuntime.UnloadAppDomain();//重启应用，新的学校类型才生效（Mono 不会重新读取改写后的配置文件）
                 context.Response.Write("0");//成功
             }
             catch (Exception)
