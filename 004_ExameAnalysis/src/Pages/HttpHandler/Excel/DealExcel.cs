@@ -1713,9 +1713,9 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                                                 dtAllScore.Columns[dtAllScore.Columns.Count - 1].ExtendedProperties["ColumnName"] = dt.ExtendedProperties["exname"];
                                                 dtAllScore.Columns[dtAllScore.Columns.Count - 1].ExtendedProperties["Date"] = dt.ExtendedProperties["date"];
                                             }
-                                            if (dt.Rows.Count >= i + 1)
+                                            if (dt.Select("stid='" + ds.Tables[0].Rows[i]["stid"] + "'").Length > 0)
                                             {
-                                                row[dcControl.ColumnName + dt.ExtendedProperties["exname"]] = dt.Rows[i][dcControl];
+                                                row[dcControl.ColumnName + dt.ExtendedProperties["exname"]] = dt.Select("stid='" + ds.Tables[0].Rows[i]["stid"] + "'")[0][dcControl];
                                             }
                                         }
                                     }
@@ -1836,9 +1836,9 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                                                 dtAllScore.Columns[dtAllScore.Columns.Count - 1].ExtendedProperties["ColumnName"] = dt.ExtendedProperties["exname"];
                                                 dtAllScore.Columns[dtAllScore.Columns.Count - 1].ExtendedProperties["Date"] = dt.ExtendedProperties["date"];
                                             }
-                                            if (dt.Rows.Count >= i + 1)
+                                            if (dt.Select("stid='" + ds.Tables[0].Rows[i]["stid"] + "'").Length > 0)
                                             {
-                                                row[dcControl.ColumnName + dt.ExtendedProperties["exname"]] = dt.Rows[i][dcControl];
+                                                row[dcControl.ColumnName + dt.ExtendedProperties["exname"]] = dt.Select("stid='" + ds.Tables[0].Rows[i]["stid"] + "'")[0][dcControl];
                                             }
                                         }
                                     }
