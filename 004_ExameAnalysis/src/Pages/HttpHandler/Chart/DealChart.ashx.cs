@@ -87,6 +87,10 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
             {
                 GetExamSomeStudentsAllSubjectsScore(context);
             }
+            else if ("GetExamstudentByEcids".Equals(action))
+            {
+                GetExamstudentByEcids(context);
+            }
 
         }
 
@@ -1331,6 +1335,39 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
             catch (Exception ex)
             {
                 context.Response.Write("[]|[]|[]|[]|[]|[]|[]|[]|[]");
+            }
+        }
+
+        /// <summary>
+        /// 跟踪分析-参加所选考试的学生：[['stid','stcode','stname'],...]
+        /// </summary>
+        /// <param name="context"></param>
+        private void GetExamstudentByEcids(HttpContext context)
+        {
+            try
+            {
+                string[] arr_exids = context.Request.Form["exids"].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                Guid[] carr_exids = new Guid[arr_exids.Length];
+                for (int i = 0; i < arr_exids.Length; i++)
+                    carr_exids[i] = Guid.Parse(arr_exids[i]);
+
+                IList<StuInfo> list = new List<StuInfo>();
+                StringBuilder t1 = new StringBuilder("[");
+                if (BLL.ExamBLL.Instance.GetExamstudentByEcids(ref list, carr_exids, context.Request.Form["clid"]))
+                {
+                    foreach (StuInfo stu in list)
+                    {
+                        t1.AppendFormat("['{0}','{1}','{2}'],", stu.Stid, JsString(stu.Stcode), JsString(stu.Stname));
+                    }
+                    if (list.Count > 0)
+                        t1.Remove(t1.Length - 1, 1);
+                }
+                t1.Append("]");
+                context.Response.Write(t1.ToString());
+            }
+            catch (Exception ex)
+            {
+                context.Response.Write("[]");
             }
         }
 
