@@ -2520,7 +2520,7 @@ namespace SQLServerDAL
 
                     dt1.ExtendedProperties["clid"] = clid;
 
-                    // Interval tables here carry only the clid, not a class name.
+                    dt1.ExtendedProperties["clname"] = Guid.Empty.Equals(clid) ? "全年级" : new ClDAL().GetClassNameById(clid);
                     ds.Tables.Add(dt1);
                 }
 
