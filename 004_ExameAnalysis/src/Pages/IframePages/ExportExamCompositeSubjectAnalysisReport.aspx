@@ -12,7 +12,7 @@
         <input type="hidden" name="subname" value="<%= Subname %>" />
         <input type="hidden" name="clids" value="<%= Clids %>" />
         <input type="hidden" name="kpi" value="<%= Kpi %>" />
-        文件名：<input name="filename" value="<%= Exname %>-<%= Subname %>-班级对比分析" size="40" /> <input type="submit" value="导出" />
+        文件名：<input name="filename" size="40" />（留空用默认文件名） <input type="submit" value="导出" />
     </form>
     <iframe name="download" style="display:none"></iframe>
     <div id="msg"></div>
