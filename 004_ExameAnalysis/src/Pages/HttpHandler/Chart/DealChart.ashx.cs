@@ -860,7 +860,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
                 }
                 if (arr_stids.Length > 0)
                 {
-                    t1.Remove(t1.Length - 1, 1);
+                    if (table.Tables.Count > 0) t1.Remove(t1.Length - 1, 1);
                     t2.Remove(t2.Length - 1, 1);
                     t3.Remove(t3.Length - 1, 1);
                 }
@@ -929,7 +929,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
                 }
                 if (arr_stids.Length > 0)
                 {
-                    t1.Remove(t1.Length - 1, 1);
+                    if (table.Tables.Count > 0) t1.Remove(t1.Length - 1, 1);
                     t2.Remove(t2.Length - 1, 1);
                     t3.Remove(t3.Length - 1, 1);
                 }
@@ -998,7 +998,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
                 }
                 if (arr_clids.Length > 0)
                 {
-                    t1.Remove(t1.Length - 1, 1);
+                    if (table.Tables.Count > 0) t1.Remove(t1.Length - 1, 1);
                     t2.Remove(t2.Length - 1, 1);
                     t3.Remove(t3.Length - 1, 1);
                 }
@@ -1066,7 +1066,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
                 }
                 if (arr_clids.Length > 0)
                 {
-                    t1.Remove(t1.Length - 1, 1);
+                    if (table.Tables.Count > 0) t1.Remove(t1.Length - 1, 1);
                     t2.Remove(t2.Length - 1, 1);
                     t3.Remove(t3.Length - 1, 1);
                 }
