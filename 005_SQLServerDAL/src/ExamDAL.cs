@@ -3642,12 +3642,12 @@ namespace SQLServerDAL
 
                 object obj = SQLHelper.ExecuteScalar(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 int flag;
-                // Only 2 maps to Examtea; every other integer, including 0 and 1, maps to Clstea.
-                // A null column or a missing row becomes an empty string, which fails TryParse and
-                // yields None.
+                // Only 1 (年级模式) maps to ExaminationMaster; every other integer, including 0 and 2
+                // (班级模式), maps to NormalTeacher. A null column or a missing row becomes an empty
+                // string, which fails TryParse and yields None.
                 if (Int32.TryParse(Convert.ToString(obj), out flag))
                 {
-                    if (flag == 2)
+                    if (flag == 1)
                     {
                         return InputScoreUser.ExaminationMaster;
                     }
