@@ -31,6 +31,10 @@ namespace ExameAnalysis.Pages.HttpHandler
             {
                 GetCompositesubByExid(context);
             }
+            else if ("AddBatchLine".Equals(action))
+            {
+                AddBatchLine(context);
+            }
         }
 
         private void SaveSub(HttpContext context)
@@ -109,6 +113,42 @@ namespace ExameAnalysis.Pages.HttpHandler
                 context.Response.Write("[]");
             }
         }
+        /// <summary>
+        /// 设置组合科目的批次分数线：0成功，1失败
+        /// </summary>
+        private void AddBatchLine(HttpContext context)
+        {
+            try
+            {
+                Guid exid;
+                Decimal firstbatchline, secondbatchline, threebatchline;
+                String compositesubname = context.Request.Form["compositesubname"];
+                if (Guid.TryParse(context.Request.Form["exid"], out exid) && !String.IsNullOrWhiteSpace(compositesubname)
+                    && Decimal.TryParse(context.Request.Form["firstbatchline"], out firstbatchline)
+                    && Decimal.TryParse(context.Request.Form["secondbatchline"], out secondbatchline)
+                    && Decimal.TryParse(context.Request.Form["threebatchline"], out threebatchline))
+                {
+                    CompositesubInfo compositesubInfo = new CompositesubInfo();
+                    compositesubInfo.Exid = exid;
+                    compositesubInfo.Compositesubname = compositesubname;
+                    compositesubInfo.FirstBatchLine = firstbatchline;
+                    compositesubInfo.SecondBatchLine = secondbatchline;
+                    compositesubInfo.ThreeBatchLine = threebatchline;
+                    int outResult;
+                    CompositesubBLL.Instance.AddBatchLine(compositesubInfo, out outResult);
+                    context.Response.Write(Convert.ToString(outResult));
+                }
+                else
+                {
+                    context.Response.Write("1");
+                }
+            }
+            catch (Exception)
+            {
+                context.Response.Write("1");
+            }
+        }
+
         public bool IsReusable
         {
             get
