@@ -23,7 +23,7 @@
         sys | exm, "学生", "/Pages/StuList.aspx", sys, "学生账户", "/Pages/AssignStudentAccount.aspx",
         sys | exm, "学生调班", "/Pages/ShiftClassStudentList.aspx",
         exm | tea, "#考试与成绩", "",
-        exm, "考试", "/Pages/ExamList.aspx", exm, "组合科目", "/Pages/CompositesubList.aspx",
+        exm, "考试", "/Pages/ExamList.aspx",
         exm | tea, "成绩录入", "/Pages/InputScore.aspx", exm | lead | tea, "录入进度", "/Pages/ScoreinputProgress.aspx",
         exm, "成绩计算", "/Pages/ScoreCalculate.aspx",
         exm | lead | tea, "#成绩与报表", "",
