@@ -32,6 +32,7 @@
             $('rows').innerHTML = '';
             if (!$('clid').value || !$('subid').value) return;
             postForm(url, { action: 'GetScoreTable', exid: exid(), clid: $('clid').value, subid: $('subid').value }, function (text) {
+                $('rows').innerHTML = '';
                 var i = text.indexOf('|'), j = text.indexOf('|', i + 1), rows = parseArray(text.substring(j + 1));
                 inputtype = text.substring(0, i);
                 var head = '<tr><th>学号</th><th>姓名</th><th>缺考</th>';

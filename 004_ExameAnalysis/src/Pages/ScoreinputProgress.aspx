@@ -25,6 +25,7 @@
             $('rows').innerHTML = '';
             if (!$('subid').value) return;
             postForm(url, { action: 'GetScoreInputProgressByEsid', exid: exid(), subid: $('subid').value }, function (text) {
+                $('rows').innerHTML = '';
                 parseArray(text).forEach(function (r) {
                     var tr = document.createElement('tr');
                     tr.innerHTML = '<td>' + r.slice(1, 7).join('</td><td>') + '</td><td>' + (parseFloat(r[7]) >= 100 ? '已完成' : r[7] + '%') + '</td>';
