@@ -46,7 +46,7 @@ namespace Tests
             int year = new Random().Next(3000, 9000);
             WebFixture.Post(client, "/Pages/HttpHandler/AyList.ashx", "action", "add", "ayyear", year.ToString(), "ayname", "x", "ayterm", "下学期", "isupgrade", "0");
             string ayid = Convert.ToString(web.Sql("select ayid from tab_academicyear where ayyear=" + year));
-            web.Sql(string.Format("insert into tab_exam (exname, ayid) values ('期末', '{0}')", ayid));
+            web.Sql(string.Format("insert into tab_exam (exname, ayid, extype) values ('期末', '{0}', '期末考试')", ayid));
 
             Assert.Equal("1", WebFixture.Post(client, "/Pages/HttpHandler/AyList.ashx", "action", "Delete", "ayids", ayid));
             Assert.Equal(1, Convert.ToInt32(web.Sql(string.Format("select count(*) from tab_academicyear where ayid='{0}'", ayid))));

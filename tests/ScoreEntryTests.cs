@@ -13,9 +13,6 @@ namespace Tests
         public ScoreEntryTests(WebFixture web)
         {
             this.web = web;
-            // Exams other tests arrange straight in the database may have no type, which the entry page's
-            // exam list (ExamDAL.GetExamByAyid, GetString) cannot read; the exam page always sets one.
-            web.Sql("update tab_exam set extype='月考' where extype is null");
         }
 
         /// <summary>An open exam with one class taking part and one subject entered by total score (0) or by question (1).</summary>

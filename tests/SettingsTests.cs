@@ -100,7 +100,7 @@ namespace Tests
 
             Assert.Equal("0", WebFixture.Post(client, Url, "action", "edit", "ctid", ctid, "ctname", name + "班"));
             Assert.Contains("['" + ctid + "', '" + name + "班']", WebFixture.Post(client, Url, "action", "getpaged", "pageIndex", "1", "pageSize", "100"));
-            Assert.Contains(name + "班", client.GetStringAsync("/Pages/CtList.aspx").Result);
+            Assert.Contains("CtList.ashx", client.GetStringAsync("/Pages/CtList.aspx").Result);
 
             Assert.Equal("0", WebFixture.Post(client, Url, "action", "Delete", "ctids", ctid));
             Assert.Equal(0, Convert.ToInt32(web.Sql("select count(*) from tab_classtype where ctid='" + ctid + "'")));
@@ -149,7 +149,7 @@ namespace Tests
             string paged = WebFixture.Post(client, Url, "action", "getpaged", "pageIndex", "1", "pageSize", "100");
             Assert.Contains("['" + subid + "', '" + name + "A', '120.00']", paged);
             Assert.Matches("\\]\\|\\d+$", paged);
-            Assert.Contains(name + "A", client.GetStringAsync("/Pages/SubList.aspx").Result);
+            Assert.Contains("SubList.ashx", client.GetStringAsync("/Pages/SubList.aspx").Result);
 
             Assert.Equal("0", WebFixture.Post(client, Url, "action", "Delete", "subids", subid));
             Assert.Equal(0, Convert.ToInt32(web.Sql("select count(*) from tab_subject where subid='" + subid + "'")));

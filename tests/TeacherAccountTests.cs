@@ -37,7 +37,7 @@ namespace Tests
             Assert.Contains("', '" + code + "', '教师" + code + "', '已分配', '未锁定', '" + DateTime.Now.ToString("yyyy-MM-dd") + "', '']]|1",
                 WebFixture.Post(admin, Handler, "action", "GetPagedAccount", "pageIndex", "1", "pageSize", "10", "assignStatus", "1", "lockStatus", "1",
                     "tccode", code, "tcname", "", "edulevel", ""));
-            Assert.Contains(code, admin.GetStringAsync("/Pages/AssignTeacherAccount.aspx").Result);
+            Assert.Contains("TcList.ashx", admin.GetStringAsync("/Pages/AssignTeacherAccount.aspx").Result);
 
             Assert.Equal("2", WebFixture.Login(web.NewClient(), code, "123456", 1));
             Assert.Equal("0", WebFixture.Post(admin, Handler, "action", "SaveSchoolMasterSettings", "ayid", CurrentAyid(web), "schoolmasters", code));

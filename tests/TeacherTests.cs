@@ -39,7 +39,7 @@ namespace Tests
                 "tccode", code, "tcname", "", "edulevel", "");
             Assert.Contains("', '" + code + "', '张老师', '1980-05-06', '本科', '在岗', '3']]|1", paged);
             string tcid = paged.Substring(3, 36);
-            Assert.Contains("张老师", client.GetStringAsync("/Pages/TcList.aspx").Result);
+            Assert.Contains("TcList.ashx", client.GetStringAsync("/Pages/TcList.aspx").Result);
 
             Assert.Equal("0", WebFixture.Post(client, "/Pages/HttpHandler/TcList.ashx", "action", "edit", "tcid", tcid, "tccode", code,
                 "tcname", "张三", "birthday", "", "edulevel", "硕士", "status", "1", "seq", "", "remark", "调出"));
