@@ -24,17 +24,11 @@ namespace Common
     }
 
     /// <summary>
-    /// 枚举值与其描述
+    /// 枚举成员的描述
     /// </summary>
     public class EnumDescInfo<T>
     {
-        private T value;
         private string desc;
-
-        public T Value
-        {
-            get { return value; }
-        }
 
         public string Desc
         {
@@ -57,7 +51,6 @@ namespace Common
                     continue;
                 }
                 EnumDescInfo<T> info = new EnumDescInfo<T>();
-                info.value = (T)field.GetValue(null);
                 EnumDescAttribute attr = (EnumDescAttribute)Attribute.GetCustomAttribute(field, typeof(EnumDescAttribute));
                 info.desc = attr == null ? field.Name : attr.Desc;
                 list.Add(info);
