@@ -95,7 +95,11 @@ namespace DBUtility
             if (cmdParms != null)
             {
                 foreach (SqlParameter parm in cmdParms)
+                {
+                    if (parm.Direction == ParameterDirection.Input && parm.Value == null)
+                        parm.Value = System.DBNull.Value;
                     cmd.Parameters.Add(parm);
+                }
             }
             return cmd;
         }

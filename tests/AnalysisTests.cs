@@ -102,6 +102,10 @@ namespace Tests
             // An exam that has not been calculated gives empty series.
             Assert.Equal("[]|[]", WebFixture.Post(client, Chart, "action", "ExamSubjectAnalysisChart.basickpi.vkpi",
                 "kpi", "平均分", "ayid", ay, "exid", Id(), "subid", math, "clids", clids));
+            Assert.Equal("[]|[]|[]|[]", WebFixture.Post(client, Chart,
+                "action", "ExamSubjectAnalysisChart.sikpi", "ayid", ay, "exid", Id(), "subid", math, "clids", clids));
+            // The page offers the chosen subject's score bands for export.
+            Assert.Contains("action: 'GetExamSubjectSi'", client.GetStringAsync("/Pages/ClassProportionAnalysis.aspx").Result);
 
             List<string> rows = Export(client, "ExportExamSubjectAnalysisScoreReport", "exid", e1, "ayid", ay, "exname", "考试1",
                 "subid", math, "subname", "数学", "clids", clids, "kpi", "班级名称,平均分,60-100人数");
@@ -138,6 +142,14 @@ namespace Tests
             rows = Export(client, "ExportClassCompositeTrackingAnalysisReport", "ayid", ay, "exids", exids, "clids", clids,
                 "subname", "数英", "basickpi", "班级名称", "kpi", "班级名称,平均分");
             Assert.Contains("二班,125,120", rows);
+
+            // A class with no figures in an exam gets null there, and the other class keeps its own figures.
+            web.Sql(string.Format("delete from [tab_exam.subject.class.basickpi] where exid='{0}' and clid='{1}'", e2, a));
+            Assert.EndsWith("[[75.00,null],[62.50,67.50]]", WebFixture.Post(client, Chart,
+                "action", "ClassTrackingAnalysisChart.kpi", "kpi", "平均分", "ayid", ay, "exids", exids, "clids", clids, "subid", math));
+            rows = Export(client, "ExportClassTrackingAnalysisReport", "ayid", ay, "exids", exids, "clids", clids, "subid", math,
+                "subname", "数学", "basickpi", "班级名称", "kpi", "班级名称,平均分");
+            Assert.Equal(new[] { "一班,75,", "二班,62.5,67.5" }, rows.Skip(3).OrderBy(r => r));
         }
 
         [Fact]

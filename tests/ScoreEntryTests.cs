@@ -103,6 +103,12 @@ namespace Tests
             Assert.Equal("55.5|0", Score(s, exid, "a1"));
             Assert.Equal("|1", Score(s, exid, "a2"));
             Assert.Equal(2, Convert.ToInt32(web.Sql("select count(*) from [tab_exam.question.score] where exid='" + e + "'")));
+
+            // The template imported back with the 是否缺考 cells left empty stores a row for each student.
+            HSSFWorkbook book = s.Download("action", "ExportScoreTemplate", "cacheid", "t", "exid", e, "clid", clid.ToString(), "subid", sub);
+            foreach (int r in new[] { 2, 3 }) book.GetSheetAt(0).GetRow(r).RemoveCell(book.GetSheetAt(0).GetRow(r).GetCell(2));
+            Assert.Equal("['done', '成功导入2条记录']", s.Upload(ExamSetup.Excel, "q.xls", ExamSetup.Bytes(book), "action", "ImportScore", "exid", e, "clid", clid.ToString(), "subid", sub));
+            Assert.Equal("0|", Score(s, exid, "a1"));
         }
 
         [Fact]

@@ -74,7 +74,10 @@ namespace Tests
             string stid = Students.Stid(web, code);
             Assert.Equal(string.Format("[['{0}', '{1}', '张三', '男', '2010-05-01', '2025', '在校', '1', '123', '路', '{2}', '一班{2}', '']]|1", stid, code, cl[0]),
                 Students.List(client, cl[0]));
-            Assert.Contains(cl[0].ToString(), client.GetStringAsync("/Pages/StuList.aspx?grade=2025").Result);
+            string page = client.GetStringAsync("/Pages/StuList.aspx?grade=2025").Result;
+            Assert.Contains(cl[0].ToString(), page);
+            // The edit form does not offer the class: editing never moves a student.
+            Assert.Contains("$('fclid').disabled = true;", page);
 
             Assert.Equal("0", WebFixture.Post(client, Students.Handler, "action", "edit", "stid", stid, "stcode", code, "stname", "李四", "sex", "女",
                 "birthday", "", "startyear", "2025", "status", "1", "seq", "", "tel", "456", "addr", "街", "remark", "转学", "grade", "2025", "clid", cl[0].ToString()));

@@ -62,6 +62,7 @@
             var tr = a.parentNode.parentNode, box = tr.getElementsByTagName('input')[0];
             $('stid').value = box.value;
             $('fclid').value = box.getAttribute('data-clid');
+            $('fclid').disabled = true; // 编辑不改班级（转班另做），班级只在新增时选
             for (var i = 0; i < fields.length; i++) {
                 var text = tr.cells[[1, 2, 3, 4, 5, 6, 7, 8, 9, 11][i]].innerText.trim();
                 $(fields[i]).value = fields[i] == 'status' ? (text == '离校' ? '1' : '0') : text;
@@ -71,7 +72,7 @@
         function save(action) {
             var data = { action: action, stid: $('stid').value, grade: grade, clid: $('fclid').value };
             fields.forEach(function (f) { data[f] = $(f).value; });
-            postForm(handler, data, function (text) { done(action, text); });
+            postForm(handler, data, function (text) { $('fclid').disabled = false; done(action, text); });
         }
         function del() {
             if (checked() == '' || !confirm('删除所选学生？')) return;

@@ -366,7 +366,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
                         t4.AppendFormat("{0},", t7);
                     }
 
-                if (table.Tables.Count > 0)
+                if (table.Tables.Count > 0 && table.Tables[0].Rows.Count > 0)
                 {
                     t1.Remove(t1.Length - 1, 1);
                     t2.Remove(t2.Length - 1, 1);
@@ -722,7 +722,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
                         t4.AppendFormat("{0},", t7);
                     }
 
-                if (table.Tables.Count > 0)
+                if (table.Tables.Count > 0 && table.Tables[0].Rows.Count > 0)
                 {
                     t1.Remove(t1.Length - 1, 1);
                     t2.Remove(t2.Length - 1, 1);
@@ -989,7 +989,8 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
                         {
                             t1.AppendFormat("'{0}',", JsString(dt.ExtendedProperties["date"]));
                         }
-                        innertmp.AppendFormat("{0},", System.DBNull.Value.Equals(dt.Select("clid='" + arr_clids[i] + "'")[0][kpi]) ? "null" : dt.Select("clid='" + arr_clids[i] + "'")[0][kpi]);
+                        DataRow[] clrows = dt.Select("clid='" + arr_clids[i] + "'");
+                        innertmp.AppendFormat("{0},", clrows.Length == 0 || System.DBNull.Value.Equals(clrows[0][kpi]) ? "null" : clrows[0][kpi]);
                     }
                     if (table.Tables.Count > 0)
                         innertmp.Remove(innertmp.Length - 1, 1);
@@ -1057,7 +1058,8 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
                         {
                             t1.AppendFormat("'{0}',", JsString(dt.ExtendedProperties["date"]));
                         }
-                        innertmp.AppendFormat("{0},", System.DBNull.Value.Equals(dt.Select("clid='" + arr_clids[i] + "'")[0][kpi]) ? "null" : dt.Select("clid='" + arr_clids[i] + "'")[0][kpi]);
+                        DataRow[] clrows = dt.Select("clid='" + arr_clids[i] + "'");
+                        innertmp.AppendFormat("{0},", clrows.Length == 0 || System.DBNull.Value.Equals(clrows[0][kpi]) ? "null" : clrows[0][kpi]);
                     }
                     if (table.Tables.Count > 0)
                         innertmp.Remove(innertmp.Length - 1, 1);

@@ -1960,9 +1960,9 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                                                 dtAllScore.Columns[dtAllScore.Columns.Count - 1].ExtendedProperties["ColumnName"] = dt.ExtendedProperties["exname"];
                                                 dtAllScore.Columns[dtAllScore.Columns.Count - 1].ExtendedProperties["Date"] = dt.ExtendedProperties["date"];
                                             }
-                                            if (dt.Rows.Count >= i + 1)
+                                            if (dt.Select("clid='" + ds.Tables[0].Rows[i]["clid"] + "'").Length > 0)
                                             {
-                                                row[dcControl.ColumnName + dt.ExtendedProperties["exname"]] = dt.Rows[i][dcControl];
+                                                row[dcControl.ColumnName + dt.ExtendedProperties["exname"]] = dt.Select("clid='" + ds.Tables[0].Rows[i]["clid"] + "'")[0][dcControl];
                                             }
                                         }
                                     }
@@ -2085,9 +2085,9 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                                                 dtAllScore.Columns[dtAllScore.Columns.Count - 1].ExtendedProperties["ColumnName"] = dt.ExtendedProperties["exname"];
                                                 dtAllScore.Columns[dtAllScore.Columns.Count - 1].ExtendedProperties["Date"] = dt.ExtendedProperties["date"];
                                             }
-                                            if (dt.Rows.Count >= i + 1)
+                                            if (dt.Select("clid='" + ds.Tables[0].Rows[i]["clid"] + "'").Length > 0)
                                             {
-                                                row[dcControl.ColumnName + dt.ExtendedProperties["exname"]] = dt.Rows[i][dcControl];
+                                                row[dcControl.ColumnName + dt.ExtendedProperties["exname"]] = dt.Select("clid='" + ds.Tables[0].Rows[i]["clid"] + "'")[0][dcControl];
                                             }
                                         }
                                     }
