@@ -105,7 +105,14 @@ namespace Tests
             Assert.Equal("[]|[]|[]|[]", WebFixture.Post(client, Chart,
                 "action", "ExamSubjectAnalysisChart.sikpi", "ayid", ay, "exid", Id(), "subid", math, "clids", clids));
             // The page offers the chosen subject's score bands for export.
-            Assert.Contains("action: 'GetExamSubjectSi'", client.GetStringAsync("/Pages/ClassProportionAnalysis.aspx").Result);
+            string page = client.GetStringAsync("/Pages/ClassProportionAnalysis.aspx").Result;
+            Assert.Contains("action: 'GetExamSubjectSi'", page);
+            // 图表 with every indicator ticked, the bands and a grade of eight classes opens the chart page.
+            string kpi = page.Split(new[] { "fixedKpis = '" }, StringSplitOptions.None)[1].Split('\'')[0] + ",0-60人数,0-60比例,60-100人数,60-100比例";
+            HttpResponseMessage chart = client.GetAsync("/Pages/ChartPages/ExamSubjectAnalysisChart.aspx?ayid=" + ay + "&exid=" + e1
+                + "&exname=" + Uri.EscapeDataString("考试1") + "&subid=" + math + "&subname=" + Uri.EscapeDataString("数学") + "&clids=" + clids
+                + string.Concat(Enumerable.Range(0, 6).Select(i => "," + Id())) + "&kpi=" + Uri.EscapeDataString(kpi)).Result;
+            Assert.Contains("班级对比分析图", chart.Content.ReadAsStringAsync().Result);
 
             List<string> rows = Export(client, "ExportExamSubjectAnalysisScoreReport", "exid", e1, "ayid", ay, "exname", "考试1",
                 "subid", math, "subname", "数学", "clids", clids, "kpi", "班级名称,平均分,60-100人数");
