@@ -71,6 +71,9 @@ namespace Tests
 
             Assert.Equal("0", s.Post("action", "edit", "exid", open.ToString(), "exname", "开放" + s.Major, "extype", "月考", "forbiddenstatus", "1"));
             Assert.DoesNotContain(open.ToString(), s.Get("/Pages/InputScore.aspx"));
+            // An edit without the status stores the default an added exam gets (2, open).
+            Assert.Equal("0", s.Post("action", "edit", "exid", open.ToString(), "exname", "开放" + s.Major, "extype", "月考"));
+            Assert.Contains(open.ToString(), s.Get("/Pages/InputScore.aspx"));
         }
 
         [Fact]

@@ -35,10 +35,10 @@ namespace Tests
             return "S" + Guid.NewGuid().ToString("N").Substring(0, 10);
         }
 
-        public static string Add(HttpClient client, Guid clid, string stcode, string stname)
+        public static string Add(HttpClient client, Guid clid, string stcode, string stname, string grade = "2025")
         {
             return WebFixture.Post(client, Handler, "action", "add", "stcode", stcode, "stname", stname, "sex", "男", "birthday", "2010-05-01",
-                "startyear", "2025", "status", "0", "seq", "1", "tel", "123", "addr", "路", "remark", "", "grade", "2025", "clid", clid.ToString());
+                "startyear", "2025", "status", "0", "seq", "1", "tel", "123", "addr", "路", "remark", "", "grade", grade, "clid", clid.ToString());
         }
 
         public static string List(HttpClient client, Guid clid)
@@ -74,6 +74,9 @@ namespace Tests
             string stid = Students.Stid(web, code);
             Assert.Equal(string.Format("[['{0}', '{1}', '张三', '男', '2010-05-01', '2025', '在校', '1', '123', '路', '{2}', '一班{2}', '']]|1", stid, code, cl[0]),
                 Students.List(client, cl[0]));
+            // The page lists and counts a grade's students alike: one recorded in grade 2024 is in neither.
+            Assert.Equal("0", Students.Add(client, cl[1], Students.NewCode(), "王五", "2024"));
+            Assert.Equal("[]|0", Students.List(client, cl[1]));
             string page = client.GetStringAsync("/Pages/StuList.aspx?grade=2025").Result;
             Assert.Contains(cl[0].ToString(), page);
             // The edit form does not offer the class: editing never moves a student.

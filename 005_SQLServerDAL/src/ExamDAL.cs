@@ -120,8 +120,8 @@ namespace SQLServerDAL
             parameters[2].Value = (examInfo.Exsdate != null) ? examInfo.Exsdate : Convert.DBNull;
             parameters[3].Value = (examInfo.Exedate != null) ? examInfo.Exedate : Convert.DBNull;
             parameters[4].Value = examInfo.Exid;
-            parameters[5].Value = examInfo.ForbiddenStatus;
-            // A missing percentage becomes 100, as in Add.
+            // A missing forbidden status becomes 2 and a missing percentage 100, as in Add.
+            parameters[5].Value = (examInfo.ForbiddenStatus != null) ? examInfo.ForbiddenStatus : 2;
             parameters[6].Value = (examInfo.Percentage != null) ? examInfo.Percentage : 100;
 
             // There is no try block here, so database errors reach the caller as exceptions.
@@ -192,6 +192,13 @@ namespace SQLServerDAL
                 errorcode = 1;
                 return false;
             }
+            finally
+            {
+                if (conn != null && conn.State == ConnectionState.Open)
+                {
+                    conn.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -254,6 +261,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -357,6 +371,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -417,7 +438,10 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 errorcode = 1;
-                transaction.Rollback();
+                if (transaction != null)
+                {
+                    transaction.Rollback();
+                }
                 return false;
             }
             finally
@@ -461,12 +485,14 @@ namespace SQLServerDAL
                     new SqlParameter("@clid", SqlDbType.VarChar)
 			};
 
+            SqlDataReader reader = null;
+            SqlDataReader reader1 = null;
             try
             {
                 parameters[0].Value = exid;
                 parameters[1].Value = (clid != null) ? clid : "";
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strsql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strsql, parameters);
                 while (reader.Read())
                 {
                     ExamstuInfo examstuInfo = new ExamstuInfo();
@@ -491,7 +517,7 @@ namespace SQLServerDAL
 
                 // The same parameters serve both queries, so both lists use the same exam and
                 // class filter.
-                SqlDataReader reader1 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strsql1, parameters);
+                reader1 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strsql1, parameters);
                 while (reader1.Read())
                 {
                     ExamstuInfo examstuInfo = new ExamstuInfo();
@@ -520,6 +546,17 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
+                if (reader1 != null)
+                {
+                    reader1.Close();
+                }
             }
         }
 
@@ -550,6 +587,7 @@ namespace SQLServerDAL
                     new SqlParameter("@clid", SqlDbType.UniqueIdentifier)
 			};
 
+            SqlDataReader reader = null;
             try
             {
                 parameters[0].Value = exid;
@@ -559,7 +597,7 @@ namespace SQLServerDAL
 
                 SQLHelper.ExecuteNonQuery(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strsql1, parameters);
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strsql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strsql, parameters);
                 while (reader.Read())
                 {
                     Guid clid = Guid.Parse(Convert.ToString(reader[0]));
@@ -574,6 +612,13 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -658,7 +703,10 @@ namespace SQLServerDAL
             }
             catch (Exception)
             {
-                transaction.Rollback();
+                if (transaction != null)
+                {
+                    transaction.Rollback();
+                }
                 errorcode = 1;
                 return false;
             }
@@ -718,7 +766,10 @@ namespace SQLServerDAL
             }
             catch (Exception)
             {
-                transaction.Rollback();
+                if (transaction != null)
+                {
+                    transaction.Rollback();
+                }
                 errorcode = 1;
                 return false;
             }
@@ -750,11 +801,12 @@ namespace SQLServerDAL
 					new SqlParameter("@ayid", SqlDbType.UniqueIdentifier)
 			};
 
+            SqlDataReader reader = null;
             try
             {
                 parameters[0].Value = ayid;
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 while (reader.Read())
                 {
                     ExamInfo examInfo = new ExamInfo();
@@ -786,6 +838,13 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -822,13 +881,14 @@ namespace SQLServerDAL
                     new SqlParameter("@subid", SqlDbType.UniqueIdentifier)
 			};
 
+            SqlDataReader reader = null;
             try
             {
                 parameters[0].Value = exid;
                 parameters[1].Value = clid;
                 parameters[2].Value = subid;
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 while (reader.Read())
                 {
                     ScoreInfo scoreInfo = new ScoreInfo();
@@ -860,6 +920,13 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -908,6 +975,7 @@ namespace SQLServerDAL
                     new SqlParameter("@stid", SqlDbType.UniqueIdentifier)
 			};
 
+            SqlDataReader reader = null;
             try
             {
                 parameters[0].Value = exid;
@@ -917,7 +985,7 @@ namespace SQLServerDAL
                 // question query.
                 parameters[3].Value = Convert.DBNull;
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 while (reader.Read())
                 {
                     ScoreInfo scoreInfo = new ScoreInfo();
@@ -972,6 +1040,7 @@ namespace SQLServerDAL
 
                         scoreInfo.QsList.Add(quesscoreInfo);
                     }
+                    reader1.Close();
 
                     list.Add(scoreInfo);
                 }
@@ -982,6 +1051,13 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -1262,8 +1338,8 @@ namespace SQLServerDAL
                 conn = new SqlConnection(SQLHelper.connectionStringToExamAnalysis);
                 conn.Open();
 
-                // The deletes and all inserts share one transaction; an exception outside the
-                // per-question try undoes the whole list.
+                // The deletes and all inserts share one transaction; an exception, a failed
+                // question insert included, undoes the whole list.
                 transaction = conn.BeginTransaction();
 
                 int deleteflag = 0;
@@ -1309,10 +1385,8 @@ namespace SQLServerDAL
                     {
                         foreach (QuesscoreInfo scoreInfo2 in scoreInfo.QsList)
                         {
-                            // A failure inside this try ends the question loop for this student
-                            // only. Flag turns false and the subject-score insert below is skipped
-                            // for them. Their questions already inserted stay in the transaction,
-                            // and the next student is still processed once flag is reset.
+                            // A failure inside this try is passed on, so the whole list is rolled
+                            // back and the save reports failure.
                             try
                             {
                                 score += Convert.ToDecimal(scoreInfo2.Score);
@@ -1328,7 +1402,7 @@ namespace SQLServerDAL
                             catch (Exception)
                             {
                                 flag = false;
-                                break;
+                                throw;
                             }
                         }
                     }
@@ -1476,7 +1550,7 @@ namespace SQLServerDAL
                             catch (Exception)
                             {
                                 flag = false;
-                                break;
+                                throw;
                             }
                         }
                     }
@@ -1493,8 +1567,7 @@ namespace SQLServerDAL
 
                     flag = true;
 
-                    // This counts every item, including a student whose question insert failed and
-                    // who therefore got no subject-score row.
+                    // This counts every item; a failed question insert fails the whole import.
                     affectedRows++;
                 }
 
@@ -1544,12 +1617,13 @@ namespace SQLServerDAL
                     new SqlParameter("@subid", SqlDbType.UniqueIdentifier)
 			};
 
+            SqlDataReader reader = null;
             try
             {
                 parameters[0].Value = exid;
                 parameters[1].Value = subid;
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 int inputtype=0;
                 // When the exam has no such subject, inputtype 0 and fullscore 0 are returned with
                 // errorcode 0; only a thrown exception sets errorcode 1.
@@ -1572,6 +1646,13 @@ namespace SQLServerDAL
                 errorcode = 1;
                 fullscore = new decimal(0.0);
                 return 0;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -1611,12 +1692,13 @@ namespace SQLServerDAL
                     new SqlParameter("@subid", SqlDbType.UniqueIdentifier)
 			};
 
+            SqlDataReader reader = null;
             try
             {
                 parameters[0].Value = exid;
                 parameters[1].Value = subid;
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 while (reader.Read())
                 {
                     SiProgressInfo siProgressInfo = new SiProgressInfo();
@@ -1646,6 +1728,13 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -1684,13 +1773,15 @@ namespace SQLServerDAL
                     new SqlParameter("@subname", SqlDbType.VarChar, 50)
 			};
 
+            SqlDataReader reader = null;
+            SqlDataReader reader2 = null;
             try
             {
                 parameters[0].Value = exid;
                 parameters[1].Value = Convert.DBNull;
                 parameters[2].Value = Convert.DBNull;
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 while (reader.Read())
                 {
                     Guid subid = Guid.Parse(Convert.ToString(reader[2]));
@@ -1727,11 +1818,12 @@ namespace SQLServerDAL
                             calsubInfo.LastCalTime = Convert.ToDateTime(reader1[3]);
                         }
                     }
+                    reader1.Close();
 
                     list.Add(calsubInfo);
                 }
 
-                SqlDataReader reader2 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql2, parameters);
+                reader2 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql2, parameters);
                 while (reader2.Read())
                 {
                     string exname = Convert.ToString(reader2[1]);
@@ -1766,6 +1858,7 @@ namespace SQLServerDAL
                             calsubInfo.LastCalTime = Convert.ToDateTime(reader3[3]);
                         }
                     }
+                    reader3.Close();
 
                     list.Add(calsubInfo);
                 }
@@ -1776,6 +1869,17 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
+                if (reader2 != null)
+                {
+                    reader2.Close();
+                }
             }
         }
 
@@ -2579,9 +2683,10 @@ namespace SQLServerDAL
             // clid is matched with LIKE, so a null or empty value covers every class.
             parameter.Value = (clid != null) ? clid : "";
 
+            SqlDataReader reader = null;
             try
             {
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql1, parameter);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql1, parameter);
                 while (reader.Read())
                 {
                     StuInfo stuInfo = new StuInfo();
@@ -2597,6 +2702,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -3394,6 +3506,7 @@ namespace SQLServerDAL
                     new SqlParameter("@exid", SqlDbType.UniqueIdentifier)
 			};
 
+            SqlDataReader reader = null;
             try
             {
                 parameters[0].Value = ayid;
@@ -3402,7 +3515,7 @@ namespace SQLServerDAL
 
                 dt = SQLHelper.GetDataTable(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql1, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql1, parameters);
                 while (reader.Read())
                 {
                     Guid exid = Guid.Parse(Convert.ToString(reader["exid"]));
@@ -3424,6 +3537,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -3476,9 +3596,12 @@ namespace SQLServerDAL
                     new SqlParameter("@exid", SqlDbType.UniqueIdentifier)
 			};
 
+            SqlDataReader reader3 = null;
+            SqlDataReader reader4 = null;
+            SqlDataReader reader = null;
             try
             {
-                SqlDataReader reader3 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql3);
+                reader3 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql3);
                 // A term with no academic-year row leaves its dataset empty and without the ayterm
                 // property. ds1 holds the first term and ds2 the second.
                 if (reader3.Read())
@@ -3492,7 +3615,7 @@ namespace SQLServerDAL
 
                     dt = SQLHelper.GetDataTable(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
 
-                    SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql1, parameters);
+                    reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql1, parameters);
                     while (reader.Read())
                     {
                         Guid exid = Guid.Parse(Convert.ToString(reader["exid"]));
@@ -3506,11 +3629,12 @@ namespace SQLServerDAL
 
                         ds1.Tables.Add(dt1);
                     }
+                    reader.Close();
 
                     ds1.ExtendedProperties["ayterm"] = "上学期";
                 }
 
-                SqlDataReader reader4 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql4);
+                reader4 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql4);
                 if (reader4.Read())
                 {
                     //下学期
@@ -3524,7 +3648,7 @@ namespace SQLServerDAL
                     // returns the same students; dt holds the result of the last run.
                     dt = SQLHelper.GetDataTable(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
 
-                    SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql1, parameters);
+                    reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql1, parameters);
                     while (reader.Read())
                     {
                         Guid exid = Guid.Parse(Convert.ToString(reader["exid"]));
@@ -3547,6 +3671,21 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (reader3 != null)
+                {
+                    reader3.Close();
+                }
+                if (reader4 != null)
+                {
+                    reader4.Close();
+                }
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -3579,12 +3718,13 @@ namespace SQLServerDAL
                     new SqlParameter("@stcode",SqlDbType.VarChar)
 			};
 
+            SqlDataReader reader = null;
             try
             {
                 parameters[0].Value = ayid;
                 parameters[1].Value = stcode;
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 while (reader.Read())
                 {
                     ExamInfo examInfo = new ExamInfo();
@@ -3615,6 +3755,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -3734,11 +3881,12 @@ namespace SQLServerDAL
 					new SqlParameter("@exid", SqlDbType.UniqueIdentifier)
 			};
 
+            SqlDataReader reader = null;
             try
             {
                 parameters[0].Value = exid;
 
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 while (reader.Read())
                 {
                     Entity.ExamInfo examInfo = new Entity.ExamInfo();
@@ -3786,6 +3934,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -3914,7 +4069,10 @@ namespace SQLServerDAL
             }
             catch (Exception)
             {
-                transaction.Rollback();
+                if (transaction != null)
+                {
+                    transaction.Rollback();
+                }
 
                 affectedRows = 0;
 

@@ -351,11 +351,12 @@ namespace SQLServerDAL
                                 normal, poor, bad from [tab_exam.subject] where exid=@exid";
             SqlParameter[] parameters = { new SqlParameter("@exid", SqlDbType.UniqueIdentifier) };
             parameters[0].Value = exid;
+            SqlDataReader dr = null;
             try
             {
                 // Each dr index follows the column order of the select, so adding a column means
                 // shifting the indexes after it.
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 while (dr.Read())
                 {
                     ExamsubInfo examsubInfo = new ExamsubInfo();
@@ -425,6 +426,13 @@ namespace SQLServerDAL
                 errorcode = 1;
                 return false;
             } 
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+            }
         }
 
          
@@ -452,9 +460,10 @@ namespace SQLServerDAL
             parameters[0].Value = exid;
             parameters[1].Value = subid;
 
+            SqlDataReader dr = null;
             try
             {
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
                 // Only the first row is read.
                 if (dr.Read())
                 {
@@ -540,6 +549,13 @@ namespace SQLServerDAL
                 errorcode = 1;
                 return false;
             } 
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+            }
         }
 
 

@@ -324,6 +324,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -376,6 +383,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -403,13 +417,13 @@ namespace SQLServerDAL
             };
             recordCount = Convert.ToInt32(SQLHelper.ExecuteScalar(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, getRecordCountSql, countParms));
 
-            string sqlStr0 = @"select a.stid, a.stcode, a.stname, c.year grade, a.clid, a.sex, a.birthday, 
+            string sqlStr0 = @"select a.stid, a.stcode, a.stname, a.grade, a.clid, a.sex, a.birthday, 
                                 a.tel, a.addr, a.status, 
                                 a.remark, a.seq, a.startyear, c.year, c.clname, d.ctname, c.major, 
                                 row_number() over(order by a.seq, a.stcode ASC) as rownumber from tab_Student a 
                                 left join tab_class c on c.clid = a.clid
                                 left join tab_classtype d on d.ctid = c.ctid
-                                where a.stcode like '%' + @stcode + '%' and a.stname like '%' + @stname + '%' and c.year like '%"+grade+"%' and a.clid like '%' + @clid + '%'";
+                                where a.stcode like '%' + @stcode + '%' and a.stname like '%' + @stname + '%' and a.grade like '%"+grade+"%' and a.clid like '%' + @clid + '%'";
             string sqlStr1 = @"select stid, stcode, stname, grade, clid, sex, birthday, 
                                 tel, addr, status, 
                                 remark, seq, startyear, year, clname, ctname, major from (" + sqlStr0 + ") t where rownumber between " +
@@ -455,6 +469,13 @@ namespace SQLServerDAL
             catch (Exception ex)
             {
                 return false;
+            }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
             }
         }
 
@@ -559,6 +580,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -614,6 +642,13 @@ namespace SQLServerDAL
             catch (Exception ex)
             {
                 return false;
+            }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
             }
         }
 
@@ -1025,6 +1060,13 @@ namespace SQLServerDAL
             catch (Exception ex)
             {
                 return false;
+            }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
             }
         }
     }

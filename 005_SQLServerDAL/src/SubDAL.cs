@@ -52,7 +52,7 @@ namespace SQLServerDAL
                 }
 
                 errorcode = 2;   //执行失败
-                return true;
+                return false;
             }
             catch (Exception )
             {
@@ -126,13 +126,14 @@ namespace SQLServerDAL
             parameter.Value = subid;
 
 
+            SqlDataReader sdr = null;
             try
             {
 
                 SubInfo subInfo = new SubInfo();
 
 
-                SqlDataReader sdr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
+                sdr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                     CommandType.Text, sql, parameter);
 
                 if (sdr.Read())
@@ -157,6 +158,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return null;
+            }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
             }
 
         }
@@ -204,6 +212,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
+            }
         }
 
 
@@ -240,6 +255,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
             }
         }
 
@@ -292,6 +314,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -336,6 +365,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
+            }
         }
 
 
@@ -364,9 +400,10 @@ namespace SQLServerDAL
 
             }
 
+            SqlDataReader sdr = null;
             try
             {
-                SqlDataReader sdr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, null);
+                sdr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, null);
                 while (sdr.Read())
                 {
                     SubInfo subInfo = new SubInfo();
@@ -379,6 +416,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
             }
         }
 
@@ -410,9 +454,10 @@ namespace SQLServerDAL
             // each name once.
             sql += " group by compositesubname ";
 
+            SqlDataReader sdr = null;
             try
             {
-                SqlDataReader sdr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, null);
+                sdr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, null);
                 while (sdr.Read())
                 {
                     CompositesubInfo subInfo = new CompositesubInfo();                    
@@ -424,6 +469,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
             }
         }
 
@@ -490,7 +542,10 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 // errorcode 3 stands for any exception. The usage checks report 1 or 2 instead.
-                tran.Rollback();
+                if (tran != null)
+                {
+                    tran.Rollback();
+                }
                 errorcode = 3;   //执行失败
                 return false;
             }
