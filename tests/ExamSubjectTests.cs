@@ -120,6 +120,11 @@ namespace Tests
 
             Assert.Equal("0", WebFixture.Post(s.Client, "/Pages/HttpHandler/SiList.ashx", "action", "deleteComsub", "exid", e, "compositesubname", "理综", "intype", "0"));
             Assert.Equal("[]|[]", WebFixture.Post(s.Client, "/Pages/HttpHandler/SiList.ashx", intervals));
+
+            // A member subject stored without a full mark (NULL) is still listed and shown.
+            web.Sql(string.Format("insert into [tab_compositesubject] (exid, exname, subid, subname, compositesubname, compositefullscore) values ('{0}', '期中', '{1}', '生物', '综合', 100)", e, Guid.NewGuid()));
+            Assert.Contains("'综合'", WebFixture.Post(s.Client, handler, "action", "GetCompositesubByExid", "exid", e));
+            Assert.Contains("综合（满分 100，生物）", s.Get("/Pages/CompositesubDetail.aspx?compositefullscore=100&exid=" + e + "&compositesubname=" + Uri.EscapeDataString("综合")));
         }
     }
 }

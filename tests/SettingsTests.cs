@@ -75,6 +75,21 @@ namespace Tests
             HttpClient client = Settings.Admin(web);
             string current = Convert.ToString(web.Sql("select ayid from tab_academicyear where iscurrent=1"));
             Assert.Equal("2", WebFixture.Post(client, Url, "action", "Upgrade", "referenceayid", current));
+
+            // With no year current, upgrade says so (1) and deleting a year still works.
+            int year = new Random().Next(3000, 9000);
+            Assert.Equal("0", WebFixture.Post(client, Url, "action", "add", "ayyear", year.ToString(), "ayname", "x", "ayterm", "上学期", "isupgrade", "0"));
+            string ayid = Convert.ToString(web.Sql("select ayid from tab_academicyear where ayyear=" + year));
+            web.Sql("update tab_academicyear set iscurrent=0");
+            try
+            {
+                Assert.Equal("1", WebFixture.Post(client, Url, "action", "Upgrade", "referenceayid", ayid));
+                Assert.Equal("0", WebFixture.Post(client, Url, "action", "Delete", "ayids", ayid));
+            }
+            finally
+            {
+                web.Sql("update tab_academicyear set iscurrent=1 where ayid='" + current + "'");
+            }
         }
     }
 

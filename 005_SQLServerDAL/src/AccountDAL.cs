@@ -62,17 +62,19 @@ namespace SQLServerDAL
             string sql = @"select userid, lastlogintime, errorcount 
                                     from [tab_systemadministrator] 
                                     where userid=@userid and password=@password";
+            string updateSql = @"update [tab_systemadministrator] set lastlogintime=GETDATE() where userid=@userid";
             SqlParameter[] parms = new SqlParameter[] 
                 {
                     new SqlParameter("@userid", SqlDbType.VarChar, 50),
                     new SqlParameter("@password", SqlDbType.VarChar, 50)
                 };
+            SqlDataReader dr = null;
             try
             {
                 parms[0].Value = userid;
                 parms[1].Value = password;
 
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
                 if (dr.Read()) //选择到数据
                 {
                     accountInfo.Userinfo.UserId = userid;
@@ -82,7 +84,7 @@ namespace SQLServerDAL
                     accountInfo.Roleinfo.RoleName = EnumDescInfo<RoleTypeEnum>.GetFlagsEnumInfo(RoleTypeEnum.SystemAdministrator)[0].Desc;
                     accountInfo.Roleinfo.RoleType = RoleTypeEnum.SystemAdministrator;
                     //修改用户的最后登录时间
-                    UpdateLastLoginTime(userid);
+                    SQLHelper.ExecuteNonQuery(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, updateSql, parms);
                     errorcode = 0;
                     return true;
                 }
@@ -96,6 +98,13 @@ namespace SQLServerDAL
             {
                 errorcode = 2;
                 return false;
+            }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
             }
         }
 
@@ -130,12 +139,13 @@ namespace SQLServerDAL
                    new SqlParameter("@userid",SqlDbType.VarChar,50),
                    new SqlParameter("@password", SqlDbType.VarChar, 50)
                };
+            SqlDataReader dr = null;
             try
             {
                 parms[0].Value = ayid;
                 parms[1].Value = userid;
                 parms[2].Value = password;
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
                 if (dr.Read()) //选择到数据
                 {
                     accountInfo.Userinfo.UserId = userid;
@@ -176,6 +186,13 @@ namespace SQLServerDAL
                 errorcode = 1;
                 return false;
             }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -209,12 +226,13 @@ namespace SQLServerDAL
                    new SqlParameter("@userid",SqlDbType.VarChar,50),
                    new SqlParameter("@password", SqlDbType.VarChar, 50)
                };
+            SqlDataReader dr = null;
             try
             {
                 parms[0].Value = ayid;
                 parms[1].Value = userid;
                 parms[2].Value = password;
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
                 if (dr.Read()) //选择到数据
                 {
                     accountInfo.Userinfo.UserId = userid;
@@ -255,6 +273,13 @@ namespace SQLServerDAL
                 errorcode = 1;
                 return false;
             }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -284,12 +309,13 @@ namespace SQLServerDAL
                     new SqlParameter("@userid", SqlDbType.VarChar, 50),
                     new SqlParameter("@password", SqlDbType.VarChar, 50)
                 };
+            SqlDataReader dr = null;
             try
             {
                 parms[0].Value = userid;
                 parms[1].Value = password;
 
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
                 if (dr.Read()) //选择到数据
                 {
                     accountInfo.Userinfo.UserId = userid;
@@ -330,6 +356,13 @@ namespace SQLServerDAL
                 errorcode = 1;
                 return false;
             }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -364,12 +397,13 @@ namespace SQLServerDAL
                     new SqlParameter("@userid", SqlDbType.VarChar, 50),
                     new SqlParameter("@password", SqlDbType.VarChar, 50)
                 };
+            SqlDataReader dr = null;
             try
             {
                 parms[0].Value = ayid;
                 parms[1].Value = userid;
                 parms[2].Value = password;
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
                 bool flag = false;
                 int i = 0;
                 accountInfo.Permissioninfo.Ayid = ayid;
@@ -421,6 +455,13 @@ namespace SQLServerDAL
                 errorcode = 2;
                 return false;
             }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -455,12 +496,13 @@ namespace SQLServerDAL
                     new SqlParameter("@userid", SqlDbType.VarChar, 50),
                     new SqlParameter("@password", SqlDbType.VarChar, 50)
                 };
+            SqlDataReader dr = null;
             try
             {
                 parms[0].Value = ayid;
                 parms[1].Value = userid;
                 parms[2].Value = password;
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
                 bool flag = false;
                 int i = 0;
                 accountInfo.Permissioninfo.Ayid = ayid;
@@ -515,6 +557,13 @@ namespace SQLServerDAL
                 errorcode = 2;
                 return false;
             }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -549,12 +598,13 @@ namespace SQLServerDAL
                     new SqlParameter("@userid",SqlDbType.VarChar,50),
                     new SqlParameter("@password", SqlDbType.VarChar, 50)
                 };
+            SqlDataReader dr = null;
             try
             {
                 parms[0].Value = ayid;
                 parms[1].Value = userid;
                 parms[2].Value = password;
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
                 bool flag = false;
                 int i = 0;
                 accountInfo.Permissioninfo.Ayid = ayid;
@@ -607,6 +657,13 @@ namespace SQLServerDAL
                 errorcode = 2;
                 return false;
             }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -642,12 +699,13 @@ namespace SQLServerDAL
                     new SqlParameter("@userid",SqlDbType.VarChar,50),
                     new SqlParameter("@password", SqlDbType.VarChar, 50)
                 };
+            SqlDataReader dr = null;
             try
             {
                 parms[0].Value = ayid;
                 parms[1].Value = userid;
                 parms[2].Value = password;
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
                 bool flag=false;
                 int i = 0;
                 accountInfo.Permissioninfo.Ayid = ayid;
@@ -700,6 +758,13 @@ namespace SQLServerDAL
             {
                 errorcode = 2;
                 return false;
+            }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
             }
         }
         #endregion

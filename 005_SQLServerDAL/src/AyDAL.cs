@@ -186,6 +186,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -197,9 +204,10 @@ namespace SQLServerDAL
             // Returns null when no row is current or on any error. If several rows are current,
             // the first one read is returned.
             string selectSql = @"select ayid, ayname, ayyear, ayterm, iscurrent from tab_academicyear where iscurrent=1";
+            SqlDataReader reader = null;
             try
             {
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                             System.Data.CommandType.Text, selectSql, null);
                 if (reader.Read())
                 {
@@ -216,6 +224,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return null;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -300,7 +315,7 @@ namespace SQLServerDAL
                 foreach (Guid ayid in ayidArr)
                 {
                     //如果为当前年级为不可删除
-                    if (ayid.Equals(ayInfo.Ayid))
+                    if (ayInfo != null && ayid.Equals(ayInfo.Ayid))
                     {
                         continue;
                     }
@@ -325,6 +340,13 @@ namespace SQLServerDAL
                 errorcode = 2;
                 return false;
             }
+            finally
+            {
+                if (dbCon != null && dbCon.State == System.Data.ConnectionState.Open)
+                {
+                    dbCon.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -337,7 +359,7 @@ namespace SQLServerDAL
         {
             errorcode = 0;
             AyInfo ayInfo = this.GetCurrentAyinfo();
-            Guid ayid = ayInfo.Ayid;
+            Guid ayid = ayInfo != null ? ayInfo.Ayid : Guid.Empty;
             // The reference year must differ from the current year (errorcode 2). Otherwise
             // errorcode is the procedure's status, or 3 on an exception.
             if (ayid == referenceAyid)
@@ -394,6 +416,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
     }

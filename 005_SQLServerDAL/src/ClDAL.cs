@@ -88,10 +88,11 @@ namespace SQLServerDAL
             SqlParameter[] paras = new SqlParameter[]{
                       new SqlParameter("@clid",System.Data.SqlDbType.UniqueIdentifier)
             };
+            SqlDataReader reader = null;
             try
             {
                 paras[0].Value = clid;
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                         System.Data.CommandType.Text, selectsql, paras);
                 if (reader.Read())
                 {
@@ -102,6 +103,13 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 return "";
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -203,12 +211,13 @@ namespace SQLServerDAL
                       new SqlParameter("@ayid",System.Data.SqlDbType.UniqueIdentifier),
                       new SqlParameter("@subid",System.Data.SqlDbType.UniqueIdentifier)
             };
+            SqlDataReader reader = null;
             try
             {
                 paras[0].Value = year;
                 paras[1].Value = ayid;
                 paras[2].Value = Guid.Empty;
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                             System.Data.CommandType.Text, selectSql, paras);
                 while (reader.Read())
                 {
@@ -240,6 +249,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -267,12 +283,14 @@ namespace SQLServerDAL
                                        new SqlParameter("@major", System.Data.SqlDbType.VarChar, 50),
                                        new SqlParameter("@exid", System.Data.SqlDbType.UniqueIdentifier)
             };
+            SqlDataReader reader = null;
+            SqlDataReader reader2 = null;
             try
             {
                 paras[0].Value = examInfo.Grade;
                 paras[1].Value = examInfo.Major;
                 paras[2].Value = examInfo.Exid;
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                             System.Data.CommandType.Text, sql, paras);
                 // list1 receives the classes not yet linked to the exam, and list2 below receives
                 // the linked ones.
@@ -287,7 +305,7 @@ namespace SQLServerDAL
                     classInfo.Year = Convert.ToInt32(reader[3]);
                     list1.Add(classInfo);
                 }
-                SqlDataReader reader2 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
+                reader2 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                             System.Data.CommandType.Text, sql2, paras);
                 while (reader2.Read())
                 {
@@ -306,6 +324,17 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
+                if (reader2 != null)
+                {
+                    reader2.Close();
+                }
             }
         }
 
@@ -344,9 +373,10 @@ namespace SQLServerDAL
                 para.Value = exidArr[i];
                 paras.Add(para);
             }
+            SqlDataReader reader = null;
             try
             {
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                             System.Data.CommandType.Text, sql, paras.ToArray());
                 while (reader.Read())
                 {
@@ -366,6 +396,13 @@ namespace SQLServerDAL
                 errorcode = 1;
                 return false;
             }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -384,10 +421,11 @@ namespace SQLServerDAL
             SqlParameter[] paras = {
                                        new SqlParameter("@stcode", System.Data.SqlDbType.VarChar)
                                    };
+            SqlDataReader reader = null;
             try
             {
                 paras[0].Value = stcode;
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                             System.Data.CommandType.Text, sql, paras);
                 if (reader.Read())
                 {
@@ -412,6 +450,13 @@ namespace SQLServerDAL
                 errorcode = 1;
                 return null;
             }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -435,10 +480,11 @@ namespace SQLServerDAL
             SqlParameter[] paras = {
                                        new SqlParameter("@stcode", System.Data.SqlDbType.VarChar)
                                    };
+            SqlDataReader reader = null;
             try
             {
                 paras[0].Value = stcode;
-                SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
+                reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                             System.Data.CommandType.Text, sql, paras);
                 while (reader.Read())
                 {
@@ -458,6 +504,13 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 

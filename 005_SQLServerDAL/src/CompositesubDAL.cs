@@ -236,9 +236,11 @@ namespace SQLServerDAL
             para[0].Value = exid;
             // Not used by the outer query; it is set for each composite before the inner query.
             para[1].Value = Convert.DBNull;
+            SqlDataReader dr = null;
+            SqlDataReader reader = null;
             try
             {
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sqlsub, para);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sqlsub, para);
                 while (dr.Read())
                 {
                     string exname = Convert.ToString(dr[1]);
@@ -253,18 +255,20 @@ namespace SQLServerDAL
                     // Reuses the parameter array so the inner query selects the member rows of
                     // this composite.
                     para[1].Value = comsubname;
-                    SqlDataReader reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sqlcom, para);
+                    reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sqlcom, para);
                     while (reader.Read())
                     {
                         Guid subid = Guid.Parse(Convert.ToString(reader[0]));
                         string name = Convert.ToString(reader[1]);
-                        decimal score = decimal.Parse(Convert.ToString(reader[2]));
+                        // A member stored without a full mark (NULL) keeps Fullscore empty.
+                        decimal? score = DBNull.Value.Equals(reader[2]) ? (decimal?)null : decimal.Parse(Convert.ToString(reader[2]));
                         SubInfo sub = new SubInfo();
                         sub.Subid = subid;
                         sub.Subname = name;
                         sub.Fullscore = score;
                         comsubInfo.Sublist.Add(sub);
                     }
+                    reader.Close();
                     // Results are appended to the caller's list, which must not be null and is not
                     // cleared first.
                     list.Add(comsubInfo);
@@ -275,6 +279,17 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -307,9 +322,11 @@ namespace SQLServerDAL
             para[0].Value = exid;
             para[1].Value = comsubname;
 
+            SqlDataReader dr = null;
+            SqlDataReader drsub = null;
             try
             {
-                SqlDataReader dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sqlcom, para);
+                dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sqlcom, para);
                 // If no composite matches, comsubInfo is left untouched and the method still
                 // returns true.
                 if (dr.Read())
@@ -346,12 +363,12 @@ namespace SQLServerDAL
                     // The inner query looks up the member rows using the name as read back from
                     // the first row.
                     para[1].Value = cname;
-                    SqlDataReader drsub = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sqlsub, para);
+                    drsub = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sqlsub, para);
                     while (drsub.Read())
                     {
                         Guid subid = Guid.Parse(Convert.ToString(drsub[0]));
                         string subname = Convert.ToString(drsub[1]);
-                        decimal subscore = decimal.Parse(Convert.ToString(drsub[2]));
+                        decimal? subscore = DBNull.Value.Equals(drsub[2]) ? (decimal?)null : decimal.Parse(Convert.ToString(drsub[2]));
 
                         SubInfo sub = new SubInfo();
                         sub.Subid = subid;
@@ -366,6 +383,17 @@ namespace SQLServerDAL
             {
                 errorcode = 1;
                 return false;
+            }
+            finally
+            {
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+                if (drsub != null)
+                {
+                    drsub.Close();
+                }
             }
         }
     }

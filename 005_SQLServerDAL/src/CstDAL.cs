@@ -140,6 +140,11 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (rows != null)
+                    rows.Close();
+            }
         }
 
         /// <summary>

@@ -134,6 +134,10 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (dr != null) { dr.Close(); }
+            }
         }
 
 
@@ -185,6 +189,10 @@ namespace SQLServerDAL
             {
                 return false;
             }  
+            finally
+            {
+                if (dr != null) { dr.Close(); }
+            }
         }
 
 

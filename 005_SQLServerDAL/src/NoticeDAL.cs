@@ -157,6 +157,13 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (sdr != null)
+                {
+                    sdr.Close();
+                }
+            }
         }
     }
 }

@@ -179,6 +179,11 @@ namespace SQLServerDAL
             {
                 return false;
             }
+            finally
+            {
+                if (rows != null)
+                    rows.Close();
+            }
         }
     }
 }
