@@ -42,8 +42,8 @@ namespace Tests
             Assert.Contains("TcList.ashx", client.GetStringAsync("/Pages/TcList.aspx").Result);
 
             Assert.Equal("0", WebFixture.Post(client, "/Pages/HttpHandler/TcList.ashx", "action", "edit", "tcid", tcid, "tccode", code,
-                "tcname", "张三", "birthday", "", "edulevel", "硕士", "status", "1", "seq", "", "remark", "调出"));
-            Assert.Equal("[['" + tcid + "', '" + code + "', '张三', '', '硕士', '离岗', '']]",
+                "tcname", "O'Neil", "birthday", "", "edulevel", "硕士", "status", "1", "seq", "", "remark", "调出"));
+            Assert.Equal("[['" + tcid + "', '" + code + "', 'O\\u0027Neil', '', '硕士', '离岗', '']]",
                 WebFixture.Post(client, "/Pages/HttpHandler/TcList.ashx", "action", "GetList", "tccode", code, "tcname", "", "edulevel", ""));
 
             Assert.Equal("0", WebFixture.Post(client, "/Pages/HttpHandler/TcList.ashx", "action", "Delete", "tcids", tcid));

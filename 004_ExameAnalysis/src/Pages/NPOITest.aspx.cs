@@ -25,7 +25,7 @@ namespace ExameAnalysis.Pages
             Response.Clear();
             InitializeWorkbook();
             GenerateData3();
-            Response.BinaryWrite(WriteToStream().GetBuffer());
+            Response.BinaryWrite(WriteToStream().ToArray());
             Response.End();
         }
 

@@ -109,7 +109,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                             json.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}'],",
                                                 ai.Ayid,
                                                 ai.Ayyear,
-                                                ai.Ayname,
+                                                HttpUtility.JavaScriptStringEncode(ai.Ayname),
                                                 ai.Ayterm,
                                                 ai.Iscurrent);
                         }

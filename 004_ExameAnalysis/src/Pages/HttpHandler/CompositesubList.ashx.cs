@@ -94,7 +94,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                     StringBuilder jsonStr = new StringBuilder("[");
                     foreach (CompositesubInfo compositesubInfo in compositesubInfoList)
                     {
-                        jsonStr.AppendFormat("'{0}',", compositesubInfo.Compositesubname);
+                        jsonStr.AppendFormat("'{0}',", HttpUtility.JavaScriptStringEncode(compositesubInfo.Compositesubname));
                     }
                     if (compositesubInfoList.Count > 0)
                     {

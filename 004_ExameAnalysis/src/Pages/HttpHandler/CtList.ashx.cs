@@ -100,7 +100,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                         StringBuilder sb = new StringBuilder("[");
                         foreach (CtInfo item in ctli)
                         {
-                            sb.AppendFormat("['{0}', '{1}'],", item.Ctid, item.Ctname);
+                            sb.AppendFormat("['{0}', '{1}'],", item.Ctid, HttpUtility.JavaScriptStringEncode(item.Ctname));
                         }
                         if (ctli.Count > 0)
                         {

@@ -116,7 +116,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     foreach (ClassInfo info in list2)
                     {
-                        sb.AppendFormat("['{0}', '{1}'],", info.Clid, info.Clname);
+                        sb.AppendFormat("['{0}', '{1}'],", info.Clid, HttpUtility.JavaScriptStringEncode(info.Clname));
                     }
                     if (list2.Count > 0)
                     {
@@ -145,7 +145,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     foreach (SubInfo info in list)
                     {
-                        sb.AppendFormat("['{0}', '{1}', '{2}'],", info.Subid, info.Subname, info.Fullscore);
+                        sb.AppendFormat("['{0}', '{1}', '{2}'],", info.Subid, HttpUtility.JavaScriptStringEncode(info.Subname), info.Fullscore);
                     }
                     if (list.Count > 0)
                     {
@@ -265,7 +265,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 StringBuilder sb = new StringBuilder("[");
                 foreach (ExamInfo info in list)
                 {
-                    sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}', '{8}'],", info.Exid, info.Exname, info.Extype, info.Major, info.Grade,
+                    sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}', '{8}'],", info.Exid, HttpUtility.JavaScriptStringEncode(info.Exname), info.Extype, info.Major, info.Grade,
                         info.Exsdate.HasValue ? info.Exsdate.Value.ToString("yyyy-MM-dd") : "", info.Exedate.HasValue ? info.Exedate.Value.ToString("yyyy-MM-dd") : "",
                         info.Percentage, info.ForbiddenStatus);
                 }
@@ -287,7 +287,7 @@ namespace ExameAnalysis.Pages.HttpHandler
             StringBuilder sb = new StringBuilder("[");
             foreach (ClassInfo info in list)
             {
-                sb.AppendFormat("['{0}', '{1}', '{2}'],", info.Clid, info.Clname, info.Ctinfo.Ctname);
+                sb.AppendFormat("['{0}', '{1}', '{2}'],", info.Clid, HttpUtility.JavaScriptStringEncode(info.Clname), HttpUtility.JavaScriptStringEncode(info.Ctinfo.Ctname));
             }
             if (list.Count > 0)
             {
@@ -365,8 +365,8 @@ namespace ExameAnalysis.Pages.HttpHandler
             StringBuilder sb = new StringBuilder("[");
             foreach (ExamstuInfo info in list)
             {
-                sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", info.Stuinfo.Stid, info.Stuinfo.Clinfo.Clname, info.Stuinfo.Stcode,
-                    info.Stuinfo.Stname, info.Stuinfo.Sex, info.Roomnum, info.Seatnum, info.Examnum);
+                sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", info.Stuinfo.Stid, HttpUtility.JavaScriptStringEncode(info.Stuinfo.Clinfo.Clname), HttpUtility.JavaScriptStringEncode(info.Stuinfo.Stcode),
+                    HttpUtility.JavaScriptStringEncode(info.Stuinfo.Stname), HttpUtility.JavaScriptStringEncode(info.Stuinfo.Sex), HttpUtility.JavaScriptStringEncode(info.Roomnum), HttpUtility.JavaScriptStringEncode(info.Seatnum), HttpUtility.JavaScriptStringEncode(info.Examnum));
             }
             if (list.Count > 0)
             {
@@ -453,7 +453,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     foreach (ExamInfo info in list)
                     {
-                        sb.AppendFormat("['{0}', '{1}'],", info.Exid, info.Exname);
+                        sb.AppendFormat("['{0}', '{1}'],", info.Exid, HttpUtility.JavaScriptStringEncode(info.Exname));
                     }
                     if (list.Count > 0)
                     {
@@ -514,10 +514,10 @@ namespace ExameAnalysis.Pages.HttpHandler
                 StringBuilder sb = new StringBuilder("[");
                 foreach (ScoreInfo info in list)
                 {
-                    sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', [", info.Stuinfo.Stid, info.Stuinfo.Stcode, info.Stuinfo.Stname, info.Score, info.IsAbsent);
+                    sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', [", info.Stuinfo.Stid, HttpUtility.JavaScriptStringEncode(info.Stuinfo.Stcode), HttpUtility.JavaScriptStringEncode(info.Stuinfo.Stname), info.Score, info.IsAbsent);
                     foreach (QuesscoreInfo qs in info.QsList)
                     {
-                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}'],", qs.PrimaryQuesSeq, qs.SubQuesSeq, qs.QuesType, qs.QuesScore, qs.Score);
+                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}'],", qs.PrimaryQuesSeq, qs.SubQuesSeq, HttpUtility.JavaScriptStringEncode(qs.QuesType), qs.QuesScore, qs.Score);
                     }
                     if (info.QsList.Count > 0)
                     {
@@ -634,7 +634,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     foreach (SiProgressInfo info in list)
                     {
-                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", info.Clinfo.Clid, info.Clinfo.Clname, info.TotalNum, info.GiveupNum,
+                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", info.Clinfo.Clid, HttpUtility.JavaScriptStringEncode(info.Clinfo.Clname), info.TotalNum, info.GiveupNum,
                             info.TakeinNum, info.AbsentNum, info.InputNum, Math.Round(info.ScoreInputProgress, 1));
                     }
                     if (list.Count > 0)

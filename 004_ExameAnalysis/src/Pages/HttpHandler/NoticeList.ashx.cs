@@ -95,7 +95,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                         StringBuilder sb = new StringBuilder("[");
                         foreach (NoticeInfo notice in noticelist)
                         {
-                            sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}'],", notice.NoticeId, notice.Title,notice.Remark,notice.PostDate.ToString("yyyy-MM-dd"),notice.UserId);
+                            sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}'],", notice.NoticeId, HttpUtility.JavaScriptStringEncode(notice.Title),HttpUtility.JavaScriptStringEncode(notice.Remark),notice.PostDate.ToString("yyyy-MM-dd"),HttpUtility.JavaScriptStringEncode(notice.UserId));
                         }
                         if (noticelist.Count > 0)
                         {

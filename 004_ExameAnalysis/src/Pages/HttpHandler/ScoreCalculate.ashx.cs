@@ -50,7 +50,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     foreach (CalsubInfo info in list)
                     {
-                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],", info.Subinfo.Subid, info.Subinfo.Subname, info.SubType,
+                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],", info.Subinfo.Subid, HttpUtility.JavaScriptStringEncode(info.Subinfo.Subname), info.SubType,
                             info.TakeinNum, info.InputNum, info.Status, info.LastCalTime.HasValue ? info.LastCalTime.Value.ToString("yyyy-MM-dd HH:mm:ss") : "");
                     }
                     if (list.Count > 0)

@@ -211,8 +211,8 @@ namespace ExameAnalysis.Pages.HttpHandler
                     StringBuilder sb1 = new StringBuilder("[");
                     foreach (SiInfo item in li)
                     {
-                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", item.Inid, item.Inname+"人数", item.Insvalue, item.Inevalue, item.Intype, item.Exid, item.Subid, item.Seq);
-                        sb1.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", item.Inid, item.Inname + "比例", item.Insvalue, item.Inevalue, item.Intype, item.Exid, item.Subid, item.Seq);
+                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", item.Inid, HttpUtility.JavaScriptStringEncode(item.Inname)+"人数", item.Insvalue, item.Inevalue, item.Intype, item.Exid, item.Subid, item.Seq);
+                        sb1.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", item.Inid, HttpUtility.JavaScriptStringEncode(item.Inname) + "比例", item.Insvalue, item.Inevalue, item.Intype, item.Exid, item.Subid, item.Seq);
 
                     }
                     if (li.Count > 0)
@@ -251,8 +251,8 @@ namespace ExameAnalysis.Pages.HttpHandler
                     StringBuilder sb1 = new StringBuilder("[");
                     foreach (SiInfo item in li)
                     {
-                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", item.Inid, item.Inname+"人数", item.Insvalue, item.Inevalue, item.Intype, item.Exid, item.Subid, item.Seq);
-                        sb1.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", item.Inid, item.Inname + "比例", item.Insvalue, item.Inevalue, item.Intype, item.Exid, item.Subid, item.Seq);
+                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", item.Inid, HttpUtility.JavaScriptStringEncode(item.Inname)+"人数", item.Insvalue, item.Inevalue, item.Intype, item.Exid, item.Subid, item.Seq);
+                        sb1.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'],", item.Inid, HttpUtility.JavaScriptStringEncode(item.Inname) + "比例", item.Insvalue, item.Inevalue, item.Intype, item.Exid, item.Subid, item.Seq);
                     
                     }
                     if (li.Count > 0)

@@ -147,9 +147,9 @@ namespace ExameAnalysis.Pages.HttpHandler
                         foreach (StuInfo st in list)
                         {
                             sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}', '{8}', '{9}', '{10}', '{11}', '{12}'],",
-                                st.Stid, st.Stcode, st.Stname, st.Sex, st.Birthday.HasValue ? st.Birthday.Value.ToString("yyyy-MM-dd") : "",
+                                st.Stid, HttpUtility.JavaScriptStringEncode(st.Stcode), HttpUtility.JavaScriptStringEncode(st.Stname), HttpUtility.JavaScriptStringEncode(st.Sex), st.Birthday.HasValue ? st.Birthday.Value.ToString("yyyy-MM-dd") : "",
                                 st.Startyear, st.Status == (int)StatusEnum.enable ? "在校" : "离校", st.Seq.HasValue ? Convert.ToString(st.Seq.Value) : "",
-                                st.Tel, st.Addr, st.Clinfo.Clid, st.Clinfo.Clname, st.Remark);
+                                HttpUtility.JavaScriptStringEncode(st.Tel), HttpUtility.JavaScriptStringEncode(st.Addr), st.Clinfo.Clid, HttpUtility.JavaScriptStringEncode(st.Clinfo.Clname), HttpUtility.JavaScriptStringEncode(st.Remark));
                         }
                         if (list.Count > 0)
                         {
@@ -239,9 +239,9 @@ namespace ExameAnalysis.Pages.HttpHandler
                         foreach (AccountInfo account in list)
                         {
                             sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],",
-                                account.Userinfo.UserId,
-                                account.Userinfo.UserCode,
-                                account.Userinfo.UserName,
+                                HttpUtility.JavaScriptStringEncode(account.Userinfo.UserId),
+                                HttpUtility.JavaScriptStringEncode(account.Userinfo.UserCode),
+                                HttpUtility.JavaScriptStringEncode(account.Userinfo.UserName),
                                 String.IsNullOrWhiteSpace(account.Userinfo.UserId) ? "未分配" : "已分配",
                                 (account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == 1) ? "未锁定" : ((account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == 2) ? "已锁定" : ""),
                                 account.Userinfo.CreateDateTime.HasValue ? Convert.ToDateTime(account.Userinfo.CreateDateTime).ToString("yyyy-MM-dd") : "",
@@ -320,8 +320,8 @@ namespace ExameAnalysis.Pages.HttpHandler
                         foreach (ShiftClassInfo sc in list)
                         {
                             sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}', '{8}', '{9}', '{10}'],",
-                                sc.Stcode, sc.Stname, sc.Ayname, sc.Term, sc.ShiftTime.ToString("yyyy-MM-dd HH:mm:ss"),
-                                sc.SourceGrade, sc.SourceClname, sc.DestinationGrade, sc.DestinationClname, sc.Usercode, sc.Remark);
+                                HttpUtility.JavaScriptStringEncode(sc.Stcode), HttpUtility.JavaScriptStringEncode(sc.Stname), HttpUtility.JavaScriptStringEncode(sc.Ayname), sc.Term, sc.ShiftTime.ToString("yyyy-MM-dd HH:mm:ss"),
+                                sc.SourceGrade, HttpUtility.JavaScriptStringEncode(sc.SourceClname), sc.DestinationGrade, HttpUtility.JavaScriptStringEncode(sc.DestinationClname), HttpUtility.JavaScriptStringEncode(sc.Usercode), HttpUtility.JavaScriptStringEncode(sc.Remark));
                         }
                         if (list.Count > 0)
                         {

@@ -113,7 +113,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                         StringBuilder sb = new StringBuilder("[");
                         foreach (SubInfo item in subli)
                         {
-                            sb.AppendFormat("['{0}', '{1}', '{2}'],", item.Subid, item.Subname, item.Fullscore);
+                            sb.AppendFormat("['{0}', '{1}', '{2}'],", item.Subid, HttpUtility.JavaScriptStringEncode(item.Subname), item.Fullscore);
                         }
                         if (subli.Count > 0)
                         {

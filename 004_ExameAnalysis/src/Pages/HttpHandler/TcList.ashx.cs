@@ -200,7 +200,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     foreach (GradeMasterInfo master in masterlist)
                     {
-                        sb.AppendFormat("['{0}','{1}'],", master.UserCode, master.UserName);
+                        sb.AppendFormat("['{0}','{1}'],", HttpUtility.JavaScriptStringEncode(master.UserCode), HttpUtility.JavaScriptStringEncode(master.UserName));
                     }
                 }
                 if (masterlist.Count > 0)
@@ -247,7 +247,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     foreach (GradeMasterInfo master in masterlist)
                     {
-                        sb.AppendFormat("['{0}','{1}'],", master.UserCode, master.UserName);
+                        sb.AppendFormat("['{0}','{1}'],", HttpUtility.JavaScriptStringEncode(master.UserCode), HttpUtility.JavaScriptStringEncode(master.UserName));
                     }
                 }
                 if (masterlist.Count > 0)
@@ -367,7 +367,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                         StringBuilder sb = new StringBuilder("[");
                         foreach (TcInfo tc in tclist)
                         {
-                            sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],",tc.Tcid, tc.Tccode, tc.Tcname, (tc.Birthday.HasValue ? Convert.ToDateTime(tc.Birthday).ToString("yyyy-MM-dd") : ""), tc.Edulevel, ((tc.Status == 0) ? "在岗" : "离岗"),tc.Seq.HasValue?Convert.ToString(tc.Seq.Value):"");
+                            sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],",tc.Tcid, HttpUtility.JavaScriptStringEncode(tc.Tccode), HttpUtility.JavaScriptStringEncode(tc.Tcname), (tc.Birthday.HasValue ? Convert.ToDateTime(tc.Birthday).ToString("yyyy-MM-dd") : ""), HttpUtility.JavaScriptStringEncode(tc.Edulevel), ((tc.Status == 0) ? "在岗" : "离岗"),tc.Seq.HasValue?Convert.ToString(tc.Seq.Value):"");
                         }
                         if (tclist.Count > 0)
                         {
@@ -409,7 +409,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                     foreach (TcInfo tc in tclist)
                     {
 
-                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],", tc.Tcid, tc.Tccode, tc.Tcname, (tc.Birthday.HasValue ? Convert.ToDateTime(tc.Birthday).ToString("yyyy-MM-dd") : ""), tc.Edulevel, ((tc.Status == 0) ? "在岗" : "离岗"), tc.Seq.HasValue ? Convert.ToString(tc.Seq.Value) : "");
+                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],", tc.Tcid, HttpUtility.JavaScriptStringEncode(tc.Tccode), HttpUtility.JavaScriptStringEncode(tc.Tcname), (tc.Birthday.HasValue ? Convert.ToDateTime(tc.Birthday).ToString("yyyy-MM-dd") : ""), HttpUtility.JavaScriptStringEncode(tc.Edulevel), ((tc.Status == 0) ? "在岗" : "离岗"), tc.Seq.HasValue ? Convert.ToString(tc.Seq.Value) : "");
                     }
                     if (tclist.Count > 0)
                     {
@@ -457,9 +457,9 @@ namespace ExameAnalysis.Pages.HttpHandler
                         foreach (AccountInfo account in tclist)
                         {
                             sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],",
-                                account.Userinfo.UserId,
-                                account.Userinfo.UserCode,
-                                account.Userinfo.UserName,
+                                HttpUtility.JavaScriptStringEncode(account.Userinfo.UserId),
+                                HttpUtility.JavaScriptStringEncode(account.Userinfo.UserCode),
+                                HttpUtility.JavaScriptStringEncode(account.Userinfo.UserName),
                                 String.IsNullOrWhiteSpace(account.Userinfo.UserId) ? "未分配" : "已分配",
                                 (account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == 1) ? "未锁定" : ((account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == 2) ? "已锁定" : ""),
                                 account.Userinfo.CreateDateTime.HasValue ? Convert.ToDateTime(account.Userinfo.CreateDateTime).ToString("yyyy-MM-dd") : "",

@@ -102,7 +102,7 @@ namespace ExameAnalysis.Pages.HttpHandler
 			}
 			catch (System.Exception)
 			{
-                HttpRuntime.Cache[cacheId + "-state"] = "['error', '文件的大小超出了系统限制']";
+                HttpRuntime.Cache[cacheId + "-state"] = "['error', '上传失败']";
 			}
 		}
         /// <summary>

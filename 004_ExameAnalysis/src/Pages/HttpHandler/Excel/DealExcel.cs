@@ -416,7 +416,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 this.CreateTeacherHeaderRow(sheet1, strHeaderText);
 
                 Thread.Sleep(500);
-                context.Response.BinaryWrite(WriteToStream().GetBuffer());
+                context.Response.BinaryWrite(WriteToStream().ToArray());
                 //Cache中设置状态
                 HttpRuntime.Cache[cacheid + "-state"] = @"['done', '导出成功']";
             }
@@ -448,7 +448,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 this.CreateScoreByExamineeNumberTemplate(sheet1, strHeaderText);
 
                 Thread.Sleep(500);
-                context.Response.BinaryWrite(WriteToStream().GetBuffer());
+                context.Response.BinaryWrite(WriteToStream().ToArray());
                 //Cache中设置状态
                 HttpRuntime.Cache[cacheid + "-state"] = @"['done', '导出成功']";
             }
@@ -482,7 +482,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 this.CreateStudentHeaderRow(sheet1, strHeaderText);
 
                 Thread.Sleep(500);
-                context.Response.BinaryWrite(WriteToStream().GetBuffer());
+                context.Response.BinaryWrite(WriteToStream().ToArray());
                 //Cache中设置状态
                 HttpRuntime.Cache[cacheid + "-state"] = @"['done', '导出成功']";
             }
@@ -543,6 +543,10 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         if (TcBLL.Instance.AddBatch(list,out sum,out num))
                         {
                             HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + sum + "条记录']";
+                        }
+                        else
+                        {
+                            HttpRuntime.Cache[cacheid + "-state"] = @"['error', '导入失败']";
                         }
                         return;
                     }
@@ -629,7 +633,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 {
                     sheet1.SetColumnWidth(z, (maxlength[z] + 2) * 256);
                 }
-                context.Response.BinaryWrite(WriteToStream().GetBuffer());
+                context.Response.BinaryWrite(WriteToStream().ToArray());
                 //Cache中设置状态
                 HttpRuntime.Cache[cacheid + "-state"] = @"['done', '导出成功']";
             }
@@ -717,7 +721,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 {
                     sheet1.SetColumnWidth(z, (maxlength[z] + 2) * 256);
                 }
-                context.Response.BinaryWrite(WriteToStream().GetBuffer());
+                context.Response.BinaryWrite(WriteToStream().ToArray());
                 //Cache中设置状态
                 HttpRuntime.Cache[cacheid + "-state"] = @"['done', '导出成功']";
             }
@@ -793,6 +797,10 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         {
                             HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + sum + "条记录']";
                         }
+                        else
+                        {
+                            HttpRuntime.Cache[cacheid + "-state"] = @"['error', '导入失败']";
+                        }
                         return;
                     }
                     HttpRuntime.Cache[cacheid + "-state"] = @"['error', '扩展名只允许为xls的excel文件']";
@@ -852,7 +860,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 }
 
                 Thread.Sleep(500);
-                context.Response.BinaryWrite(WriteToStream().GetBuffer());
+                context.Response.BinaryWrite(WriteToStream().ToArray());
                 //Cache中设置状态
                 HttpRuntime.Cache[cacheid + "-state"] = @"['done', '导出成功']";
             }
