@@ -97,6 +97,7 @@ namespace Tests
             HttpClient teacher = web.NewClient();
             Assert.Equal("0", WebFixture.Login(teacher, code, "123456", 32));
             Assert.Equal(200, (int)teacher.GetAsync("/Pages/DefaultToTeacher.aspx").Result.StatusCode);
+            Assert.Contains("data-clid=\"" + clid + "\"", teacher.GetStringAsync("/Pages/HeadTcList.aspx?cgrade=G1").Result);
 
             string cstid = Convert.ToString(web.Sql("select cstid from [tab_class.subject.teacher] where clid='" + clid + "'"));
             Assert.Equal("0", WebFixture.Post(admin, "/Pages/HttpHandler/CstList.ashx", "action", "delete", "data", cstid));

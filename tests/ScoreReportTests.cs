@@ -307,6 +307,7 @@ namespace Tests
         public void AGradeMasterSeesOnlyTheExamsGradesAndClassesOfTheirGrade()
         {
             Exam own = Arrange(2025), other = Arrange(2026);
+            web.Sql(string.Format("update tab_exam set exname='{0} & 期末' where exid='{1}'", own.Exname, own.Exid));
             string code = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
             web.Sql(string.Format(@"insert into tab_teacher (tccode, tcname) values ('{0}', '年级组长');
                 insert into tab_users (userid, usercode, password, islockedout) values ('{0}', '{0}', '{1}', 1);
@@ -314,11 +315,12 @@ namespace Tests
             HttpClient client = web.NewClient();
             Assert.Equal("0", WebFixture.Login(client, code, "123456", 4));
 
-            foreach (string list in new[] { "ClassScoreList", "ComplexScoreList", "QuickReports/SiDistributionReport" })
+            foreach (string list in new[] { "ClassScoreList", "ComplexScoreList", "QuickReports/SiDistributionReport", "QuickReports/AvgratioScoreReport", "QuickReports/LevelScoreReport" })
             {
                 string page = Page(client, "/Pages/" + list + ".aspx");
                 Assert.Contains(own.Exid, page);
                 Assert.DoesNotContain(other.Exid, page);
+                Assert.Contains(">" + own.Exname + " &amp; 期末(期中考试-理科)</option>", page);
             }
             string term = client.GetStringAsync("/Pages/ClassAcademicTermScoreReport.aspx?cgrade=2025").Result;
             Assert.Contains("<option value='2025' >", term);

@@ -61,6 +61,10 @@ namespace Tests
                 Assert.Equal("0", WebFixture.Post(client, Url, "action", "edit", "ayid", ayid, "ayname", year + "学年（改）", "iscurrent", "1"));
                 Assert.Contains(year + "学年（改） 上学期", client.GetStringAsync("/Pages/AmysqlTag.aspx").Result);
                 Assert.Contains("'" + year + "学年（改）', '上学期', '1']", WebFixture.Post(client, Url, "action", "getpaged", "pageIndex", "1", "pageSize", "100"));
+                // With no year current, the head teacher page still opens (the edit empties the cached year).
+                Assert.Equal("0", WebFixture.Post(client, Url, "action", "edit", "ayid", ayid, "ayname", year + "学年（改）", "iscurrent", "1"));
+                web.Sql("update tab_academicyear set iscurrent=0");
+                Assert.Equal(200, (int)client.GetAsync("/Pages/HeadTcList.aspx?cgrade=G1").Result.StatusCode);
             }
             finally
             {

@@ -21,7 +21,7 @@ namespace ExameAnalysis.BasePage
                 AyInfo ayinfo= (AyInfo)HttpRuntime.Cache["AyInfo"];
                 if (ayinfo == null) {
                     ayinfo = AyBLL.Instance.GetCurrentAyinfo();
-                    HttpRuntime.Cache["AyInfo"] = ayinfo;
+                    if (ayinfo != null) HttpRuntime.Cache["AyInfo"] = ayinfo;
                 }
                 return ayinfo;
             }

@@ -71,7 +71,7 @@ namespace ExameAnalysis.Pages
                     StringBuilder tempBuilder = new StringBuilder("");
                     foreach (ClassInfo cls in clsList)
                     {
-                        tempBuilder.AppendFormat("<option value='{0}'>{1}({2}|{3})</option>", cls.Clid, cls.Clname, cls.Major, cls.Ctinfo.Ctname);
+                        tempBuilder.AppendFormat("<option value='{0}'>{1}({2}|{3})</option>", cls.Clid, HttpUtility.HtmlEncode(cls.Clname), HttpUtility.HtmlEncode(cls.Major), HttpUtility.HtmlEncode(cls.Ctinfo.Ctname));
                     }
                     this.ClassOpt = tempBuilder.ToString();
                 }

@@ -104,7 +104,7 @@ namespace ExameAnalysis.Pages
                 #endregion
                 foreach (ExamInfo exam in exams)
                 {
-                    sb.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", exam.Exid, exam.Exname, exam.Extype, exam.Major, exam.Grade);
+                    sb.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", exam.Exid, HttpUtility.HtmlEncode(exam.Exname), HttpUtility.HtmlEncode(exam.Extype), HttpUtility.HtmlEncode(exam.Major), exam.Grade);
                 }
                 this.ExamOpts = sb.ToString();
             }

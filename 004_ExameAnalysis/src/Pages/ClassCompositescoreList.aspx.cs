@@ -109,7 +109,7 @@ namespace ExameAnalysis.Pages
                 }
                 foreach (ExamInfo item in examIL)
                 {
-                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", item.Exid, item.Exname,item.Extype,item.Major,item.Grade);
+                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", item.Exid, HttpUtility.HtmlEncode(item.Exname),HttpUtility.HtmlEncode(item.Extype),HttpUtility.HtmlEncode(item.Major),item.Grade);
                 }
                
                 ExamOpts = sb.ToString();

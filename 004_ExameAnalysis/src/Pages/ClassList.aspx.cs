@@ -58,7 +58,7 @@ namespace ExameAnalysis.Pages
 
                     foreach (CtInfo item in ctList)
                     {
-                        sb.AppendFormat("<option value='{0}'>{1}</option>", item.Ctid, item.Ctname);
+                        sb.AppendFormat("<option value='{0}'>{1}</option>", item.Ctid, HttpUtility.HtmlEncode(item.Ctname));
                     }
 
                     CtOptions = sb.ToString();
@@ -69,7 +69,7 @@ namespace ExameAnalysis.Pages
                     StringBuilder sbT = new StringBuilder("");
                     foreach (TcInfo itemT in tcList)
                     {
-                        sbT.AppendFormat("<option value='{0}'>({1}){2}</option>", itemT.Tcid, itemT.Tccode, itemT.Tcname);
+                        sbT.AppendFormat("<option value='{0}'>({1}){2}</option>", itemT.Tcid, HttpUtility.HtmlEncode(itemT.Tccode), HttpUtility.HtmlEncode(itemT.Tcname));
                     }
                     TcOpt = sbT.ToString();
 

@@ -105,7 +105,7 @@ namespace ExameAnalysis.Pages
 
                 foreach (ExamInfo exam in exams)
                 {
-                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", exam.Exid, exam.Exname, exam.Extype, exam.Major, exam.Grade);
+                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", exam.Exid, HttpUtility.HtmlEncode(exam.Exname), HttpUtility.HtmlEncode(exam.Extype), HttpUtility.HtmlEncode(exam.Major), exam.Grade);
                 }
                 this.ExamOpts = sb.ToString();
             }

@@ -67,7 +67,7 @@ namespace ExameAnalysis.Pages
                 StringBuilder tempBuilder = new StringBuilder("");
                 foreach (var item in subList)
                 {
-                    tempBuilder.AppendFormat(item.Subname + ",");
+                    tempBuilder.Append(HttpUtility.HtmlEncode(item.Subname) + ",");
                 }
                 if (subList.Count > 0)
                 {

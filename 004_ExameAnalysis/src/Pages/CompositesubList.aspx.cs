@@ -35,7 +35,7 @@ namespace ExameAnalysis.Pages
                 StringBuilder sb = new StringBuilder("");
                 foreach (var item in subList)
                 {
-                    sb.AppendFormat("<label><input type='checkbox' name='subject' value='{0}|{1}|{2}' />{2}</label>", item.Subid, item.Fullscore, item.Subname);
+                    sb.AppendFormat("<label><input type='checkbox' name='subject' value='{0}|{1}|{2}' />{2}</label>", item.Subid, item.Fullscore, System.Web.HttpUtility.HtmlEncode(item.Subname));
                 }
                 this.Chkboxes = sb.ToString();
             }
@@ -49,7 +49,7 @@ namespace ExameAnalysis.Pages
                 StringBuilder sb = new StringBuilder("");
                 foreach (var item in sublist)
                 {
-                    sb.AppendFormat(item.Subname + ",");
+                    sb.Append(System.Web.HttpUtility.HtmlEncode(item.Subname) + ",");
                 }
                 if (sublist.Count > 0)
                 {

@@ -29,7 +29,7 @@ namespace ExameAnalysis.Pages
         {
             if (!IsPostBack)
             {
-                Ayname = this.Ayinfo.Ayname;
+                Ayname = HttpUtility.HtmlEncode(this.Ayinfo.Ayname);
 
                 Clname = Request.QueryString["clname"];
                 Grname = Request.QueryString["grname"];
@@ -53,7 +53,7 @@ namespace ExameAnalysis.Pages
                 var tempBuilder = new StringBuilder("");
                 foreach (var sub in subList)
                 {
-                    tempBuilder.AppendFormat("<option value='{0}'>{1}</option>", sub.Subid, sub.Subname);
+                    tempBuilder.AppendFormat("<option value='{0}'>{1}</option>", sub.Subid, HttpUtility.HtmlEncode(sub.Subname));
                 }
                 this.SubOpt = tempBuilder.ToString();
 
@@ -62,7 +62,7 @@ namespace ExameAnalysis.Pages
                 tempBuilder = new StringBuilder("");
                 foreach (var tc in tcList)
                 {
-                    tempBuilder.AppendFormat("<option value='{0}'>({1}){2}</option>", tc.Tcid, tc.Tccode, tc.Tcname);
+                    tempBuilder.AppendFormat("<option value='{0}'>({1}){2}</option>", tc.Tcid, HttpUtility.HtmlEncode(tc.Tccode), HttpUtility.HtmlEncode(tc.Tcname));
                 }
                 this.TcOpt = tempBuilder.ToString();
 

@@ -121,7 +121,7 @@ namespace ExameAnalysis.Pages
                 foreach (ExamInfo exam in examList)
                 {
                     tempBuilder.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>",
-                        exam.Exid, exam.Exname, exam.Extype, exam.Major, exam.Grade);
+                        exam.Exid, HttpUtility.HtmlEncode(exam.Exname), HttpUtility.HtmlEncode(exam.Extype), HttpUtility.HtmlEncode(exam.Major), exam.Grade);
                 }
                 this.ExamOpts = tempBuilder.ToString();
             }

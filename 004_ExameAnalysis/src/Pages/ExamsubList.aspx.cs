@@ -77,7 +77,7 @@ namespace ExameAnalysis.Pages
                 StringBuilder subOpts = new StringBuilder("");
                 foreach (SubInfo subinfo in subList)
                 {
-                    subOpts.AppendFormat("<option title='{0}' value='{1}'>{2}</option>",subinfo.Fullscore,subinfo.Subid,subinfo.Subname);
+                    subOpts.AppendFormat("<option title='{0}' value='{1}'>{2}</option>",subinfo.Fullscore,subinfo.Subid,HttpUtility.HtmlEncode(subinfo.Subname));
                 }
                 this.SubOpts = subOpts.ToString();
             }

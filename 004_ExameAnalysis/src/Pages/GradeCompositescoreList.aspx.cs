@@ -124,7 +124,7 @@ namespace ExameAnalysis.Pages
 
                 foreach (ExamInfo ex in examlist)
                 {
-                    sbf.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", ex.Exid, ex.Exname, ex.Extype,ex.Major,ex.Grade);
+                    sbf.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", ex.Exid, HttpUtility.HtmlEncode(ex.Exname), HttpUtility.HtmlEncode(ex.Extype),HttpUtility.HtmlEncode(ex.Major),ex.Grade);
                 }
                 this.ExamOpts = sbf.ToString();
             }

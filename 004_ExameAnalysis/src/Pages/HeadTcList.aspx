@@ -35,7 +35,7 @@
             rows.forEach(function (tr) { tr.style.display = $('ctfilter').value == '' || $('ctfilter').value == tr.getAttribute('data-ctid') ? '' : 'none'; });
         }
         function save(tr) {
-            postForm('/Pages/HttpHandler/ClassList.ashx', { action: 'edit', ayid: '<%= Ayinfo.Ayid %>', year: '<%= Year %>', clid: tr.getAttribute('data-clid'),
+            postForm('/Pages/HttpHandler/ClassList.ashx', { action: 'edit', ayid: '<%= Ayinfo == null ? Guid.Empty : Ayinfo.Ayid %>', year: '<%= Year %>', clid: tr.getAttribute('data-clid'),
                 clname: tr.getAttribute('data-clname'), ctid: tr.getAttribute('data-ctid'), seq: tr.getAttribute('data-seq'),
                 tcid: tr.getElementsByTagName('select')[0].value }, function (text) {
                 $('msg').innerHTML = text == '0' ? '已保存' : '保存失败';

@@ -41,7 +41,7 @@ namespace ExameAnalysis.Pages
                 }
 
                 IList<ClassInfo> clsList = new List<ClassInfo>();
-                ClBLL.Instance.GetList(ref clsList, Year, this.Ayinfo.Ayid);
+                ClBLL.Instance.GetList(ref clsList, Year, this.Ayinfo == null ? Guid.Empty : this.Ayinfo.Ayid);
 
                 #region 班级权限控制
                 IList<ClassInfo> clslist_accroot = new List<ClassInfo>();
@@ -57,13 +57,24 @@ namespace ExameAnalysis.Pages
                     }
                     clsList = clslist_accroot;
                 }
-                else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster) || acc.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
+                else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                 {
                     foreach (GradeSubjectMasterInfo gradesubinfo in acc.Permissioninfo.GradeSubjectMasterList)
                     {
                         foreach (ClassInfo classinfo in clsList)
                         {
                             if (classinfo.Year.Equals(gradesubinfo.Grade)) clslist_accroot.Add(classinfo);
+                        }
+                    }
+                    clsList = clslist_accroot;
+                }
+                else if (acc.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
+                {
+                    foreach (NormalTeacher ntinfo in acc.Permissioninfo.NormalTeacherList)
+                    {
+                        foreach (ClassInfo classinfo in clsList)
+                        {
+                            if (classinfo.Year.Equals(ntinfo.Grade) && !clslist_accroot.Contains(classinfo)) clslist_accroot.Add(classinfo);
                         }
                     }
                     clsList = clslist_accroot;
@@ -90,7 +101,7 @@ namespace ExameAnalysis.Pages
                 StringBuilder sb = new StringBuilder("");
                 foreach (CtInfo ctInfo in ctList)
                 {
-                    sb.AppendFormat("<option value='{0}'>{1}</option>", ctInfo.Ctid, ctInfo.Ctname);
+                    sb.AppendFormat("<option value='{0}'>{1}</option>", ctInfo.Ctid, HttpUtility.HtmlEncode(ctInfo.Ctname));
                 }
                 this.CtOptions = sb.ToString();
             }

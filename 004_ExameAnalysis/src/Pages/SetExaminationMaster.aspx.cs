@@ -20,7 +20,7 @@ namespace ExameAnalysis.Pages
                 {
                     foreach (var item in list)
                     {
-                        SchoolMasterOpts = SchoolMasterOpts + "<option value='" + item.UserCode + "' >(" + item.UserCode + ")" + item.UserName + "</option>";
+                        SchoolMasterOpts = SchoolMasterOpts + "<option value='" + HttpUtility.HtmlEncode(item.UserCode) + "' >(" + HttpUtility.HtmlEncode(item.UserCode) + ")" + HttpUtility.HtmlEncode(item.UserName) + "</option>";
                     }
                 }
             }

@@ -43,7 +43,7 @@ namespace ExameAnalysis.Pages
                 {
                     foreach (SubInfo subInfo in subInfoList)
                     {
-                        SubOptions += "<option value='" + subInfo.Subid + "' >" + subInfo.Subname + "</option>";
+                        SubOptions += "<option value='" + subInfo.Subid + "' >" + HttpUtility.HtmlEncode(subInfo.Subname) + "</option>";
                     }
                 }
             }

@@ -63,7 +63,7 @@ namespace ExameAnalysis.Pages
                     foreach (ClassInfo cl in clist)
                     {
                         htmlopt.AppendFormat("<option value='{0}'>{1}({2}|{3})</option>",
-                                                         cl.Clid, cl.Clname, cl.Major, cl.Ctinfo.Ctname);
+                                                         cl.Clid, HttpUtility.HtmlEncode(cl.Clname), HttpUtility.HtmlEncode(cl.Major), HttpUtility.HtmlEncode(cl.Ctinfo.Ctname));
                     }
                     ClassOpt = htmlopt.ToString();
                 }

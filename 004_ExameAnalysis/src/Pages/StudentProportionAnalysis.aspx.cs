@@ -91,7 +91,7 @@ namespace ExameAnalysis.Pages
                 }
                 foreach (var item in examList)
                 {
-                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", item.Exid, item.Exname, item.Extype, item.Major, item.Grade);
+                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>", item.Exid, System.Web.HttpUtility.HtmlEncode(item.Exname), System.Web.HttpUtility.HtmlEncode(item.Extype), System.Web.HttpUtility.HtmlEncode(item.Major), item.Grade);
                 }
 
                 ExamOpts = sb.ToString();

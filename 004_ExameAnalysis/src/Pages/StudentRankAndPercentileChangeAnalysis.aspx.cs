@@ -110,7 +110,7 @@ namespace ExameAnalysis.Pages
                 foreach (ExamInfo ex in exList)
                 {
                     htmlopt.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>",
-                                                    ex.Exid, ex.Exname, ex.Extype, ex.Major, ex.Grade);
+                                                    ex.Exid, HttpUtility.HtmlEncode(ex.Exname), HttpUtility.HtmlEncode(ex.Extype), HttpUtility.HtmlEncode(ex.Major), ex.Grade);
                 }
                 ExamOpts = htmlopt.ToString();
             }

@@ -32,7 +32,7 @@ namespace ExameAnalysis.Pages
                 StringBuilder sb = new StringBuilder("");
                 foreach (ExamInfo exam in exams)
                 {
-                    sb.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", exam.Exid, exam.Exname, exam.Extype, exam.Major, exam.Grade);
+                    sb.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", exam.Exid, HttpUtility.HtmlEncode(exam.Exname), HttpUtility.HtmlEncode(exam.Extype), HttpUtility.HtmlEncode(exam.Major), exam.Grade);
                 }
                 this.ExamOpts = sb.ToString();
             }
@@ -44,7 +44,7 @@ namespace ExameAnalysis.Pages
             if (StuBLL.Instance.GetStudentByCode(this.Accountinfo.Userinfo.UserCode, ref stu)) 
             {
                 StringBuilder sb = new StringBuilder("");
-                sb.AppendFormat("<option value='{0}'>({1}){2}</option>", stu.Stid, stu.Stcode, stu.Stname);
+                sb.AppendFormat("<option value='{0}'>({1}){2}</option>", stu.Stid, HttpUtility.HtmlEncode(stu.Stcode), HttpUtility.HtmlEncode(stu.Stname));
                 this.StidOpts = sb.ToString();
             }
         }

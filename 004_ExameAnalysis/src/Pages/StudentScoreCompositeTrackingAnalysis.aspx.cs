@@ -31,7 +31,7 @@ namespace ExameAnalysis.Pages
                 StringBuilder sb = new StringBuilder("");
                 foreach (ExamInfo item in examIL)
                 {
-                    sb.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", item.Exid, item.Exname,item.Extype,item.Major,item.Grade);
+                    sb.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", item.Exid, HttpUtility.HtmlEncode(item.Exname),HttpUtility.HtmlEncode(item.Extype),HttpUtility.HtmlEncode(item.Major),item.Grade);
                 }
                
                 ExamOpts = sb.ToString();
@@ -44,7 +44,7 @@ namespace ExameAnalysis.Pages
             if (StuBLL.Instance.GetStudentByCode(Accountinfo.Userinfo.UserCode,ref stu))
             {
                 StringBuilder sb = new StringBuilder("");
-                sb.AppendFormat("<option value='{0}'>({1}){2}</option>", stu.Stid,stu.Stcode,stu.Stname);              
+                sb.AppendFormat("<option value='{0}'>({1}){2}</option>", stu.Stid,HttpUtility.HtmlEncode(stu.Stcode),HttpUtility.HtmlEncode(stu.Stname));              
                 StidOpts = sb.ToString();
             }
         }

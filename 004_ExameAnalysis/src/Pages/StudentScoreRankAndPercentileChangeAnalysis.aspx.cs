@@ -39,7 +39,7 @@ namespace ExameAnalysis.Pages
                 foreach (ExamInfo exam in examList)
                 {
                     tempBuilder.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>",
-                        exam.Exid, exam.Exname, exam.Extype, exam.Major, exam.Grade);
+                        exam.Exid, HttpUtility.HtmlEncode(exam.Exname), HttpUtility.HtmlEncode(exam.Extype), HttpUtility.HtmlEncode(exam.Major), exam.Grade);
                 }
                 this.ExamOpts = tempBuilder.ToString();
             }
@@ -55,7 +55,7 @@ namespace ExameAnalysis.Pages
             if (BLL.StuBLL.Instance.GetStudentByCode(this.Accountinfo.Userinfo.UserCode, ref student))
             {
                 StringBuilder tempBuilder = new StringBuilder("");
-                tempBuilder.AppendFormat("<option value='{0}'>({1}){2}</option>", student.Stid, student.Stcode, student.Stname);
+                tempBuilder.AppendFormat("<option value='{0}'>({1}){2}</option>", student.Stid, HttpUtility.HtmlEncode(student.Stcode), HttpUtility.HtmlEncode(student.Stname));
                 this.StidOpts = tempBuilder.ToString();
             }
         }

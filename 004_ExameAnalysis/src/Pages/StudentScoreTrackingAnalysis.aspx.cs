@@ -44,7 +44,7 @@ namespace ExameAnalysis.Pages
                 StringBuilder examOpts = new StringBuilder("");
                 foreach (ExamInfo exam in exAinfoList)
                 {
-                    examOpts.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", exam.Exid, exam.Exname, exam.Extype, exam.Major, exam.Grade);
+                    examOpts.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", exam.Exid, HttpUtility.HtmlEncode(exam.Exname), HttpUtility.HtmlEncode(exam.Extype), HttpUtility.HtmlEncode(exam.Major), exam.Grade);
                 }
                 this.ExamOpts = examOpts.ToString();
             }
@@ -60,7 +60,7 @@ namespace ExameAnalysis.Pages
             if (StuBLL.Instance.GetStudentByCode(Accountinfo.Userinfo.UserCode, ref stuinfo))
             {
                 StringBuilder stuOpts = new StringBuilder("");
-                stuOpts.AppendFormat("<option value='{0}'>({1}){2}</option>", stuinfo.Stid, stuinfo.Stcode, stuinfo.Stname);
+                stuOpts.AppendFormat("<option value='{0}'>({1}){2}</option>", stuinfo.Stid, HttpUtility.HtmlEncode(stuinfo.Stcode), HttpUtility.HtmlEncode(stuinfo.Stname));
                 this.StidOpts = stuOpts.ToString();
             }
         }

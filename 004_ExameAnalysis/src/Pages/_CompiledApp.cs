@@ -158,7 +158,7 @@ namespace ExameAnalysis.Pages {
                 }
                 foreach (Entity.ExamInfo pair in exlist)
                 {
-                    sb.AppendFormat("<option value=\'{0}\'>{1}({2}-{3})</option>", pair.Exid, pair.Exname, pair.Extype, pair.Major, pair.Grade);
+                    sb.AppendFormat("<option value=\'{0}\'>{1}({2}-{3})</option>", pair.Exid, System.Web.HttpUtility.HtmlEncode(pair.Exname), System.Web.HttpUtility.HtmlEncode(pair.Extype), System.Web.HttpUtility.HtmlEncode(pair.Major), pair.Grade);
                 }
                 this.ExamOpts = sb.ToString();
             }
@@ -518,7 +518,7 @@ namespace ExameAnalysis.Pages {
                     foreach (Entity.AyInfo info in ayinfos)
                     {
                         this.ReferenceOpts = ((((this.ReferenceOpts + "<option value=\'") 
-                                    + (info.Ayid + ("\'>" + (info.Ayname + (info.Ayterm + "</option>")))))));
+                                    + (info.Ayid + ("\'>" + (System.Web.HttpUtility.HtmlEncode(info.Ayname) + (System.Web.HttpUtility.HtmlEncode(info.Ayterm) + "</option>")))))));
                     }
                 }
             }
@@ -703,7 +703,7 @@ namespace ExameAnalysis.Pages {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder("");
                 foreach (Entity.ExamInfo pair in exlist)
                 {
-                    sb.AppendFormat("<option value=\'{0}|{3}|{4}\'>{1}({2}-{3})</option>", pair.Exid, pair.Exname, pair.Extype, pair.Major, pair.Grade);
+                    sb.AppendFormat("<option value=\'{0}|{3}|{4}\'>{1}({2}-{3})</option>", pair.Exid, System.Web.HttpUtility.HtmlEncode(pair.Exname), System.Web.HttpUtility.HtmlEncode(pair.Extype), System.Web.HttpUtility.HtmlEncode(pair.Major), pair.Grade);
                 }
                 this.ExamOpts = sb.ToString();
             }
@@ -721,7 +721,7 @@ namespace ExameAnalysis.Pages {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder("");
                 foreach (Entity.ClassInfo pair in classlist)
                 {
-                    sb.AppendFormat("<label><input type=\'checkbox\' name=\'chkClass\' checked=\'checked\' value=\'{0}\' />{1}({2}|{3})</label>", pair.Clid, pair.Clname, pair.Ctinfo.Ctname, pair.Major);
+                    sb.AppendFormat("<label><input type=\'checkbox\' name=\'chkClass\' checked=\'checked\' value=\'{0}\' />{1}({2}|{3})</label>", pair.Clid, System.Web.HttpUtility.HtmlEncode(pair.Clname), System.Web.HttpUtility.HtmlEncode(pair.Ctinfo.Ctname), System.Web.HttpUtility.HtmlEncode(pair.Major));
                 }
                 this.ClassOpts = sb.ToString();
             }
@@ -851,7 +851,7 @@ namespace ExameAnalysis.Pages.QuickReports {
                 }
                 foreach (Entity.ExamInfo pair in exlist)
                 {
-                    sb.AppendFormat("<option value=\'{0}|{3}|{4}\'>{1}({2}-{3})</option>", pair.Exid, pair.Exname, pair.Extype, pair.Major, pair.Grade);
+                    sb.AppendFormat("<option value=\'{0}|{3}|{4}\'>{1}({2}-{3})</option>", pair.Exid, System.Web.HttpUtility.HtmlEncode(pair.Exname), System.Web.HttpUtility.HtmlEncode(pair.Extype), System.Web.HttpUtility.HtmlEncode(pair.Major), pair.Grade);
                 }
                 this.ExamOpts = sb.ToString();
             }
@@ -1088,9 +1088,9 @@ namespace ExameAnalysis.Pages {
                     foreach (Entity.SchoolMasterInfo info in smList)
                     {
                         this.SchoolMasterOpts = (this.SchoolMasterOpts + ("<option value=\'" 
-                                    + (info.UserCode + ("\' >(" 
-                                        + (info.UserCode + (")" 
-                                            + (info.UserName + "</option>")))))));
+                                    + (System.Web.HttpUtility.HtmlEncode(info.UserCode) + ("\' >(" 
+                                        + (System.Web.HttpUtility.HtmlEncode(info.UserCode) + (")" 
+                                            + (System.Web.HttpUtility.HtmlEncode(info.UserName) + "</option>")))))));
                     }
                 }
             }
@@ -1183,7 +1183,7 @@ namespace ExameAnalysis.Pages {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder("");
                 foreach (Entity.ExamInfo pair in exlist)
                 {
-                    sb.AppendFormat("<option value=\'{0}|{3}|{4}\'>{1}({2}-{3})</option>", pair.Exid, pair.Exname, pair.Extype, pair.Major, pair.Grade);
+                    sb.AppendFormat("<option value=\'{0}|{3}|{4}\'>{1}({2}-{3})</option>", pair.Exid, System.Web.HttpUtility.HtmlEncode(pair.Exname), System.Web.HttpUtility.HtmlEncode(pair.Extype), System.Web.HttpUtility.HtmlEncode(pair.Major), pair.Grade);
                 }
                 this.ExamOpts = sb.ToString();
             }
@@ -1313,7 +1313,7 @@ namespace ExameAnalysis.Pages.QuickReports {
                 }
                 foreach (Entity.ExamInfo pair in exlist)
                 {
-                    sb.AppendFormat("<option value=\'{0}|{3}|{4}\'>{1}({2}-{3})</option>", pair.Exid, pair.Exname, pair.Extype, pair.Major, pair.Grade);
+                    sb.AppendFormat("<option value=\'{0}|{3}|{4}\'>{1}({2}-{3})</option>", pair.Exid, System.Web.HttpUtility.HtmlEncode(pair.Exname), System.Web.HttpUtility.HtmlEncode(pair.Extype), System.Web.HttpUtility.HtmlEncode(pair.Major), pair.Grade);
                 }
                 this.ExamOpts = sb.ToString();
             }

@@ -19,7 +19,7 @@ namespace ExameAnalysis.Pages.IframePages
             if (!this.Page.IsPostBack)
             {
                 this.Ayyear = this.Ayinfo.Ayyear;
-                this.Ayname = this.Ayinfo.Ayname;
+                this.Ayname = HttpUtility.HtmlEncode(this.Ayinfo.Ayname);
                 this.Clname = this.Context.Request.QueryString["clname"];
                 this.Clid = this.Context.Request.QueryString["clid"];
                 this.Grname = this.Context.Request.QueryString["grname"];

@@ -3,7 +3,7 @@
 <html>
 <head id="Head1" runat="server"><meta charset="utf-8" /><title>导出学生名单</title><script src="/Scripts/common.js"></script></head>
 <body>
-    <b><%= Examinfo.Exname %>：<%= Target == "TakeinExam" ? "参考学生（含考场号、坐位号、考生号）" : "未参考学生" %></b>
+    <b><%= HttpUtility.HtmlEncode(Examinfo.Exname) %>：<%= Target == "TakeinExam" ? "参考学生（含考场号、坐位号、考生号）" : "未参考学生" %></b>
     <form method="post" action="/Pages/HttpHandler/Excel/DealExcel.ashx" target="sink" onsubmit="return start()">
         <input type="hidden" name="action" value="ExportTakeinExamStudentReport" /><input type="hidden" name="cacheid" id="cacheid" />
         <input type="hidden" name="exid" value="<%= Examinfo.Exid %>" /><input type="hidden" name="clid" value="<%= Clid %>" /><input type="hidden" name="target" value="<%= Target %>" />

@@ -108,7 +108,7 @@ namespace ExameAnalysis.Pages.QuickReports
 
                 foreach (ExamInfo item in examList)
                 {
-                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>",item.Exid,item.Exname,item.Extype,item.Major,item.Grade);
+                    sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>",item.Exid,HttpUtility.HtmlEncode(item.Exname),HttpUtility.HtmlEncode(item.Extype),HttpUtility.HtmlEncode(item.Major),item.Grade);
                 }
 
                 ExamOpts = sb.ToString();
