@@ -34,8 +34,8 @@ namespace Entity
         
         public string Edulevel
         {
-            get { return eduleval; }
-            set { eduleval = value; }
+            get { return edulevel; }
+            set { edulevel = value; }
         }
 
         public string Remark
@@ -63,7 +63,7 @@ namespace Entity
         private string tccode;
         private string tcname;
         private DateTime? birthday;
-        private string eduleval;
+        private string edulevel;
         private string remark;
         private int? seq;
         private int status;
