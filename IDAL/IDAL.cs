@@ -8,7 +8,7 @@ namespace IDAL
     public interface IAccountDAL
     {
         bool CheckLogin(Guid ayid, ref AccountInfo accountInfo, RoleTypeEnum roleType, string userid, string password, out int errorcode);
-        bool ChangePassword(string userid, string sourcePassword, string password, RoleTypeEnum roleTpe, out int errorcode);
+        bool ChangePassword(string userid, string sourcePassword, string password, RoleTypeEnum roleType, out int errorcode);
     }
 
     public interface IAyDAL
@@ -28,7 +28,7 @@ namespace IDAL
         string GetClassNameById(Guid clid);
         bool Edit(Guid ayid, Guid tcid, ClassInfo clInfo, out int errorcode);
         bool GetList(ref IList<ClassInfo> list, int year, Guid ayid);
-        bool GetListByExid(ExamInfo examInfo, ref IList<ClassInfo> list1, ref IList<ClassInfo> list2, out int errorcode);
+        bool GetListByExid(ExamInfo examInfo, ref IList<ClassInfo> unjoinedList, ref IList<ClassInfo> joinedList, out int errorcode);
         bool GetListByExids(Guid[] exidArr, ref IList<ClassInfo> list, out int errorcode);
         ClassInfo GetClassByStcode(string stcode, out int errorcode);
         bool GetAllClassByStcode(string stcode, ref IList<ClassInfo> list, out int errorcode);
@@ -68,7 +68,7 @@ namespace IDAL
         bool GetExamById(Guid exid, ref ExamInfo examInfo);
         bool GetPagedExam(ref IList<ExamInfo> list, int pageIndex, int pageSize, out int recordCount, string exname, Guid ayid, int? grade);
         bool AddClassesByExid(Guid exid, Guid[] clidArr, out int errorcode);
-        bool GetStudentsByExid(Guid exid, string clid, ref IList<ExamstuInfo> list1, ref IList<ExamstuInfo> list2, out int errorcode);
+        bool GetStudentsByExid(Guid exid, string clid, ref IList<ExamstuInfo> joinedList, ref IList<ExamstuInfo> quitList, out int errorcode);
         bool InitExamstudents(Guid exid, out int errorcode);
         bool DeleteAllExamstuByExid(Guid exid, out int errorcode);
         bool QuitExam(Guid exid, string[] stidArr, out int errorcode);
@@ -176,7 +176,7 @@ namespace IDAL
         bool Edit(SubInfo subInfo, out int errorcode);
         bool GetPagedList(ref IList<SubInfo> list, int pageIndex, int pageSize, out int recordCount);
         bool GetAllList(ref IList<SubInfo> list, out int recordCount);
-        bool GetSubByExid(ref IList<SubInfo> list, Guid exid, bool flag);
+        bool GetSubByExid(ref IList<SubInfo> list, Guid exid, bool excluded);
         bool GetSubByExids(ref IList<SubInfo> list, Guid[] exidArr);
         bool GetCompositesubByExid(ref IList<SubInfo> list, Guid exid);
         SubInfo GetSubById(Guid subid);
@@ -200,7 +200,7 @@ namespace IDAL
         bool GetCurrentGradeMasterList(ref IList<GradeMasterInfo> list, Guid ayid, int grade);
         bool SaveGradeSubjectMasterSettings(string[] gradesubjectmasters, Guid ayid, int grade, Guid subid, out int errorcode);
         bool GetCurrentGradeSubjectMasterList(ref IList<GradeSubjectMasterInfo> list, Guid ayid, int grade, Guid subid);
-        bool SaveExaminationMasterSettings(string[] schoolmasters, Guid ayid, out int errorcode);
+        bool SaveExaminationMasterSettings(string[] examinationmasters, Guid ayid, out int errorcode);
         bool GetCurrentExaminationMasterList(ref IList<SchoolMasterInfo> list, Guid ayid);
         bool GenerateBatchAccount(int generatetype, string preaccount, string[] tccodeArr);
         bool ResetPassword(string[] usercodeArr);

@@ -52,9 +52,9 @@ namespace BLL
         /// <summary>
         /// The passwords are not checked here; empty or null strings reach the data layer as given.
         /// </summary>
-        public bool ChangePassword(string userid, string sourcePassword, string password, RoleTypeEnum roleTpe, out int errorcode)
+        public bool ChangePassword(string userid, string sourcePassword, string password, RoleTypeEnum roleType, out int errorcode)
         {
-            return dal.ChangePassword(userid, sourcePassword, password, roleTpe, out errorcode);
+            return dal.ChangePassword(userid, sourcePassword, password, roleType, out errorcode);
         }
 
     

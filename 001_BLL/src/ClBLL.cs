@@ -68,9 +68,9 @@ namespace BLL
             return dal.GetList(ref list, year, ayid);
         }
 
-        public bool GetListByExid(ExamInfo examInfo, ref IList<ClassInfo> list1, ref IList<ClassInfo> list2, out int errorcode) 
+        public bool GetListByExid(ExamInfo examInfo, ref IList<ClassInfo> unjoinedList, ref IList<ClassInfo> joinedList, out int errorcode) 
         {
-            return dal.GetListByExid(examInfo,ref list1,ref list2,out errorcode);
+            return dal.GetListByExid(examInfo,ref unjoinedList,ref joinedList,out errorcode);
         }
 
         /// <summary>

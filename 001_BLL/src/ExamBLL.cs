@@ -96,9 +96,9 @@ namespace BLL
         /// Both ref lists are filled or replaced by the data layer. This layer does not merge or
         /// check them.
         /// </summary>
-        public bool GetStudentsByExid(Guid exid, string clid, ref IList<ExamstuInfo> list1, ref IList<ExamstuInfo> list2, out int errorcode) 
+        public bool GetStudentsByExid(Guid exid, string clid, ref IList<ExamstuInfo> joinedList, ref IList<ExamstuInfo> quitList, out int errorcode) 
         {
-            return dal.GetStudentsByExid(exid, clid, ref list1, ref list2, out errorcode);
+            return dal.GetStudentsByExid(exid, clid, ref joinedList, ref quitList, out errorcode);
         }
 
         public bool InitExamstudents(Guid exid, out int errorcode) 

@@ -65,11 +65,11 @@ namespace BLL
         }
 
         /// <summary>
-        /// The meaning of flag is left to the data layer; it is passed on unchanged.
+        /// The meaning of excluded is left to the data layer; it is passed on unchanged.
         /// </summary>
-        public bool GetSubByExid(ref IList<SubInfo> list, Guid exid, bool flag)
+        public bool GetSubByExid(ref IList<SubInfo> list, Guid exid, bool excluded)
         {
-            return dal.GetSubByExid(ref list, exid, flag);
+            return dal.GetSubByExid(ref list, exid, excluded);
         }
 
         public bool GetSubByExids(ref IList<SubInfo> list, Guid[] exidArr)

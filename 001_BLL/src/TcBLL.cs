@@ -135,9 +135,9 @@ namespace BLL
         /// The matching Get method returns SchoolMasterInfo items, the same type used for school
         /// masters.
         /// </summary>
-        public bool SaveExaminationMasterSettings(string[] schoolmasters, Guid ayid, out int errorcode)
+        public bool SaveExaminationMasterSettings(string[] examinationmasters, Guid ayid, out int errorcode)
         {
-            return dal.SaveExaminationMasterSettings(schoolmasters, ayid, out errorcode);
+            return dal.SaveExaminationMasterSettings(examinationmasters, ayid, out errorcode);
         }
 
         public bool GetCurrentExaminationMasterList(ref IList<SchoolMasterInfo> list, Guid ayid)

@@ -786,21 +786,21 @@ namespace SQLServerDAL
         }
         #endregion
 
-        #region ChangePassword + bool ChangePassword(string userid, string sourcePassword, string password, RoleTypeEnum roleTpe, out int errorcode)
+        #region ChangePassword + bool ChangePassword(string userid, string sourcePassword, string password, RoleTypeEnum roleType, out int errorcode)
         /// <summary>
         /// 修改登录账户的密码
         /// </summary>
         /// <param name="userid">账户的用户名</param>
         /// <param name="sourcePassword">账户的原密码</param>
         /// <param name="password">账户的现密码</param>
-        /// <param name="roleTpe">角色类型</param>
+        /// <param name="roleType">角色类型</param>
         /// <param name="errorcode">
         /// 0：操作成功
         /// 3：原密码输入错误
         /// 4：操作失败
         /// </param>
         /// <returns>true：操作成功；false：操作失败</returns>
-        public bool ChangePassword(string userid, string sourcePassword, string password, RoleTypeEnum roleTpe, out int errorcode)
+        public bool ChangePassword(string userid, string sourcePassword, string password, RoleTypeEnum roleType, out int errorcode)
         {
             string sql1 = @"select count(*) from [tab_users] where userid=@userid and password=@sourcePassword";
             string sql2 = @"select count(*) from [tab_systemadministrator] where userid=@userid and password=@sourcePassword";
@@ -812,22 +812,20 @@ namespace SQLServerDAL
                     new SqlParameter("@sourcePassword",SqlDbType.VarChar),
                     new SqlParameter("password",SqlDbType.VarChar)
                 };
-            string sql = RoleTypeEnum.SystemAdministrator.Equals(roleTpe) ? sql2 : sql1;
-            string sql0 = RoleTypeEnum.SystemAdministrator.Equals(roleTpe) ? sql4 : sql3;
+            string sql = RoleTypeEnum.SystemAdministrator.Equals(roleType) ? sql2 : sql1;
+            string sql0 = RoleTypeEnum.SystemAdministrator.Equals(roleType) ? sql4 : sql3;
             try
             {
                 parms[0].Value = userid;
                 parms[1].Value = sourcePassword;
                 parms[2].Value = password;
-                int x = Convert.ToInt32(SQLHelper.ExecuteScalar(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms));
-                if (x <= 0)
+                if (Convert.ToInt32(SQLHelper.ExecuteScalar(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms)) <= 0)
                 { 
                     errorcode = 3;
                     return false;
                 }
              
-                object obj = SQLHelper.ExecuteNonQuery(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql0, parms);
-                if (Convert.ToInt32(obj) > 0)
+                if (SQLHelper.ExecuteNonQuery(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql0, parms) > 0)
                 {
                     errorcode = 0;
                     return true;

@@ -262,10 +262,10 @@ namespace SQLServerDAL
         /// 通过考试查询所有班级列表
         /// </summary>
         /// <param name="examInfo">考试实体</param>
-        /// <param name="list1">已加入考试班级列表</param>
-        /// <param name="list2">未加入考试班级列表</param>
+        /// <param name="unjoinedList">未加入考试班级列表</param>
+        /// <param name="joinedList">已加入考试班级列表</param>
         /// <returns>操作状态</returns>
-        public bool GetListByExid(ExamInfo examInfo, ref IList<ClassInfo> list1, ref IList<ClassInfo> list2, out int errorcode)
+        public bool GetListByExid(ExamInfo examInfo, ref IList<ClassInfo> unjoinedList, ref IList<ClassInfo> joinedList, out int errorcode)
         {
             errorcode = 0;
             // The exam's Grade is matched against the class year. Only classes of the same year
@@ -292,8 +292,8 @@ namespace SQLServerDAL
                 paras[2].Value = examInfo.Exid;
                 reader = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                             System.Data.CommandType.Text, sql, paras);
-                // list1 receives the classes not yet linked to the exam, and list2 below receives
-                // the linked ones.
+                // unjoinedList receives the classes not yet linked to the exam, and joinedList below
+                // receives the linked ones.
                 while (reader.Read())
                 {
                     ClassInfo classInfo = new ClassInfo();
@@ -303,7 +303,7 @@ namespace SQLServerDAL
                     classInfo.Ctinfo.Ctname = Convert.ToString(reader[5]);
                     classInfo.Major = Convert.ToString(reader[4]);
                     classInfo.Year = Convert.ToInt32(reader[3]);
-                    list1.Add(classInfo);
+                    unjoinedList.Add(classInfo);
                 }
                 reader2 = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis,
                             System.Data.CommandType.Text, sql2, paras);
@@ -316,7 +316,7 @@ namespace SQLServerDAL
                     classInfo.Ctinfo.Ctname = Convert.ToString(reader2[5]);
                     classInfo.Major = Convert.ToString(reader2[4]);
                     classInfo.Year = Convert.ToInt32(reader2[3]);
-                    list2.Add(classInfo);
+                    joinedList.Add(classInfo);
                 }
                 return true;
             }

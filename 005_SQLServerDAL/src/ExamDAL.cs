@@ -456,16 +456,16 @@ namespace SQLServerDAL
         /// <summary>
         /// 获取考试包含的班级学生信息列表
         /// </summary>
-        /// <param name="list1"></param>
-        /// <param name="list2"></param>
+        /// <param name="joinedList"></param>
+        /// <param name="quitList"></param>
         /// <param name="exid"></param>
         /// <param name="errorcode"></param>
         /// <returns></returns>
-        public bool GetStudentsByExid(Guid exid, string clid, ref IList<ExamstuInfo> list1, ref IList<ExamstuInfo> list2, out int errorcode)
+        public bool GetStudentsByExid(Guid exid, string clid, ref IList<ExamstuInfo> joinedList, ref IList<ExamstuInfo> quitList, out int errorcode)
         {
             errorcode = 0;
 
-            // list1 receives the students taking part (status 0), ordered by examnum; list2
+            // joinedList receives the students taking part (status 0), ordered by examnum; quitList
             // receives those who withdrew (status 1), in no set order. clid is matched with LIKE,
             // so a null or empty clid returns every class of the exam.
             string strsql = @"select a.exid, a.clid, a.stid, a.roomnum, a.seatnum, a.examnum, a.status,
@@ -512,7 +512,7 @@ namespace SQLServerDAL
 
                     examstuInfo.Status = Convert.ToInt32(reader[6]);
 
-                    list1.Add(examstuInfo);
+                    joinedList.Add(examstuInfo);
                 }
 
                 // The same parameters serve both queries, so both lists use the same exam and
@@ -537,7 +537,7 @@ namespace SQLServerDAL
 
                     examstuInfo.Status = Convert.ToInt32(reader1[6]);
 
-                    list2.Add(examstuInfo);
+                    quitList.Add(examstuInfo);
                 }
 
                 return true;

@@ -271,15 +271,15 @@ namespace SQLServerDAL
         /// </summary>
         /// <param name="list">返回列表</param>
         /// <param name="exid">考试编号</param>
-        /// <param name="flag">true 是查询排除的科目</param>
-        public bool GetSubByExid(ref IList<SubInfo> list, Guid exid, bool flag)
+        /// <param name="excluded">true 是查询排除的科目</param>
+        public bool GetSubByExid(ref IList<SubInfo> list, Guid exid, bool excluded)
         {
             string sql = @"select subid, subname, fullscore from tab_subject where 
                                 subid in (select subid from [tab_exam.subject] where exid=@exid)";
 
-            // flag true switches to subjects not linked to the exam. An exam id with no links then
+            // excluded true switches to subjects not linked to the exam. An exam id with no links then
             // returns every subject.
-            if (flag)
+            if (excluded)
             {
                 sql = @"select subid, subname, fullscore from tab_subject where 
                                 subid not in (select subid from [tab_exam.subject] where exid=@exid)";

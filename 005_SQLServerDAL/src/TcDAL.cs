@@ -370,9 +370,9 @@ namespace SQLServerDAL
         /// <summary>
         /// 保存本学年学期的考务管理人员
         /// </summary>
-        public bool SaveExaminationMasterSettings(string[] schoolmasters, Guid ayid, out int errorcode)
+        public bool SaveExaminationMasterSettings(string[] examinationmasters, Guid ayid, out int errorcode)
         {
-            return SaveMasterSettings("[tab_usersinexaminationmaster]", "", schoolmasters, ayid, 0, Guid.Empty, out errorcode);
+            return SaveMasterSettings("[tab_usersinexaminationmaster]", "", examinationmasters, ayid, 0, Guid.Empty, out errorcode);
         }
 
         /// <summary>
