@@ -157,7 +157,7 @@ namespace SQLServerDAL
                     if (!DBNull.Value.Equals(dr[4]))
                         accountInfo.Userinfo.LastLoginDateTime = Convert.ToDateTime(dr[4]);
                     //判断用户登录信息
-                    if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == 2)
+                    if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == (int)LockStatusEnum.Locked)
                     { 
                         //用户已经被锁定
                         accountInfo = null;
@@ -244,7 +244,7 @@ namespace SQLServerDAL
                     if (!DBNull.Value.Equals(dr[4]))
                         accountInfo.Userinfo.LastLoginDateTime = Convert.ToDateTime(dr[4]);
                     //判断用户登录信息
-                    if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == 2)
+                    if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == (int)LockStatusEnum.Locked)
                     {
                         //用户已经被锁定
                         accountInfo = null;
@@ -327,7 +327,7 @@ namespace SQLServerDAL
                     if (!DBNull.Value.Equals(dr[5]))
                         accountInfo.Userinfo.LastLoginDateTime = Convert.ToDateTime(dr[5]);
                     //判断用户登录信息
-                    if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == 2)
+                    if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == (int)LockStatusEnum.Locked)
                     {
                         //用户已经被锁定
                         accountInfo = null;
@@ -404,14 +404,14 @@ namespace SQLServerDAL
                 parms[1].Value = userid;
                 parms[2].Value = password;
                 dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
-                bool flag = false;
+                bool found = false;
                 int i = 0;
                 accountInfo.Permissioninfo.Ayid = ayid;
                 while (dr.Read()) //选择到数据
                 {
                     if (i == 0)
                     {
-                        flag = true;
+                        found = true;
                         accountInfo.Userinfo.UserId = userid;
                         accountInfo.Userinfo.UserName = Convert.ToString(dr[5]);
                         accountInfo.Userinfo.UserCode = Convert.ToString(dr[1]);
@@ -421,7 +421,7 @@ namespace SQLServerDAL
                         if (!DBNull.Value.Equals(dr[4]))
                             accountInfo.Userinfo.LastLoginDateTime = Convert.ToDateTime(dr[4]);
                         //判断用户登录信息
-                        if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == 2)
+                        if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == (int)LockStatusEnum.Locked)
                         {
                             //用户已经被锁定
                             accountInfo = null;
@@ -440,7 +440,7 @@ namespace SQLServerDAL
                     accountInfo.Permissioninfo.GradeMasterList.Add(itemInfo);
                 }
 
-                if (!flag)
+                if (!found)
                 {
                     errorcode = 2;
                     return false;
@@ -503,14 +503,14 @@ namespace SQLServerDAL
                 parms[1].Value = userid;
                 parms[2].Value = password;
                 dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
-                bool flag = false;
+                bool found = false;
                 int i = 0;
                 accountInfo.Permissioninfo.Ayid = ayid;
                 while (dr.Read()) //选择到数据
                 {
                     if (i == 0)
                     {
-                        flag = true;
+                        found = true;
                         accountInfo.Userinfo.UserId = userid;
                         accountInfo.Userinfo.UserName = Convert.ToString(dr[5]);
                         accountInfo.Userinfo.UserCode = Convert.ToString(dr[1]);
@@ -520,7 +520,7 @@ namespace SQLServerDAL
                         if (!DBNull.Value.Equals(dr[4]))
                             accountInfo.Userinfo.LastLoginDateTime = Convert.ToDateTime(dr[4]);
                         //判断用户登录信息
-                        if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == 2)
+                        if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == (int)LockStatusEnum.Locked)
                         {
                             //用户已经被锁定
                             accountInfo = null;
@@ -542,7 +542,7 @@ namespace SQLServerDAL
                     accountInfo.Permissioninfo.GradeSubjectMasterList.Add(itemInfo);
                 }
 
-                if (!flag)
+                if (!found)
                 {
                     errorcode = 2;
                     return false;
@@ -605,14 +605,14 @@ namespace SQLServerDAL
                 parms[1].Value = userid;
                 parms[2].Value = password;
                 dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
-                bool flag = false;
+                bool found = false;
                 int i = 0;
                 accountInfo.Permissioninfo.Ayid = ayid;
                 while (dr.Read()) //选择到数据
                 {
                     if (i == 0)
                     {
-                        flag = true;
+                        found = true;
                         accountInfo.Userinfo.UserId = userid;
                         accountInfo.Userinfo.UserName = Convert.ToString(dr[7]);
                         accountInfo.Userinfo.UserCode = Convert.ToString(dr[1]);
@@ -622,7 +622,7 @@ namespace SQLServerDAL
                         if (!DBNull.Value.Equals(dr[4]))
                             accountInfo.Userinfo.LastLoginDateTime = Convert.ToDateTime(dr[4]);
                         //判断用户登录信息
-                        if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == 2)
+                        if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == (int)LockStatusEnum.Locked)
                         {
                             //用户已经被锁定
                             accountInfo = null;
@@ -642,7 +642,7 @@ namespace SQLServerDAL
                     accountInfo.Permissioninfo.HeadTeacherList.Add(itemInfo);
                 }
 
-                if (!flag)
+                if (!found)
                 {
                     errorcode = 2;
                     return false;
@@ -706,14 +706,14 @@ namespace SQLServerDAL
                 parms[1].Value = userid;
                 parms[2].Value = password;
                 dr = SQLHelper.ExecuteReader(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, sql, parms);
-                bool flag=false;
+                bool found=false;
                 int i = 0;
                 accountInfo.Permissioninfo.Ayid = ayid;
                 while (dr.Read()) //选择到数据
                 {
                     if (i == 0)
                     {
-                        flag = true;
+                        found = true;
                         accountInfo.Userinfo.UserId = userid;
                         accountInfo.Userinfo.UserName = Convert.ToString(dr[8]);
                         accountInfo.Userinfo.UserCode = Convert.ToString(dr[1]);
@@ -723,7 +723,7 @@ namespace SQLServerDAL
                         if (!DBNull.Value.Equals(dr[4]))
                             accountInfo.Userinfo.LastLoginDateTime = Convert.ToDateTime(dr[4]);
                         //判断用户登录信息
-                        if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == 2)
+                        if (accountInfo.Userinfo.IsLockedOut.HasValue && Convert.ToInt32(accountInfo.Userinfo.IsLockedOut) == (int)LockStatusEnum.Locked)
                         {
                             //用户已经被锁定
                             accountInfo = null;
@@ -744,7 +744,7 @@ namespace SQLServerDAL
                     accountInfo.Permissioninfo.NormalTeacherList.Add(itemInfo);
                 }
 
-                if (!flag)
+                if (!found)
                 {
                     errorcode = 2;
                     return false;

@@ -367,18 +367,18 @@ namespace SQLServerDAL
                 errorcode = 2;
                 return false;
             }
-            SqlParameter[] paras2 = new SqlParameter[]{
+            SqlParameter[] paras = new SqlParameter[]{
                        new SqlParameter("@referenceAyid", System.Data.SqlDbType.UniqueIdentifier),
                        new SqlParameter("@status", System.Data.SqlDbType.Int)
             };
-            paras2[1].Value = DBNull.Value;
+            paras[1].Value = DBNull.Value;
             try
             {
-                paras2[0].Value = referenceAyid;
-                paras2[1].Direction = System.Data.ParameterDirection.Output;
+                paras[0].Value = referenceAyid;
+                paras[1].Direction = System.Data.ParameterDirection.Output;
                 SQLHelper.ExecuteNonQuery(SQLHelper.connectionStringToExamAnalysis, System.Data.CommandType.StoredProcedure,
-                    "cp_upgradeacademicyear", paras2);
-                errorcode = Convert.ToInt32(paras2[1].Value);
+                    "cp_upgradeacademicyear", paras);
+                errorcode = Convert.ToInt32(paras[1].Value);
                 return errorcode == 0;
             }
             catch (Exception)

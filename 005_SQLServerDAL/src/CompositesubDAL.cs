@@ -171,9 +171,7 @@ namespace SQLServerDAL
                 myTransaction = myConnection.BeginTransaction();
                 // The duplicate check runs inside the same transaction as the inserts. The count
                 // query uses only @exid and @compositesubname from the shared array.
-                object res = SQLHelper.ExecuteScalar(myTransaction,CommandType.Text, sqlSelect, para);
-                int num = Convert.ToInt32(res);
-                if (num>0)
+                if (Convert.ToInt32(SQLHelper.ExecuteScalar(myTransaction,CommandType.Text, sqlSelect, para)) > 0)
                 {
                     // Errorcode 1 means the composite name already exists for this exam. Nothing
                     // has been inserted, and the transaction is never committed before the

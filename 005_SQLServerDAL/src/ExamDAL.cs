@@ -58,8 +58,8 @@ namespace SQLServerDAL
             // A missing percentage is stored as 100. It is the weight used by the term and year
             // total reports, where a score counts as score × percentage / 100.
             parameters[7].Value = (examInfo.Percentage != null) ? examInfo.Percentage : 100;
-            // A missing forbidden status is stored as 2. GetExamStatus treats only 1 as Forbidden,
-            // so a new exam reads as OK there.
+            // A missing forbidden status is stored as 2. GetExamStatus treats only 1 as Close,
+            // so a new exam reads as Open there.
             parameters[8].Value = (examInfo.ForbiddenStatus != null) ? examInfo.ForbiddenStatus : 2;
 
             try
@@ -1127,7 +1127,7 @@ namespace SQLServerDAL
                     // A student who is neither absent nor scored gets no row at all after the
                     // delete, so clearing a score in the list removes it. An absent student is
                     // stored even with a null score.
-                    if (scoreInfo.IsAbsent == 0 && scoreInfo.Score == null)
+                    if (scoreInfo.IsAbsent == (int)AbsenceEnum.no && scoreInfo.Score == null)
                     {
                         continue;
                     }
@@ -1247,7 +1247,7 @@ namespace SQLServerDAL
                     }
 
                     //如果未缺考且成绩为空，则跳过
-                    if (scoreInfo.IsAbsent == 0 && scoreInfo.Score == null)
+                    if (scoreInfo.IsAbsent == (int)AbsenceEnum.no && scoreInfo.Score == null)
                     {
                         continue;
                     }
@@ -1343,7 +1343,7 @@ namespace SQLServerDAL
                 transaction = conn.BeginTransaction();
 
                 int deleteflag = 0;
-                bool flag = true;
+                bool questionScoresSaved = true;
 
                 foreach (ScoreInfo scoreInfo in list)
                 {
@@ -1379,20 +1379,20 @@ namespace SQLServerDAL
 
                     // The subject score is the sum of the question scores, restarted at zero for
                     // each student. Questions marked 4, 5.5 and 3 store a subject score of 12.5.
-                    decimal score = new decimal(0.0);
+                    decimal score = 0m;
 
-                    if (scoreInfo.IsAbsent == 0)
+                    if (scoreInfo.IsAbsent == (int)AbsenceEnum.no)
                     {
-                        foreach (QuesscoreInfo scoreInfo2 in scoreInfo.QsList)
+                        foreach (QuesscoreInfo quesscoreInfo in scoreInfo.QsList)
                         {
                             // A failure inside this try is passed on, so the whole list is rolled
                             // back and the save reports failure.
                             try
                             {
-                                score += Convert.ToDecimal(scoreInfo2.Score);
-                                parameters[6].Value = scoreInfo2.PrimaryQuesSeq;
-                                parameters[7].Value = scoreInfo2.SubQuesSeq;
-                                parameters[8].Value = scoreInfo2.Score;
+                                score += Convert.ToDecimal(quesscoreInfo.Score);
+                                parameters[6].Value = quesscoreInfo.PrimaryQuesSeq;
+                                parameters[7].Value = quesscoreInfo.SubQuesSeq;
+                                parameters[8].Value = quesscoreInfo.Score;
 
                                 SQLHelper.ExecuteNonQuery(transaction,
                                                                 CommandType.Text,
@@ -1401,18 +1401,18 @@ namespace SQLServerDAL
                             }
                             catch (Exception)
                             {
-                                flag = false;
+                                questionScoresSaved = false;
                                 throw;
                             }
                         }
                     }
 
-                    if (flag)
+                    if (questionScoresSaved)
                     {
                         // An absent student stores a null subject score and no question rows.
                         // Anyone else stores the sum, which is 0 when their question list is
                         // empty.
-                        parameters[3].Value = (scoreInfo.IsAbsent == 1) ? Convert.DBNull : score;
+                        parameters[3].Value = (scoreInfo.IsAbsent == (int)AbsenceEnum.yes) ? Convert.DBNull : score;
 
                         SQLHelper.ExecuteNonQuery(transaction,
                                                     CommandType.Text,
@@ -1420,7 +1420,7 @@ namespace SQLServerDAL
                                                     parameters);
                     }
                     
-                    flag = true;
+                    questionScoresSaved = true;
                 }
 
                 transaction.Commit();
@@ -1497,7 +1497,7 @@ namespace SQLServerDAL
                 transaction = conn.BeginTransaction();
 
                 int deleteflag = 0;
-                bool flag = true;
+                bool questionScoresSaved = true;
 
                 foreach (ScoreInfo scoreInfo in list)
                 {
@@ -1529,18 +1529,18 @@ namespace SQLServerDAL
                         deleteflag++;
                     }
 
-                    decimal score = new decimal(0.0);
+                    decimal score = 0m;
 
-                    if (scoreInfo.IsAbsent == 0)
+                    if (scoreInfo.IsAbsent == (int)AbsenceEnum.no)
                     {
-                        foreach (QuesscoreInfo scoreInfo2 in scoreInfo.QsList)
+                        foreach (QuesscoreInfo quesscoreInfo in scoreInfo.QsList)
                         {
                             try
                             {
-                                score += Convert.ToDecimal(scoreInfo2.Score);
-                                parameters[6].Value = scoreInfo2.PrimaryQuesSeq;
-                                parameters[7].Value = scoreInfo2.SubQuesSeq;
-                                parameters[8].Value = scoreInfo2.Score;
+                                score += Convert.ToDecimal(quesscoreInfo.Score);
+                                parameters[6].Value = quesscoreInfo.PrimaryQuesSeq;
+                                parameters[7].Value = quesscoreInfo.SubQuesSeq;
+                                parameters[8].Value = quesscoreInfo.Score;
 
                                 SQLHelper.ExecuteNonQuery(transaction,
                                                                 CommandType.Text,
@@ -1549,15 +1549,15 @@ namespace SQLServerDAL
                             }
                             catch (Exception)
                             {
-                                flag = false;
+                                questionScoresSaved = false;
                                 throw;
                             }
                         }
                     }
 
-                    if (flag)
+                    if (questionScoresSaved)
                     {
-                        parameters[3].Value = (scoreInfo.IsAbsent == 1) ? Convert.DBNull : score;
+                        parameters[3].Value = (scoreInfo.IsAbsent == (int)AbsenceEnum.yes) ? Convert.DBNull : score;
 
                         SQLHelper.ExecuteNonQuery(transaction,
                                                     CommandType.Text,
@@ -1565,7 +1565,7 @@ namespace SQLServerDAL
                                                     parameters);
                     }
 
-                    flag = true;
+                    questionScoresSaved = true;
 
                     // This counts every item; a failed question insert fails the whole import.
                     affectedRows++;
@@ -1634,7 +1634,7 @@ namespace SQLServerDAL
                 }
                 else
                 {
-                    fullscore = new decimal(0.0);
+                    fullscore = 0m;
                 }
 
                 errorcode = 0;
@@ -1644,7 +1644,7 @@ namespace SQLServerDAL
             catch (Exception)
             {
                 errorcode = 1;
-                fullscore = new decimal(0.0);
+                fullscore = 0m;
                 return 0;
             }
             finally
@@ -2492,11 +2492,9 @@ namespace SQLServerDAL
 
                     dt1.ExtendedProperties["clid"] = clid;
 
-                    Guid unclid = Guid.Empty;
-
                     // Guid.Empty has no class row, so its name is set directly instead of being
                     // looked up.
-                    if (unclid.Equals(clid))
+                    if (Guid.Empty.Equals(clid))
                     {
                         dt1.ExtendedProperties["clname"] = "全年级";
                     }
@@ -2651,14 +2649,14 @@ namespace SQLServerDAL
         public bool GetExamstudentByEcids(ref IList<StuInfo> list, Guid[] exidArr, string clid)
         {
             // This holds the quoted exam id list for the IN clause.
-            StringBuilder subidstr = new StringBuilder("");
+            StringBuilder exidstr = new StringBuilder("");
             foreach(Guid exid in exidArr)
             {
-                subidstr.AppendFormat("'{0}',",Convert.ToString(exid));
+                exidstr.AppendFormat("'{0}',",Convert.ToString(exid));
             }
             if (exidArr.Length > 0)
             {
-                subidstr.Remove(subidstr.Length - 1, 1);
+                exidstr.Remove(exidstr.Length - 1, 1);
             }
 
             string strSql1 = @"select stid, stcode, stname from [tab_student]
@@ -2677,7 +2675,7 @@ namespace SQLServerDAL
             // in at least two of the given exams, not necessarily all of them. With three exams, a
             // student who sat two of them is listed. With a single exam every participant is
             // listed.
-            strSql1 = string.Format(strSql1, subidstr.ToString(),exidArr.Length> 1? "having count(0)>1": "");
+            strSql1 = string.Format(strSql1, exidstr.ToString(),exidArr.Length> 1? "having count(0)>1": "");
 
             SqlParameter parameter = new SqlParameter("@clid", SqlDbType.VarChar);
             // clid is matched with LIKE, so a null or empty value covers every class.
@@ -3788,13 +3786,13 @@ namespace SQLServerDAL
                 parameters[1].Value = subid;
 
                 object obj = SQLHelper.ExecuteScalar(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
-                int flag;
+                int inputuser;
                 // Only 1 (年级模式) maps to ExaminationMaster; every other integer, including 0 and 2
                 // (班级模式), maps to NormalTeacher. A null column or a missing row becomes an empty
                 // string, which fails TryParse and yields None.
-                if (Int32.TryParse(Convert.ToString(obj), out flag))
+                if (Int32.TryParse(Convert.ToString(obj), out inputuser))
                 {
-                    if (flag == 1)
+                    if (inputuser == (int)InputScoreUser.ExaminationMaster)
                     {
                         return InputScoreUser.ExaminationMaster;
                     }
@@ -3833,12 +3831,12 @@ namespace SQLServerDAL
                 parameters[0].Value = exid;
 
                 object obj = SQLHelper.ExecuteScalar(SQLHelper.connectionStringToExamAnalysis, CommandType.Text, strSql, parameters);
-                int flag;
-                // Only 1 maps to Forbidden. Both 0 and the default 2 that Add stores map to OK. A
+                int forbiddenstatus;
+                // Only 1 maps to Close. Both 0 and the default 2 that Add stores map to Open. A
                 // null value or a missing row gives None.
-                if (Int32.TryParse(Convert.ToString(obj), out flag))
+                if (Int32.TryParse(Convert.ToString(obj), out forbiddenstatus))
                 {
-                    if (flag == 1)
+                    if (forbiddenstatus == 1)
                     {
                         return ExamStatus.Close;
                     }
@@ -4053,11 +4051,9 @@ namespace SQLServerDAL
                     parameters[3].Value = examstuInfo.Seatnum;
                     parameters[4].Value = examstuInfo.Examnum;
 
-                    int flag=SQLHelper.ExecuteNonQuery(transaction, CommandType.Text, strSql, parameters);
-
                     // Only rows that changed are counted. On an exception everything is rolled
                     // back and the count is reset to 0.
-                    if (flag > 0)
+                    if (SQLHelper.ExecuteNonQuery(transaction, CommandType.Text, strSql, parameters) > 0)
                     {
                         affectedRows++;
                     }

@@ -25,7 +25,7 @@ namespace SQLServerDAL
             // errorcode stays 0 on success and becomes 1 on any failure inside the transaction.
             errorcode = 0;
             //先删除相同记录项，之后在添加
-            string delectCmdText = @"delete from tab_scoreinterval where fullscore=@fullscore and intype=@intype and subid=@subid and exid=@exid";
+            string deleteCmdText = @"delete from tab_scoreinterval where fullscore=@fullscore and intype=@intype and subid=@subid and exid=@exid";
             string insertCmdText = @"insert into tab_scoreinterval 
                                 (inname, insvalue, inevalue, fullscore, intype, seq, exid, subid)
                                  values 
@@ -73,7 +73,7 @@ namespace SQLServerDAL
                         i++;
                         // The delete text reads only four of the eight parameters in the shared
                         // array; the other four are passed along unused.
-                        SQLHelper.ExecuteNonQuery(tran, CommandType.Text, delectCmdText, parameters);
+                        SQLHelper.ExecuteNonQuery(tran, CommandType.Text, deleteCmdText, parameters);
                     }
                     SQLHelper.ExecuteNonQuery(tran, CommandType.Text, insertCmdText, parameters);
                 }
@@ -104,7 +104,7 @@ namespace SQLServerDAL
         public bool AddOrUpdateComsub(IList<SiInfo> list, out int errorcode)
         {
             errorcode = 0;
-            string delectCmdText = @"delete from tab_scoreinterval where fullscore=@fullscore and intype=@intype and compositesubname=@compositesubname and exid=@exid";
+            string deleteCmdText = @"delete from tab_scoreinterval where fullscore=@fullscore and intype=@intype and compositesubname=@compositesubname and exid=@exid";
             string insertCmdText = @"insert into tab_scoreinterval 
                                 (inname, insvalue, inevalue, fullscore, intype, seq, exid, compositesubname)
                                  values 
@@ -142,7 +142,7 @@ namespace SQLServerDAL
                     if (i == 0)
                     {
                         i++;
-                        SQLHelper.ExecuteNonQuery(tran, CommandType.Text, delectCmdText, parameters);
+                        SQLHelper.ExecuteNonQuery(tran, CommandType.Text, deleteCmdText, parameters);
                     }
                     SQLHelper.ExecuteNonQuery(tran, CommandType.Text, insertCmdText, parameters);
                 }
@@ -223,13 +223,13 @@ namespace SQLServerDAL
                     SiInfo model = new SiInfo();
                     // A NULL id column makes Guid.Parse throw, which stops the loop and returns
                     // false.
-                    model.Inid = Guid.Parse((sdr[0]).ToString());
-                    model.Inname = ((sdr[1]).ToString());
-                    model.Insvalue = Convert.ToDecimal((sdr[2]));
-                    model.Inevalue = Convert.ToDecimal((sdr[3]));
+                    model.Inid = Guid.Parse(sdr[0].ToString());
+                    model.Inname = sdr[1].ToString();
+                    model.Insvalue = Convert.ToDecimal(sdr[2]);
+                    model.Inevalue = Convert.ToDecimal(sdr[3]);
                     model.Intype = Convert.ToInt32(sdr[4]);
-                    model.Exid = Guid.Parse((sdr[5]).ToString());
-                    model.Subid = Guid.Parse((sdr[6]).ToString());
+                    model.Exid = Guid.Parse(sdr[5].ToString());
+                    model.Subid = Guid.Parse(sdr[6].ToString());
                     model.Seq = DBNull.Value.Equals(sdr[8]) ? (int?)null : Convert.ToInt32(sdr[8]);
                     decimal dec;
                     // A NULL or unparsable full score leaves Fullscore at its default.
@@ -278,13 +278,13 @@ namespace SQLServerDAL
                 while (sdr.Read())
                 {
                     SiInfo model = new SiInfo();
-                    model.Inid = Guid.Parse((sdr[0]).ToString());
-                    model.Inname = ((sdr[1]).ToString());
-                    model.Insvalue = Convert.ToDecimal((sdr[2]));
-                    model.Inevalue = Convert.ToDecimal((sdr[3]));
+                    model.Inid = Guid.Parse(sdr[0].ToString());
+                    model.Inname = sdr[1].ToString();
+                    model.Insvalue = Convert.ToDecimal(sdr[2]);
+                    model.Inevalue = Convert.ToDecimal(sdr[3]);
                     model.Intype = Convert.ToInt32(sdr[4]);
-                    model.Exid = Guid.Parse((sdr[5]).ToString());
-                    model.Compositesubname = ((sdr[6]).ToString());
+                    model.Exid = Guid.Parse(sdr[5].ToString());
+                    model.Compositesubname = sdr[6].ToString();
                     model.Seq = DBNull.Value.Equals(sdr[8]) ? (int?)null : Convert.ToInt32(sdr[8]);
                     decimal dec;
                     if (!DBNull.Value.Equals(sdr[7]) && decimal.TryParse(Convert.ToString(sdr[7]), out dec))

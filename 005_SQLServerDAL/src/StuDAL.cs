@@ -704,7 +704,7 @@ namespace SQLServerDAL
             };
 
             parms[2].Value = System.Configuration.ConfigurationManager.AppSettings["DefaultPassword"];
-            parms[3].Value = 1;
+            parms[3].Value = (int)LockStatusEnum.UnLocked;
             parms[4].Value = DateTime.Now;
 
             SqlTransaction sqlTran = null;
@@ -764,7 +764,7 @@ namespace SQLServerDAL
             };
 
             parms[2].Value = System.Configuration.ConfigurationManager.AppSettings["DefaultPassword"];
-            parms[3].Value = 1;
+            parms[3].Value = (int)LockStatusEnum.UnLocked;
             parms[4].Value = DateTime.Now;
 
             SqlTransaction sqlTran = null;

@@ -423,7 +423,7 @@ namespace SQLServerDAL
                 new SqlParameter("@createdate", SqlDbType.DateTime)
             };
             parms[2].Value = System.Configuration.ConfigurationManager.AppSettings["DefaultPassword"];
-            parms[3].Value = 1;
+            parms[3].Value = (int)LockStatusEnum.UnLocked;
             parms[4].Value = DateTime.Now;
 
             SqlTransaction sqlTran = null;
