@@ -29,7 +29,7 @@ namespace ExameAnalysis.HttpModules
 
             if (!context.Request.Url.AbsolutePath.Equals("/Login.aspx") && !context.Request.Url.AbsolutePath.Equals("/Pages/HttpHandler/Login.ashx"))
             {
-                AccountInfo info = (AccountInfo)(context.Session["AccountInfo"]);
+                AccountInfo info = (AccountInfo)context.Session["AccountInfo"];
                 if (info == null)
                 {
                     context.Response.Redirect("/Login.aspx");

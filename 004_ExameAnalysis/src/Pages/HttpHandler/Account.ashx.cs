@@ -39,15 +39,15 @@ namespace ExameAnalysis.Pages.HttpHandler
                     AccountInfo account = (AccountInfo)context.Session["AccountInfo"];
                     string userid = account.Userinfo.UserId;
 
-                    int author;
+                    int errorcode;
                     AccountBLL.Instance.ChangePassword(userid, EncryptStringHelper.EncryptStringBySHA1(sourcepassword),
                                                         EncryptStringHelper.EncryptStringBySHA1(password1), account.Roleinfo.RoleType,
-                                                        out author);
+                                                        out errorcode);
 
-                    if (author == 0)
+                    if (errorcode == 0)
                         context.Session.Remove("AccountInfo");
 
-                    context.Response.Write(Convert.ToString(author));
+                    context.Response.Write(Convert.ToString(errorcode));
                 }
             }
             catch (Exception ex)

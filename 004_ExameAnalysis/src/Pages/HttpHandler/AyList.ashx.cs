@@ -50,10 +50,10 @@ namespace ExameAnalysis.Pages.HttpHandler
                 string ayterm = context.Request.Form["ayterm"];
                 AyInfo ai = new AyInfo(ayyear, ayname, ayterm);
 
-                int author;
-                AyBLL.Instance.Add(ai, isupgrade == "1" ? true : false, out author);
+                int errorcode;
+                AyBLL.Instance.Add(ai, isupgrade == "1", out errorcode);
 
-                context.Response.Write(Convert.ToString(author));
+                context.Response.Write(Convert.ToString(errorcode));
             }
             else
                 context.Response.Write("2");
@@ -74,15 +74,15 @@ namespace ExameAnalysis.Pages.HttpHandler
                 ai.Ayname = ayname;
                 ai.Iscurrent = iscurrent;
 
-                int author;
-                if (AyBLL.Instance.Edit(ai, out author))
+                int errorcode;
+                if (AyBLL.Instance.Edit(ai, out errorcode))
                 {
                     if (iscurrent == 1)
                     {
                         HttpRuntime.Cache.Remove("AyInfo");
                     }
 
-                    context.Response.Write(Convert.ToString(author));
+                    context.Response.Write(Convert.ToString(errorcode));
                 }
                 else
                     context.Response.Write("1");
@@ -91,7 +91,7 @@ namespace ExameAnalysis.Pages.HttpHandler
 
         public void GetPagedList(HttpContext context)
         {
-            int pageIndex, pageSize, author = 0;
+            int pageIndex, pageSize, recordCount = 0;
 
             try
             {
@@ -100,7 +100,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     AyBLL bll = AyBLL.Instance;
                     IList<AyInfo> aiList = new List<AyInfo>();
-                    if (bll.GetPagedAyList(ref aiList, pageIndex, pageSize, out author))
+                    if (bll.GetPagedAyList(ref aiList, pageIndex, pageSize, out recordCount))
                     {
                         StringBuilder json = new StringBuilder("[");
 
@@ -147,10 +147,10 @@ namespace ExameAnalysis.Pages.HttpHandler
                     ayids[i] = Guid.Parse(ayidArr[i]);
                 }
 
-                int author;
-                AyBLL.Instance.DeleteAy(ayids, out author);
+                int errorcode;
+                AyBLL.Instance.DeleteAy(ayids, out errorcode);
 
-                context.Response.Write(author);
+                context.Response.Write(errorcode);
             }
             catch (Exception ex)
             {
@@ -164,10 +164,10 @@ namespace ExameAnalysis.Pages.HttpHandler
             {
                 Guid ayid = Guid.Parse(context.Request.Form["referenceayid"]);
 
-                int author;
-                AyBLL.Instance.UpgradeAy(ayid, out author);
+                int errorcode;
+                AyBLL.Instance.UpgradeAy(ayid, out errorcode);
 
-                context.Response.Write(Convert.ToString(author));
+                context.Response.Write(Convert.ToString(errorcode));
             }
             catch (Exception ex)
             {

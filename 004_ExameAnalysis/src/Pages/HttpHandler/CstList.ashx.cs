@@ -64,9 +64,9 @@ namespace ExameAnalysis.Pages.HttpHandler
                     }
                     clstList.Add(cst);
                 }
-                int count;
-                BLL.CstBLL.Instance.AddOrUpdate(clstList, out count);
-                context.Response.Write(Convert.ToString(count));
+                int errorcode;
+                BLL.CstBLL.Instance.AddOrUpdate(clstList, out errorcode);
+                context.Response.Write(Convert.ToString(errorcode));
             }
             catch (Exception)
             {
@@ -93,10 +93,10 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     clsts[i] = Guid.Parse(array[i]);
                 }
-                int count;
+                int errorcode;
 
-                BLL.CstBLL.Instance.DeleteCst(clsts, out count);
-                context.Response.Write(Convert.ToString(count));
+                BLL.CstBLL.Instance.DeleteCst(clsts, out errorcode);
+                context.Response.Write(Convert.ToString(errorcode));
 
             }
             catch (Exception)

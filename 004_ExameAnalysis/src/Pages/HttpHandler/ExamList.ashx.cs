@@ -107,18 +107,18 @@ namespace ExameAnalysis.Pages.HttpHandler
             try
             {
                 ExamInfo examInfo = new ExamInfo();
-                IList<ClassInfo> list1 = new List<ClassInfo>();
-                IList<ClassInfo> list2 = new List<ClassInfo>();
+                IList<ClassInfo> unjoinedList = new List<ClassInfo>();
+                IList<ClassInfo> joinedList = new List<ClassInfo>();
                 int errorcode;
                 StringBuilder sb = new StringBuilder("[");
                 if (ExamBLL.Instance.GetExamById(Guid.Parse(context.Request.Form["exid"]), ref examInfo)
-                    && ClBLL.Instance.GetListByExid(examInfo, ref list1, ref list2, out errorcode))
+                    && ClBLL.Instance.GetListByExid(examInfo, ref unjoinedList, ref joinedList, out errorcode))
                 {
-                    foreach (ClassInfo info in list2)
+                    foreach (ClassInfo info in joinedList)
                     {
                         sb.AppendFormat("['{0}', '{1}'],", info.Clid, HttpUtility.JavaScriptStringEncode(info.Clname));
                     }
-                    if (list2.Count > 0)
+                    if (joinedList.Count > 0)
                     {
                         sb.Remove(sb.Length - 1, 1);
                     }
@@ -304,15 +304,15 @@ namespace ExameAnalysis.Pages.HttpHandler
             try
             {
                 ExamInfo examInfo = new ExamInfo();
-                IList<ClassInfo> list1 = new List<ClassInfo>();
-                IList<ClassInfo> list2 = new List<ClassInfo>();
+                IList<ClassInfo> unjoinedList = new List<ClassInfo>();
+                IList<ClassInfo> joinedList = new List<ClassInfo>();
                 int errorcode;
                 if (!ExamBLL.Instance.GetExamById(Guid.Parse(context.Request.Form["exid"]), ref examInfo)
-                    || !ClBLL.Instance.GetListByExid(examInfo, ref list1, ref list2, out errorcode))
+                    || !ClBLL.Instance.GetListByExid(examInfo, ref unjoinedList, ref joinedList, out errorcode))
                 {
                     throw new ArgumentException("数据访问异常");
                 }
-                context.Response.Write(ClassArray(list1) + "|" + ClassArray(list2));
+                context.Response.Write(ClassArray(unjoinedList) + "|" + ClassArray(joinedList));
             }
             catch (Exception)
             {
@@ -382,14 +382,14 @@ namespace ExameAnalysis.Pages.HttpHandler
         {
             try
             {
-                IList<ExamstuInfo> list1 = new List<ExamstuInfo>();
-                IList<ExamstuInfo> list2 = new List<ExamstuInfo>();
+                IList<ExamstuInfo> joinedList = new List<ExamstuInfo>();
+                IList<ExamstuInfo> quitList = new List<ExamstuInfo>();
                 int errorcode;
-                if (!ExamBLL.Instance.GetStudentsByExid(Guid.Parse(context.Request.Form["exid"]), context.Request.Form["clid"], ref list1, ref list2, out errorcode))
+                if (!ExamBLL.Instance.GetStudentsByExid(Guid.Parse(context.Request.Form["exid"]), context.Request.Form["clid"], ref joinedList, ref quitList, out errorcode))
                 {
                     throw new ArgumentException("数据访问异常");
                 }
-                context.Response.Write(ExamstuArray(list1) + "|" + ExamstuArray(list2));
+                context.Response.Write(ExamstuArray(joinedList) + "|" + ExamstuArray(quitList));
             }
             catch (Exception)
             {

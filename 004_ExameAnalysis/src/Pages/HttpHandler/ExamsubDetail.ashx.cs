@@ -79,11 +79,11 @@ namespace ExameAnalysis.Pages.HttpHandler
                     examsubinfo.Poor = poor;
                     examsubinfo.Fullscore = fullscore;
 
-                    int jumpPage;
+                    int errorcode;
 
-                    BLL.ExamsubBLL.Instance.Add(examsubinfo, out jumpPage);
+                    BLL.ExamsubBLL.Instance.Add(examsubinfo, out errorcode);
 
-                    context.Response.Write(Convert.ToString(jumpPage));
+                    context.Response.Write(Convert.ToString(errorcode));
 
                 }
                 else
@@ -118,9 +118,9 @@ namespace ExameAnalysis.Pages.HttpHandler
                     examsubinfo.SecondBatchLine = secondbatchline;
                     examsubinfo.ThreeBatchLine = threebatchline;
 
-                    int jumpPage;
-                    BLL.ExamsubBLL.Instance.AddBatchLine(examsubinfo, out jumpPage);
-                    context.Response.Write(Convert.ToString(jumpPage));
+                    int errorcode;
+                    BLL.ExamsubBLL.Instance.AddBatchLine(examsubinfo, out errorcode);
+                    context.Response.Write(Convert.ToString(errorcode));
                 }
                 else
                 {

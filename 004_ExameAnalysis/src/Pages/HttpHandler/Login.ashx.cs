@@ -25,7 +25,7 @@ namespace ExameAnalysis.Pages.HttpHandler
 
 			Guid ayid;
 			RoleTypeEnum role;
-			int result = default(int);	
+			int result = 0;	
 			try
 			{
                 ayid = Guid.Parse(context.Request.Form["ayid"]);

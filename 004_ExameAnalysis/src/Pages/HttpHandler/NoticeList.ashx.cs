@@ -44,9 +44,9 @@ namespace ExameAnalysis.Pages.HttpHandler
                 notice.Title = title;
                 notice.Remark = remark;
                 notice.UserId = account.Userinfo.UserId;
-                int jumppage;
-                BLL.NoticeBLL.Instance.Add(notice, out jumppage);
-                context.Response.Write(Convert.ToString(jumppage));
+                int errorcode;
+                BLL.NoticeBLL.Instance.Add(notice, out errorcode);
+                context.Response.Write(Convert.ToString(errorcode));
             }
             catch (Exception)
             {

@@ -80,11 +80,11 @@ namespace ExameAnalysis.Pages.HttpHandler
                     q.Examsubinfo.Subinfo.Subid = Guid.Parse(data[1]);
                     q.PrimaryQuestionSeq = Convert.ToInt32(data[2]);
                     q.SubQuestionSeq = Convert.ToInt32(data[3]);
-                    q.QuestionType = Convert.ToString(data[4]);
+                    q.QuestionType = data[4];
                     q.QuestionScore = Convert.ToDecimal(data[5]);
-                    q.KnowledgeBlock = Convert.ToString(data[6]);
-                    q.KnowledgePoint = Convert.ToString(data[7]);
-                    q.AbilityLevel = Convert.ToString(data[8]);
+                    q.KnowledgeBlock = data[6];
+                    q.KnowledgePoint = data[7];
+                    q.AbilityLevel = data[8];
                     q.ExpectRate = Convert.ToDecimal(data[9]);
                     quesList.Add(q);
                 }

@@ -45,8 +45,8 @@ namespace ExameAnalysis.Pages.HttpHandler
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(context.Server.MapPath("~/Config/Web.AppSettings.config"));
                 XmlNode rootNode = xmlDoc.DocumentElement;
-                XmlNode AutoAssignStuIDentityNode = rootNode.SelectSingleNode("/appSettings/add[@key='GradeStrategyClass']");
-                AutoAssignStuIDentityNode.Attributes["value"].Value = strategy;
+                XmlNode gradeStrategyClassNode = rootNode.SelectSingleNode("/appSettings/add[@key='GradeStrategyClass']");
+                gradeStrategyClassNode.Attributes["value"].Value = strategy;
 
                 XmlWriterSettings xmlWriterSettings = new XmlWriterSettings();
                 xmlWriterSettings.Indent = true;
@@ -82,8 +82,8 @@ namespace ExameAnalysis.Pages.HttpHandler
                  roleInfo.RoleName = grade.GradeName + "-年级组长";
                  tempList.Add(roleInfo);
             }
-            int count = 0;
-            BLL.RoleBLL.Instance.AddBatch(tempList, out count);
+            int errorcode = 0;
+            BLL.RoleBLL.Instance.AddBatch(tempList, out errorcode);
 
 
         }

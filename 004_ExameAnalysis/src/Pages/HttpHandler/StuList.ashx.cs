@@ -204,7 +204,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                 string[] stcodes = context.Request.Form["stcodes"].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 bool ok;
                 if ("GenerateAccount".Equals(action))
-                    ok = StuBLL.Instance.GenerateBatchAccount(Convert.ToInt32(context.Request.Form["generatetype"]), Convert.ToString(context.Request.Form["preaccount"]).Trim(), stcodes);
+                    ok = StuBLL.Instance.GenerateBatchAccount(Convert.ToInt32(context.Request.Form["generatetype"]), context.Request.Form["preaccount"].Trim(), stcodes);
                 else if ("ResetAccount".Equals(action))
                     ok = StuBLL.Instance.ResetPassword(stcodes);
                 else
@@ -243,9 +243,9 @@ namespace ExameAnalysis.Pages.HttpHandler
                                 HttpUtility.JavaScriptStringEncode(account.Userinfo.UserCode),
                                 HttpUtility.JavaScriptStringEncode(account.Userinfo.UserName),
                                 String.IsNullOrWhiteSpace(account.Userinfo.UserId) ? "未分配" : "已分配",
-                                (account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == 1) ? "未锁定" : ((account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == 2) ? "已锁定" : ""),
-                                account.Userinfo.CreateDateTime.HasValue ? Convert.ToDateTime(account.Userinfo.CreateDateTime).ToString("yyyy-MM-dd") : "",
-                                account.Userinfo.LastLoginDateTime.HasValue ? Convert.ToDateTime(account.Userinfo.LastLoginDateTime).ToString("yyyy-MM-dd HH:mm:ss") : "");
+                                (account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == (int)LockStatusEnum.UnLocked) ? "未锁定" : ((account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == (int)LockStatusEnum.Locked) ? "已锁定" : ""),
+                                account.Userinfo.CreateDateTime.HasValue ? account.Userinfo.CreateDateTime.Value.ToString("yyyy-MM-dd") : "",
+                                account.Userinfo.LastLoginDateTime.HasValue ? account.Userinfo.LastLoginDateTime.Value.ToString("yyyy-MM-dd HH:mm:ss") : "");
                         }
                         if (list.Count > 0)
                         {

@@ -118,14 +118,14 @@ namespace ExameAnalysis.Pages.HttpHandler
                 string birthday = context.Request.Form["birthday"].Trim();
                 string tccode = context.Request.Form["tccode"].Trim();
                 string tcname = context.Request.Form["tcname"].Trim();
-                string gendertypeid = context.Request.Form["edulevel"].Trim();
+                string edulevel = context.Request.Form["edulevel"].Trim();
                 string remark = context.Request.Form["remark"].Trim();
                 string status = context.Request.Form["status"].Trim();
 
                 TcInfo tcinfo = new TcInfo();
                 tcinfo.Tccode = tccode;
                 tcinfo.Tcname = tcname;
-                tcinfo.Edulevel = gendertypeid;
+                tcinfo.Edulevel = edulevel;
                 tcinfo.Remark = remark;
                 //级别
                 tcinfo.Seq = Seq;
@@ -140,12 +140,12 @@ namespace ExameAnalysis.Pages.HttpHandler
                 }
                 tcinfo.Birthday = birthdayDatetime;
 
-                int jumpPageIndex;
+                int errorcode;
 
-                BLL.TcBLL.Instance.Add(tcinfo, out jumpPageIndex);
+                BLL.TcBLL.Instance.Add(tcinfo, out errorcode);
 
                 System.Threading.Thread.Sleep(100);
-                context.Response.Write(Convert.ToString(jumpPageIndex));
+                context.Response.Write(Convert.ToString(errorcode));
 
             }
             catch (Exception)
@@ -301,7 +301,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                     string birthday = context.Request.Form["birthday"].Trim();
                     string tccode = context.Request.Form["tccode"].Trim();
                     string tcname = context.Request.Form["tcname"].Trim();
-                    string gendertypeid = context.Request.Form["edulevel"].Trim();
+                    string edulevel = context.Request.Form["edulevel"].Trim();
                     string remark = context.Request.Form["remark"].Trim();
                     string status = context.Request.Form["status"].Trim();
 
@@ -309,7 +309,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                     tcinfo.Tcid = tcid;
                     tcinfo.Tccode = tccode;
                     tcinfo.Tcname = tcname;
-                    tcinfo.Edulevel = gendertypeid;
+                    tcinfo.Edulevel = edulevel;
                     tcinfo.Remark = remark;
                     //级别
                     tcinfo.Seq = Seq;
@@ -324,12 +324,12 @@ namespace ExameAnalysis.Pages.HttpHandler
                     }
                     tcinfo.Birthday = birthdayDatetime;
 
-                    int jumpPageIndex;
+                    int errorcode;
 
-                    BLL.TcBLL.Instance.Update(tcinfo, out jumpPageIndex);
+                    BLL.TcBLL.Instance.Update(tcinfo, out errorcode);
 
                     System.Threading.Thread.Sleep(100);
-                    context.Response.Write(Convert.ToString(jumpPageIndex));
+                    context.Response.Write(Convert.ToString(errorcode));
 
                 }
                 else
@@ -367,7 +367,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                         StringBuilder sb = new StringBuilder("[");
                         foreach (TcInfo tc in tclist)
                         {
-                            sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],",tc.Tcid, HttpUtility.JavaScriptStringEncode(tc.Tccode), HttpUtility.JavaScriptStringEncode(tc.Tcname), (tc.Birthday.HasValue ? Convert.ToDateTime(tc.Birthday).ToString("yyyy-MM-dd") : ""), HttpUtility.JavaScriptStringEncode(tc.Edulevel), ((tc.Status == 0) ? "在岗" : "离岗"),tc.Seq.HasValue?Convert.ToString(tc.Seq.Value):"");
+                            sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],",tc.Tcid, HttpUtility.JavaScriptStringEncode(tc.Tccode), HttpUtility.JavaScriptStringEncode(tc.Tcname), (tc.Birthday.HasValue ? tc.Birthday.Value.ToString("yyyy-MM-dd") : ""), HttpUtility.JavaScriptStringEncode(tc.Edulevel), ((tc.Status == (int)StatusEnum.enable) ? "在岗" : "离岗"),tc.Seq.HasValue?Convert.ToString(tc.Seq.Value):"");
                         }
                         if (tclist.Count > 0)
                         {
@@ -409,7 +409,7 @@ namespace ExameAnalysis.Pages.HttpHandler
                     foreach (TcInfo tc in tclist)
                     {
 
-                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],", tc.Tcid, HttpUtility.JavaScriptStringEncode(tc.Tccode), HttpUtility.JavaScriptStringEncode(tc.Tcname), (tc.Birthday.HasValue ? Convert.ToDateTime(tc.Birthday).ToString("yyyy-MM-dd") : ""), HttpUtility.JavaScriptStringEncode(tc.Edulevel), ((tc.Status == 0) ? "在岗" : "离岗"), tc.Seq.HasValue ? Convert.ToString(tc.Seq.Value) : "");
+                        sb.AppendFormat("['{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}'],", tc.Tcid, HttpUtility.JavaScriptStringEncode(tc.Tccode), HttpUtility.JavaScriptStringEncode(tc.Tcname), (tc.Birthday.HasValue ? tc.Birthday.Value.ToString("yyyy-MM-dd") : ""), HttpUtility.JavaScriptStringEncode(tc.Edulevel), ((tc.Status == (int)StatusEnum.enable) ? "在岗" : "离岗"), tc.Seq.HasValue ? Convert.ToString(tc.Seq.Value) : "");
                     }
                     if (tclist.Count > 0)
                     {
@@ -461,9 +461,9 @@ namespace ExameAnalysis.Pages.HttpHandler
                                 HttpUtility.JavaScriptStringEncode(account.Userinfo.UserCode),
                                 HttpUtility.JavaScriptStringEncode(account.Userinfo.UserName),
                                 String.IsNullOrWhiteSpace(account.Userinfo.UserId) ? "未分配" : "已分配",
-                                (account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == 1) ? "未锁定" : ((account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == 2) ? "已锁定" : ""),
-                                account.Userinfo.CreateDateTime.HasValue ? Convert.ToDateTime(account.Userinfo.CreateDateTime).ToString("yyyy-MM-dd") : "",
-                                account.Userinfo.LastLoginDateTime.HasValue?Convert.ToDateTime(account.Userinfo.LastLoginDateTime).ToString("yyyy-MM-dd HH:mm:ss"):""
+                                (account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == (int)LockStatusEnum.UnLocked) ? "未锁定" : ((account.Userinfo.IsLockedOut.HasValue && account.Userinfo.IsLockedOut == (int)LockStatusEnum.Locked) ? "已锁定" : ""),
+                                account.Userinfo.CreateDateTime.HasValue ? account.Userinfo.CreateDateTime.Value.ToString("yyyy-MM-dd") : "",
+                                account.Userinfo.LastLoginDateTime.HasValue?account.Userinfo.LastLoginDateTime.Value.ToString("yyyy-MM-dd HH:mm:ss"):""
                                 );                             
                         }
                         if (tclist.Count > 0)
@@ -498,7 +498,7 @@ namespace ExameAnalysis.Pages.HttpHandler
             try
             {
                 int generatetype = Convert.ToInt32(context.Request.Form["generatetype"]);
-                String preaccount = Convert.ToString(context.Request.Form["preaccount"]).Trim();
+                String preaccount = context.Request.Form["preaccount"].Trim();
                 String tccodesOpt = context.Request.Form["tccodes"];
                 string[] tccodes = tccodesOpt.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if (BLL.TcBLL.Instance.GenerateBatchAccount(generatetype,preaccount,tccodes))
@@ -551,7 +551,7 @@ namespace ExameAnalysis.Pages.HttpHandler
             {
                 String tccodesOpt = context.Request.Form["tccodes"];
                 string[] tccodes = tccodesOpt.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                if (BLL.TcBLL.Instance.SetLockStatus(tccodes, 2))
+                if (BLL.TcBLL.Instance.SetLockStatus(tccodes, (int)LockStatusEnum.Locked))
                 {
                     context.Response.Write("0");
                 }
@@ -576,7 +576,7 @@ namespace ExameAnalysis.Pages.HttpHandler
             {
                 String tccodesOpt = context.Request.Form["tccodes"];
                 string[] tccodes = tccodesOpt.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
-                if (BLL.TcBLL.Instance.SetLockStatus(tccodes,1))
+                if (BLL.TcBLL.Instance.SetLockStatus(tccodes,(int)LockStatusEnum.UnLocked))
                 {
                     context.Response.Write("0");
                 }
@@ -602,9 +602,9 @@ namespace ExameAnalysis.Pages.HttpHandler
                 {
                     tcGuids[i] = Guid.Parse(tcids[i]);
                 }
-                int jumpPageIndex;
-                BLL.TcBLL.Instance.Delete(tcGuids, out jumpPageIndex);
-                context.Response.Write(jumpPageIndex);
+                int errorcode;
+                BLL.TcBLL.Instance.Delete(tcGuids, out errorcode);
+                context.Response.Write(errorcode);
             }
             catch (Exception ex)
             {

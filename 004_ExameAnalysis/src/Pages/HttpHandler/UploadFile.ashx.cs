@@ -111,7 +111,7 @@ namespace ExameAnalysis.Pages.HttpHandler
         /// <param name="file"></param>
         protected bool IsAllowableFileType(HttpPostedFile file)
         {
-            string strType = ConfigurationManager.AppSettings["FileType"].ToString();
+            string strType = ConfigurationManager.AppSettings["FileType"];
             if (strType.IndexOf(Path.GetExtension(file.FileName).ToLower()) != -1)
             {
                 return true;
@@ -126,7 +126,7 @@ namespace ExameAnalysis.Pages.HttpHandler
         /// </summary>
         protected bool IsAllowablePictureType(HttpPostedFile file)
         {
-            string strType = ConfigurationManager.AppSettings["PictureType"].ToString();
+            string strType = ConfigurationManager.AppSettings["PictureType"];
             if (strType.IndexOf(Path.GetExtension(file.FileName).ToLower()) != -1)
             {
                 return true;

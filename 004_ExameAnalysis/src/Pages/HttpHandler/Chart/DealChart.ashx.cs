@@ -1327,7 +1327,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Chart
                         t9.Remove(t9.Length - 1, 1);
                     }
                     t9.Append("]");
-                    context.Response.Write(t1.ToString() + "|" + t2.ToString() + "|" + t3.ToString() + "|" + t4.ToString() + "|" + t5.ToString() + "|" + t6.ToString() + "|" + t8.ToString() + "|" + t7.ToString() + "|" + t9.ToString());
+                    context.Response.Write(t1.ToString() + "|" + t2.ToString() + "|" + t3.ToString() + "|" + t4.ToString() + "|" + t5.ToString() + "|" + t6 + "|" + t8.ToString() + "|" + t7 + "|" + t9.ToString());
                 }
                 else
                 {

@@ -332,7 +332,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 //内容
                 for (int i = 0; i < list.Count; i++)
                 {
-                    ScoreInfo scoreInfo = list[i] as ScoreInfo;
+                    ScoreInfo scoreInfo = list[i];
                     IRow dataRow = sheet.CreateRow(i + 1);
                     dataRow.CreateCell(0).SetCellValue(scoreInfo.Stuinfo.Stcode);
                     dataRow.CreateCell(1).SetCellValue(scoreInfo.Stuinfo.Stname);
@@ -361,7 +361,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 //添加标题
                 for (int x = 0; x < list.Count; x++)
                 {
-                    ScoreInfo scoreInfo = list[x] as ScoreInfo;
+                    ScoreInfo scoreInfo = list[x];
                     #region 添加标题
                     if (x == 0)
                     {
@@ -588,14 +588,14 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 int[] maxlength = new int[6] { 0, 0, 0, 0, 0, 0 };
                 foreach (string str in new string[6] { "教工编号", "姓名", "生日", "教育水平", "状态", "序号" })
                 {
-                    maxlength[System.Array.IndexOf(new string[6] { "教工编号", "姓名", "生日", "教育水平", "状态", "序号" }, str)] = System.Text.Encoding.GetEncoding(936).GetBytes(str.ToString()).Length;
+                    maxlength[System.Array.IndexOf(new string[6] { "教工编号", "姓名", "生日", "教育水平", "状态", "序号" }, str)] = System.Text.Encoding.GetEncoding(936).GetBytes(str).Length;
                 }
 
                 if (TcBLL.Instance.GetAllTeacher(ref list, (edulevel ?? "")))
                 {
                     for (int i = 0; i < list.Count; i++)
                     {
-                        TcInfo row = list[i] as TcInfo;
+                        TcInfo row = list[i];
                         IRow dataRow = sheet1.CreateRow(i + 2);
                         int length;
                         dataRow.CreateCell(0).SetCellValue(row.Tccode);
@@ -672,7 +672,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 int[] maxlength = new int[9] { 0, 0, 0, 0, 0, 0, 0, 0,0 };
                 foreach (string str in new string[9] { "学号", "姓名", "生日", "入学年份", "状态", "序号", "电话", "性别", "地址"})
                 {
-                    maxlength[System.Array.IndexOf(new string[9] { "学号", "姓名", "生日", "入学年份", "状态", "序号", "电话", "性别", "地址" }, str)] = System.Text.Encoding.GetEncoding(936).GetBytes(str.ToString()).Length;
+                    maxlength[System.Array.IndexOf(new string[9] { "学号", "姓名", "生日", "入学年份", "状态", "序号", "电话", "性别", "地址" }, str)] = System.Text.Encoding.GetEncoding(936).GetBytes(str).Length;
                 }
                 IList<Entity.StuInfo> list = new List<StuInfo>();
                 if (StuBLL.Instance.GetAllStudents(ref list, year, clid))
@@ -680,7 +680,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                     for (int i = 0; i < list.Count; i++)
                     {
                         int length;
-                        Entity.StuInfo row = list[i] as Entity.StuInfo;
+                        Entity.StuInfo row = list[i];
                         IRow dataRow = sheet1.CreateRow(i + 2);
                         dataRow.CreateCell(0).SetCellValue(row.Stcode);
                         if ((length = System.Text.Encoding.GetEncoding(936).GetBytes(row.Stcode).Length) > maxlength[0])
@@ -763,33 +763,33 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                                 continue;
                             }
                             HSSFRow row1 = (HSSFRow)rows.Current;
-                            StuInfo tcinfo = new StuInfo();
-                            tcinfo.Stcode = row1.GetCell(0).CellType == CellType.Numeric ? Convert.ToString(row1.GetCell(0).NumericCellValue) : row1.GetCell(0).StringCellValue;
-                            tcinfo.Stname = row1.GetCell(1).StringCellValue;
+                            StuInfo stuinfo = new StuInfo();
+                            stuinfo.Stcode = row1.GetCell(0).CellType == CellType.Numeric ? Convert.ToString(row1.GetCell(0).NumericCellValue) : row1.GetCell(0).StringCellValue;
+                            stuinfo.Stname = row1.GetCell(1).StringCellValue;
                             DateTime datetime;
-                            if (row1.GetCell(2) != null && DateTime.TryParse(row1.GetCell(2).StringCellValue, out datetime)) tcinfo.Birthday = datetime;
+                            if (row1.GetCell(2) != null && DateTime.TryParse(row1.GetCell(2).StringCellValue, out datetime)) stuinfo.Birthday = datetime;
                             int result;
                             if (row1.GetCell(3) != null)
                             {
                                 double d = row1.GetCell(3).NumericCellValue;
-                                if (int.TryParse(d.ToString(), out result)) tcinfo.Startyear = result;
+                                if (int.TryParse(d.ToString(), out result)) stuinfo.Startyear = result;
                             }
-                            tcinfo.Status = (int)StatusEnum.enable;
+                            stuinfo.Status = (int)StatusEnum.enable;
                             if (row1.GetCell(4) != null)
                             {
                                 if (row1.GetCell(4).StringCellValue == "离校")
-                                    tcinfo.Status = (int)StatusEnum.disable;
+                                    stuinfo.Status = (int)StatusEnum.disable;
                             }
                             if (row1.GetCell(5) != null)
                             {
-                                if (int.TryParse(row1.GetCell(5).NumericCellValue.ToString(), out result)) tcinfo.Seq = result;
+                                if (int.TryParse(row1.GetCell(5).NumericCellValue.ToString(), out result)) stuinfo.Seq = result;
                             }
-                            tcinfo.Tel = row1.GetCell(6) != null ? row1.GetCell(6).StringCellValue : "";
-                            tcinfo.Sex = row1.GetCell(7) != null ? row1.GetCell(7).StringCellValue : "";
-                            tcinfo.Addr = row1.GetCell(8) != null ? row1.GetCell(8).StringCellValue : "";
-                            tcinfo.Clinfo.Clid = Guid.Parse(context.Request.Form["clid"]);
-                            tcinfo.Grade = int.Parse(context.Request.Form["year"]);
-                            list.Add(tcinfo);
+                            stuinfo.Tel = row1.GetCell(6) != null ? row1.GetCell(6).StringCellValue : "";
+                            stuinfo.Sex = row1.GetCell(7) != null ? row1.GetCell(7).StringCellValue : "";
+                            stuinfo.Addr = row1.GetCell(8) != null ? row1.GetCell(8).StringCellValue : "";
+                            stuinfo.Clinfo.Clid = Guid.Parse(context.Request.Form["clid"]);
+                            stuinfo.Grade = int.Parse(context.Request.Form["year"]);
+                            list.Add(stuinfo);
                         }
 
                         int sum, num;
@@ -824,7 +824,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             string cacheid = context.Request.Form["cacheid"];
             try
             {
-                string[] alloption = context.Request.Form["exid"].ToString().Split('|');
+                string[] alloption = context.Request.Form["exid"].Split('|');
                 Guid exid = Guid.Parse(alloption[0]);
                 Guid clid = Guid.Parse(context.Request.Form["clid"]);
                 Guid subid = Guid.Parse(context.Request.Form["subid"]);
@@ -879,7 +879,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             string cacheid = context.Request.Form["cacheid"];
             try
             {
-                string[] alloption = context.Request.Form["exid"].ToString().Split('|');
+                string[] alloption = context.Request.Form["exid"].Split('|');
                 Guid exid = Guid.Parse(alloption[0]);
                 Guid clid = Guid.Parse(context.Request.Form["clid"]);
                 Guid subid = Guid.Parse(context.Request.Form["subid"]);
@@ -936,7 +936,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                             }
                             int result2 = 0;
                             ExamBLL.Instance.ImportExamstuScore(list, out result2, out num);
-                            HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + (result2) + "条记录']";
+                            HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + result2 + "条记录']";
                         }
                         else if (inputtype == (int)InputtypeEnum.question)
                         {
@@ -1006,7 +1006,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                             }
                             int result2 = 0;
                             ExamBLL.Instance.ImportExamstuQuestionScore(list, out result2, out num);
-                            HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + (result2) + "条记录']";
+                            HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + result2 + "条记录']";
                         }
                         else
                         {
@@ -1036,7 +1036,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
             string cacheid = context.Request.Form["cacheid"];
             try
             {
-                string[] alloption = context.Request.Form["exid"].ToString().Split('|');
+                string[] alloption = context.Request.Form["exid"].Split('|');
                 Guid exid = Guid.Parse(alloption[0]);
                 Guid subid = Guid.Parse(context.Request.Form["subid"]);
                 HttpFileCollection uploadFiles = context.Request.Files;
@@ -1067,22 +1067,22 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                             }
                             HSSFRow row1 = (HSSFRow)rows.Current;
                             ScoreInfo scoreinfo = new ScoreInfo();
-                            bool isfind = true;
+                            bool notFound = true;
                             for (int j = 0; j < listAll.Count; j++)
                             {
-                                ExamstuInfo exam = listAll[j] as ExamstuInfo;
+                                ExamstuInfo exam = listAll[j];
                                 if (exam.Examnum == row1.GetCell(0).StringCellValue)
                                 {
                                     scoreinfo.Stuinfo.Stcode = exam.Stuinfo.Stcode;
                                     scoreinfo.Stuinfo.Stname = exam.Stuinfo.Stname;
                                     scoreinfo.Clinfo.Clid = exam.Stuinfo.Clinfo.Clid;
-                                    isfind = false;
+                                    notFound = false;
                                     listAll.RemoveAt(j);
                                     j--;
                                     break;
                                 }
                             }
-                            if (!isfind)
+                            if (!notFound)
                             {
                                 decimal result;
                                 if (row1.GetCell(1) != null)
@@ -1108,7 +1108,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         }
                         int result2 = 0;
                         ExamBLL.Instance.ImportExamstuScore(list, out result2, out num);
-                        HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + (result2) + "条记录']";
+                        HttpRuntime.Cache[cacheid + "-state"] = @"['done', '成功导入" + result2 + "条记录']";
 
                         return;
                     }
@@ -1295,7 +1295,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                 string[] clids = context.Request.Form["clids"].Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                 string[] subids = context.Request.Form["subids"].Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                 string[] strKpiArr = context.Request.Form["kpi"].Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                string[] composperiods = context.Request.Form["compositekpi"].Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                string[] compositeKpis = context.Request.Form["compositekpi"].Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                 string[] subnames = context.Request.Form["subids"].Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                 DataSet ds;
                 Guid exid = Guid.Parse(context.Request.Form["exid"]);
@@ -1336,11 +1336,11 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         masterkpiArr.Add(basickpi[k]);
                     }
                 }
-                for (int l = 0; l < composperiods.Length; l++)
+                for (int l = 0; l < compositeKpis.Length; l++)
                 {
-                    if (strKpiArr.Contains(composperiods[l]))
+                    if (strKpiArr.Contains(compositeKpis[l]))
                     {
-                        compkpiArr.Add(composperiods[l]);
+                        compkpiArr.Add(compositeKpis[l]);
                     }
                 }
                 DataTable dtAllScore;
@@ -1351,7 +1351,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                     //增加班级考试成绩表的字段
                     for (int m = 0; m < ds.Tables.Count; m++)
                     {
-                        DataTable dtTemp = ds.Tables[m] as DataTable;
+                        DataTable dtTemp = ds.Tables[m];
 
                         if (m == 0)
                         {
@@ -1408,7 +1408,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                             int j = 0;
                             for (int m = 0; m < ds.Tables.Count; m++)
                             {
-                                DataTable dtTemp = ds.Tables[m] as DataTable;
+                                DataTable dtTemp = ds.Tables[m];
 
                                 if (m == 0)
                                 {
@@ -1468,7 +1468,7 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         {
                             for (int i = 0; i < dt.Columns.Count; i++)
                             {
-                                if (composperiods.Contains(dt.Columns[i].ColumnName))
+                                if (compositeKpis.Contains(dt.Columns[i].ColumnName))
                                 {
                                     dt.Columns.Remove(dt.Columns[i]);
                                     i--;
@@ -2528,9 +2528,9 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         {
                             sbCollShow.AppendFormat("{0},", dtSub.ExtendedProperties["exname"]);
                         }
-                        if (!dtAyTermScore.Columns.Contains(Convert.ToString(term + dtSub.ExtendedProperties["exname"])))
+                        if (!dtAyTermScore.Columns.Contains(term + dtSub.ExtendedProperties["exname"]))
                         {
-                            dtAyTermScore.Columns.Add(Convert.ToString(term + dtSub.ExtendedProperties["exname"]), typeof(decimal));
+                            dtAyTermScore.Columns.Add(term + dtSub.ExtendedProperties["exname"], typeof(decimal));
                             dtAyTermScore.Columns[dtAyTermScore.Columns.Count - 1].ExtendedProperties["ColumnName"] = dtSub.ExtendedProperties["exname"];
                         }
                         DataRow[] drs = dtSub.Select(" stid='" + drRow["stid"] + "' ");
@@ -2617,9 +2617,9 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         {
                             sbCollShow.AppendFormat("{0},", dtSub.ExtendedProperties["exname"]);
                         }
-                        if (!dtAyTermScore.Columns.Contains(Convert.ToString(term + dtSub.ExtendedProperties["exname"])))
+                        if (!dtAyTermScore.Columns.Contains(term + dtSub.ExtendedProperties["exname"]))
                         {
-                            dtAyTermScore.Columns.Add(Convert.ToString(term + dtSub.ExtendedProperties["exname"]), typeof(decimal));
+                            dtAyTermScore.Columns.Add(term + dtSub.ExtendedProperties["exname"], typeof(decimal));
                             dtAyTermScore.Columns[dtAyTermScore.Columns.Count - 1].ExtendedProperties["ColumnName"] = dtSub.ExtendedProperties["exname"];
                         }
                         DataRow[] drs = dtSub.Select(" stid='" + drRow["stid"] + "' ");
@@ -2636,9 +2636,9 @@ namespace ExameAnalysis.Pages.HttpHandler.Excel
                         {
                             sbCollShow.AppendFormat("{0},", dtSub.ExtendedProperties["exname"]);
                         }
-                        if (!dtAyTermScore.Columns.Contains(Convert.ToString(term + dtSub.ExtendedProperties["exname"])))
+                        if (!dtAyTermScore.Columns.Contains(term + dtSub.ExtendedProperties["exname"]))
                         {
-                            dtAyTermScore.Columns.Add(Convert.ToString(term + dtSub.ExtendedProperties["exname"]), typeof(decimal));
+                            dtAyTermScore.Columns.Add(term + dtSub.ExtendedProperties["exname"], typeof(decimal));
                             dtAyTermScore.Columns[dtAyTermScore.Columns.Count - 1].ExtendedProperties["ColumnName"] = dtSub.ExtendedProperties["exname"];
                         }
                         DataRow[] drs = dtSub.Select(" stid='" + drRow["stid"] + "' ");
