@@ -54,11 +54,11 @@ namespace ExameAnalysis.Pages
                 }
 
                 IList<AccountInfo> list = new List<AccountInfo>();
-                string examname = "";
-                string classid = "";
                 string stcode = "";
+                string stname = "";
+                string clid = "";
                 int count = 0;
-                if (BLL.StuBLL.Instance.GetPagedStudentAccount(ref list, 1, PageSize, out count, examname, classid, grade, stcode, 0, 0))
+                if (BLL.StuBLL.Instance.GetPagedStudentAccount(ref list, 1, PageSize, out count, stcode, stname, grade, clid, (int)LockStatusEnum.All, (int)AssignStatusEnum.All))
                 {
                     this.Repeater1.DataSource = list;
                     this.Repeater1.DataBind();

@@ -32,11 +32,11 @@ namespace ExameAnalysis.Pages
 
                 IList<AccountInfo> lists = new List<AccountInfo>();
                 Int32 count = 0;
-                String likeVal = "";
-                String orderBy = "";
-                String schoolName = "";
+                String tccode = "";
+                String tcname = "";
+                String edulevel = "";
 
-                if (TcBLL.Instance.GetPagedTeacherAccount(ref lists, 1, PageSize, out count, likeVal, orderBy, schoolName, 0, 0))
+                if (TcBLL.Instance.GetPagedTeacherAccount(ref lists, 1, PageSize, out count, tccode, tcname, edulevel, (int)LockStatusEnum.All, (int)AssignStatusEnum.All))
                 {
                     Repeater1.DataSource = lists;
                     Repeater1.DataBind();

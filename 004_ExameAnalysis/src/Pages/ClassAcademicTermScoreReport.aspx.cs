@@ -21,8 +21,7 @@ namespace ExameAnalysis.Pages
             {
                 Year = Ayinfo == null ? 0 : Ayinfo.Ayyear;
                 GrOptions = "<option value=''>---选择年级---</option>";
-                string selectgrade = Request.QueryString["cgrade"];
-                Grade = selectgrade;
+                Grade = Request.QueryString["cgrade"];
                 IList<GradeInfo> list = GradeBLL.Instance.Generate(Year);
                 for (int i = 0; i < list.Count; ++i)
                 {

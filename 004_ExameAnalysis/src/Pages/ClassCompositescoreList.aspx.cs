@@ -27,8 +27,8 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> examIL = new List<ExamInfo>();
-            int recordcount;
-            if (ExamBLL.Instance.GetExamByAyid(ayid, examIL, out recordcount))
+            int errorcode;
+            if (ExamBLL.Instance.GetExamByAyid(ayid, examIL, out errorcode))
             {
                 StringBuilder sb = new StringBuilder("");
                 for (int i = 0; i < examIL.Count; i++)

@@ -35,8 +35,8 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> examList = new List<ExamInfo>();
-            int count;
-            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, examList, out count))
+            int errorcode;
+            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, examList, out errorcode))
             {
                 StringBuilder tempBuilder = new StringBuilder("");
                 for (int i = 0; i < examList.Count; i++)
@@ -47,9 +47,9 @@ namespace ExameAnalysis.Pages
                     {
                         Response.Redirect("/Login.aspx");
                     }
-                    if (!(account.Roleinfo.RoleType).Equals(RoleTypeEnum.SchoolMaster))
+                    if (!account.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.GradeMaster))
+                        if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> grarr = new List<int>();
                             foreach (var gm in account.Permissioninfo.GradeMasterList)
@@ -65,7 +65,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.GradeSubjectMaster))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<int> grarr = new List<int>();
                             foreach (var sm in account.Permissioninfo.GradeSubjectMasterList)
@@ -82,7 +82,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.HeadTeacher))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<int> grarr = new List<int>();
                             foreach (var ht in account.Permissioninfo.HeadTeacherList)
@@ -99,7 +99,7 @@ namespace ExameAnalysis.Pages
                                 i--;
                             }
                         }
-                        else if ((account.Roleinfo.RoleType).Equals(RoleTypeEnum.NormalTeacher))
+                        else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             IList<int> grarr = new List<int>();
                             foreach (var nt in account.Permissioninfo.NormalTeacherList)

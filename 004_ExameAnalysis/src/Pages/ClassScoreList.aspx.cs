@@ -39,9 +39,9 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> lists = new List<ExamInfo>();
-            int count;
+            int errorcode;
 
-            if (ExamBLL.Instance.GetExamByAyid(ayid, lists, out count))
+            if (ExamBLL.Instance.GetExamByAyid(ayid, lists, out errorcode))
             {
                 StringBuilder sb = new StringBuilder("");
 
@@ -136,9 +136,9 @@ namespace ExameAnalysis.Pages
                 {
                     sb.AppendFormat("<option value='{0}|{3}|{4}'>{1}({2}-{3})</option>",
                         HttpUtility.HtmlEncode(Convert.ToString(item.Exid)),
-                        HttpUtility.HtmlEncode(Convert.ToString(item.Exname)),
-                        HttpUtility.HtmlEncode(Convert.ToString(item.Extype)),
-                        HttpUtility.HtmlEncode(Convert.ToString(item.Major)),
+                        HttpUtility.HtmlEncode(item.Exname),
+                        HttpUtility.HtmlEncode(item.Extype),
+                        HttpUtility.HtmlEncode(item.Major),
                         HttpUtility.HtmlEncode(Convert.ToString(item.Grade))
                         );
                 }

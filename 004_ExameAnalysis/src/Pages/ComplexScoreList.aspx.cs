@@ -28,8 +28,8 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> exams = new List<ExamInfo>();
-            int count;
-            if (ExamBLL.Instance.GetExamByAyid(ayid, exams, out count))
+            int errorcode;
+            if (ExamBLL.Instance.GetExamByAyid(ayid, exams, out errorcode))
             {
                 #region 控制角色可见考试
                 StringBuilder sb = new StringBuilder("");

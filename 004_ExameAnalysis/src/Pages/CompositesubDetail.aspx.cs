@@ -30,8 +30,8 @@ namespace ExameAnalysis.Pages
                 CompositesubName = Request.QueryString["compositesubname"];
                 CompositeFullscore = decimal.Parse(Request.QueryString["compositefullscore"]);
                 CompositesubInfo compositesub = new CompositesubInfo();
-                int total = 0;
-                CompositesubBLL.Instance.GetExamsubInfoByComsubname(ref compositesub, Guid.Parse(Exid),this.CompositesubName,out total);
+                int errorcode = 0;
+                CompositesubBLL.Instance.GetExamsubInfoByComsubname(ref compositesub, Guid.Parse(Exid),this.CompositesubName,out errorcode);
                 Comsubinfo = compositesub;
 
                 int intype;

@@ -24,8 +24,8 @@ namespace ExameAnalysis.Pages
                 Guid exid = Guid.Parse(this.Context.Request.QueryString["exid"]);
                 this.Exid = exid;
                 IList<CompositesubInfo> list = new List<CompositesubInfo>();
-                int count = 0;
-                if (CompositesubBLL.Instance.GetCompositesubByExid(ref list, exid, out count))
+                int errorcode = 0;
+                if (CompositesubBLL.Instance.GetCompositesubByExid(ref list, exid, out errorcode))
                 {
                     this.Repeater1.DataSource = list;
                     this.Repeater1.DataBind();

@@ -10,7 +10,7 @@ namespace ExameAnalysis.Pages
             if (!IsPostBack)
             {
                 AccountInfo accountinfo = (AccountInfo)Session["AccountInfo"];
-                if (accountinfo == null || (int)accountinfo.Roleinfo.RoleType != (int)RoleTypeEnum.ExaminationMaster)
+                if (accountinfo == null || accountinfo.Roleinfo.RoleType != RoleTypeEnum.ExaminationMaster)
                     Response.Redirect("/Login.aspx");
             }
         }

@@ -15,8 +15,7 @@ namespace ExameAnalysis.Pages
                     Response.Redirect("/Login.aspx");
                     return;
                 }
-                RoleTypeEnum roletype = accountinfo.Roleinfo.RoleType;
-                if (roletype != RoleTypeEnum.GradeSubjectMaster)
+                if (accountinfo.Roleinfo.RoleType != RoleTypeEnum.GradeSubjectMaster)
                     Response.Redirect("/Login.aspx", true);
             }
         }

@@ -20,8 +20,7 @@ namespace ExameAnalysis.Pages
                     return;
                 }
 
-                RoleTypeEnum roletype = accountinfo.Roleinfo.RoleType;
-                if (roletype != RoleTypeEnum.NormalTeacher)//不是教师处理
+                if (accountinfo.Roleinfo.RoleType != RoleTypeEnum.NormalTeacher)//不是教师处理
                 {
                     Response.Redirect("/Login.aspx", true);
                 }

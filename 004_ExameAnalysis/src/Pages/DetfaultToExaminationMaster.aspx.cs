@@ -18,8 +18,7 @@ namespace ExameAnalysis.Pages
                     this.Response.Redirect("/Login.aspx");
                     return;
                 }
-                RoleTypeEnum roletype = account.Roleinfo.RoleType;
-                if (roletype != RoleTypeEnum.SystemAdministrator)
+                if (account.Roleinfo.RoleType != RoleTypeEnum.SystemAdministrator)
                 {
                     this.Response.Redirect("/Login.aspx", true);
                 }

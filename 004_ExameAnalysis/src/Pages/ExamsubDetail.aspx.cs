@@ -30,9 +30,9 @@ namespace ExameAnalysis.Pages
                 Subname = Request.QueryString["subname"];
                 BindQuestion(Exid, Subid);
 
-                int poid;
+                int errorcode;
                 ExamsubInfo examsubinfo = new ExamsubInfo();
-                ExamsubBLL.Instance.GetExamsubInfoByEsid(ref examsubinfo, Guid.Parse(Exid), Guid.Parse(Subid), out poid);
+                ExamsubBLL.Instance.GetExamsubInfoByEsid(ref examsubinfo, Guid.Parse(Exid), Guid.Parse(Subid), out errorcode);
                 Examsubinfo = examsubinfo;
 
                 int intype;

@@ -63,11 +63,11 @@ namespace ExameAnalysis.Pages
                 this.Grade = Request.QueryString["egrade"];
             }
             Guid eid;
-            int iTotalCount;
+            int errorcode;
             if (Guid.TryParse(this.Context.Request.QueryString["exid"], out eid))
             {
                 this.Exid = eid;
-                if (ExamsubBLL.Instance.GetExamsubByExid(ref exsubList, eid, out iTotalCount))
+                if (ExamsubBLL.Instance.GetExamsubByExid(ref exsubList, eid, out errorcode))
                 {
                     Repeater1.DataSource = exsubList;
                     Repeater1.DataBind();

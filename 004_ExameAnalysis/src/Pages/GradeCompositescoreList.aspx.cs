@@ -41,8 +41,8 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> examlist = new List<ExamInfo>();
-            int result;
-            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, examlist, out result))
+            int errorcode;
+            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, examlist, out errorcode))
             {
                 StringBuilder sbf = new StringBuilder("");
 

@@ -44,14 +44,14 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
 
-            IList<ExamInfo> exAinfoList = new List<ExamInfo>();
-            int iTotalCount;
-            if (ExamBLL.Instance.GetExamByAyid(ayid, exAinfoList,out iTotalCount))
+            IList<ExamInfo> examList = new List<ExamInfo>();
+            int errorcode;
+            if (ExamBLL.Instance.GetExamByAyid(ayid, examList,out errorcode))
             {
                 StringBuilder examOpts = new StringBuilder("");
-                for (int i = 0; i < exAinfoList.Count; i++)
+                for (int i = 0; i < examList.Count; i++)
                 {
-                    ExamInfo examInfoM=exAinfoList[i];
+                    ExamInfo examInfo=examList[i];
                     AccountInfo accountInfo = (AccountInfo)Session["AccountInfo"];
                     if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
@@ -65,9 +65,9 @@ namespace ExameAnalysis.Pages
                                     graList.Add(gradeMasterInfo.Grade);
                                 }
                             }
-                            if (!graList.Contains(examInfoM.Grade))
+                            if (!graList.Contains(examInfo.Grade))
                             {
-                                exAinfoList.Remove(examInfoM);
+                                examList.Remove(examInfo);
                                 i--;
                             }
                         }
@@ -81,9 +81,9 @@ namespace ExameAnalysis.Pages
                                     graList.Add(gradeSubjectMasterInfo.Grade);
                                 }
                             }
-                            if (!graList.Contains(examInfoM.Grade))
+                            if (!graList.Contains(examInfo.Grade))
                             {
-                                exAinfoList.Remove(examInfoM);
+                                examList.Remove(examInfo);
                                 i--;
                             }
                         }
@@ -97,9 +97,9 @@ namespace ExameAnalysis.Pages
                                     graList.Add(headTeacher.Grade);
                                 }
                             }
-                            if (!graList.Contains(examInfoM.Grade))
+                            if (!graList.Contains(examInfo.Grade))
                             {
-                                exAinfoList.Remove(examInfoM);
+                                examList.Remove(examInfo);
                                 i--;
                             }
                         }
@@ -113,15 +113,15 @@ namespace ExameAnalysis.Pages
                                     graList.Add(normalTeacher.Grade);
                                 }
                             }
-                            if (!graList.Contains(examInfoM.Grade))
+                            if (!graList.Contains(examInfo.Grade))
                             {
-                                exAinfoList.Remove(examInfoM);
+                                examList.Remove(examInfo);
                                 i--;
                             }
                         }
                     }
                 }
-                foreach (ExamInfo exam in exAinfoList)
+                foreach (ExamInfo exam in examList)
                 {
                     if (ExamStatus.Open.Equals(ExamBLL.Instance.GetExamStatus(exam.Exid)))
                     {

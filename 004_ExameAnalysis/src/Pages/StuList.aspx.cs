@@ -43,11 +43,11 @@ namespace ExameAnalysis.Pages
                     }
                 }
                 IList<StuInfo> stulist = new List<StuInfo>();
-                string clname = "";
+                string stcode = "";
                 string stname = "";
-                string stunum = "";
+                string clid = "";
                 int cot;
-                if (BLL.StuBLL.Instance.GetPagedStudent(ref stulist, 1, PageSize, out cot, clname, stname, gr, stunum))
+                if (BLL.StuBLL.Instance.GetPagedStudent(ref stulist, 1, PageSize, out cot, stcode, stname, gr, clid))
                 {
                     Repeater1.DataSource = stulist;
                     Repeater1.DataBind();

@@ -28,8 +28,8 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> exams = new List<ExamInfo>();
-            int count;
-            if (ExamBLL.Instance.GetExamByAyid(ayid, exams, out count))
+            int errorcode;
+            if (ExamBLL.Instance.GetExamByAyid(ayid, exams, out errorcode))
             {
                 #region 角色权限控制可选考试
                 StringBuilder sb = new StringBuilder("");

@@ -25,8 +25,8 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> examList = new List<ExamInfo>();
-            int recordCount;
-            if (ExamBLL.Instance.GetExamByAyid(ayid, examList, out recordCount))
+            int errorcode;
+            if (ExamBLL.Instance.GetExamByAyid(ayid, examList, out errorcode))
             {
                 StringBuilder sb = new StringBuilder("");
                 for (int i = 0; i < examList.Count; ++i)

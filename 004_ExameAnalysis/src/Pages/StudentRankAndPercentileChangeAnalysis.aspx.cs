@@ -30,8 +30,8 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> exList = new List<ExamInfo>();
-            int cot;
-            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, exList, out cot))
+            int errorcode;
+            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, exList, out errorcode))
             {
                 StringBuilder htmlopt = new StringBuilder("");
                 for (int i = 0; i < exList.Count; i++)

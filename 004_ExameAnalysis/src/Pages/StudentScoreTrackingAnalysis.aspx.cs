@@ -38,11 +38,11 @@ namespace ExameAnalysis.Pages
         public void BindExam(Guid ayid)
         {
 
-            IList<ExamInfo> exAinfoList = new List<ExamInfo>();
-            if (ExamBLL.Instance.GetExamsBySaid(ayid, Accountinfo.Userinfo.UserCode,ref exAinfoList))
+            IList<ExamInfo> examList = new List<ExamInfo>();
+            if (ExamBLL.Instance.GetExamsBySaid(ayid, Accountinfo.Userinfo.UserCode,ref examList))
             {
                 StringBuilder examOpts = new StringBuilder("");
-                foreach (ExamInfo exam in exAinfoList)
+                foreach (ExamInfo exam in examList)
                 {
                     examOpts.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", exam.Exid, HttpUtility.HtmlEncode(exam.Exname), HttpUtility.HtmlEncode(exam.Extype), HttpUtility.HtmlEncode(exam.Major), exam.Grade);
                 }

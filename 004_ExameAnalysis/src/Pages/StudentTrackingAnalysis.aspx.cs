@@ -49,13 +49,13 @@ namespace ExameAnalysis.Pages
         /// <param name="ayid"></param>
         public void BindExam(Guid ayid) { 
 
-            IList<ExamInfo> exAinfoList=new List<ExamInfo> ();
-            int iTotalCount;
-            if (ExamBLL.Instance.GetExamByAyid(ayid, exAinfoList,out iTotalCount)) {
+            IList<ExamInfo> examList=new List<ExamInfo> ();
+            int errorcode;
+            if (ExamBLL.Instance.GetExamByAyid(ayid, examList,out errorcode)) {
                 StringBuilder examOpts = new StringBuilder("");
-                for (int i = 0; i < exAinfoList.Count; i++)
+                for (int i = 0; i < examList.Count; i++)
                 {
-                    ExamInfo examInfoM = exAinfoList[i];
+                    ExamInfo examInfo = examList[i];
                     AccountInfo accountInfo = (AccountInfo)Session["AccountInfo"];
                     if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster)) {
                         if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
@@ -68,9 +68,9 @@ namespace ExameAnalysis.Pages
                                     graList.Add(gradeMasterInfo.Grade);
                                 }
                             }
-                            if (!graList.Contains(examInfoM.Grade))
+                            if (!graList.Contains(examInfo.Grade))
                             {
-                                exAinfoList.Remove(examInfoM);
+                                examList.Remove(examInfo);
                                 i--;
                             }
                         }
@@ -84,9 +84,9 @@ namespace ExameAnalysis.Pages
                                     graList.Add(gradeSubjectMasterInfo.Grade);
                                 }
                             }
-                            if (!graList.Contains(examInfoM.Grade))
+                            if (!graList.Contains(examInfo.Grade))
                             {
-                                exAinfoList.Remove(examInfoM);
+                                examList.Remove(examInfo);
                                 i--;
                             }
                         }
@@ -100,9 +100,9 @@ namespace ExameAnalysis.Pages
                                     graList.Add(headTeacher.Grade);
                                 }
                             }
-                            if (!graList.Contains(examInfoM.Grade))
+                            if (!graList.Contains(examInfo.Grade))
                             {
-                                exAinfoList.Remove(examInfoM);
+                                examList.Remove(examInfo);
                                 i--;
                             }
                         }
@@ -116,15 +116,15 @@ namespace ExameAnalysis.Pages
                                     graList.Add(normalTeacher.Grade);
                                 }
                             }
-                            if (!graList.Contains(examInfoM.Grade))
+                            if (!graList.Contains(examInfo.Grade))
                             {
-                                exAinfoList.Remove(examInfoM);
+                                examList.Remove(examInfo);
                                 i--;
                             }
                         }
                     }
                 }
-                foreach (ExamInfo exam in exAinfoList)
+                foreach (ExamInfo exam in examList)
                 {
                     examOpts.AppendFormat("<option value='{0}'>{1}({2}-{3})</option>", exam.Exid, HttpUtility.HtmlEncode(exam.Exname), HttpUtility.HtmlEncode(exam.Extype),HttpUtility.HtmlEncode(exam.Major),exam.Grade);
                 }

@@ -17,10 +17,10 @@ namespace ExameAnalysis.Pages
             {
                 IList<TcInfo> list = new List<TcInfo>();
                 int count = 0;
-                string oper = "";
-                string code = "";
-                string keyword = "";
-                if (TcBLL.Instance.GetPagedTeacher(ref list, 1, PageSize, out count, oper, code, keyword))
+                string tccode = "";
+                string tcname = "";
+                string edulevel = "";
+                if (TcBLL.Instance.GetPagedTeacher(ref list, 1, PageSize, out count, tccode, tcname, edulevel))
                 {
                     Repeater1.DataSource = list;
                     Repeater1.DataBind();

@@ -31,9 +31,8 @@ namespace ExameAnalysis.Pages.QuickReports
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> list = new List<ExamInfo>();
-            int totalCount;
-            bool success = ExamBLL.Instance.GetExamByAyid(ayid, list, out totalCount);
-            if (success)
+            int errorcode;
+            if (ExamBLL.Instance.GetExamByAyid(ayid, list, out errorcode))
             {
                 StringBuilder sb = new StringBuilder("");
                 for (int index = 0; index < list.Count; index++)

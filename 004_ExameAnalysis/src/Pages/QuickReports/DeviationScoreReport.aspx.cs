@@ -52,11 +52,11 @@ namespace ExameAnalysis.Pages.QuickReports
 
             IList<ExamInfo> exams = new List<ExamInfo>();
 
-            int totalCount;
+            int errorcode;
 
             // The call fills exams; only when it returns true are the options built, otherwise
             // ExamOpts is left unset.
-            if (ExamBLL.Instance.GetExamByAyid(ayid, exams, out totalCount))
+            if (ExamBLL.Instance.GetExamByAyid(ayid, exams, out errorcode))
             {
                 StringBuilder examSb = new StringBuilder("");
 
@@ -66,23 +66,23 @@ namespace ExameAnalysis.Pages.QuickReports
                     ExamInfo exam = exams[i];
                     // The session must hold an AccountInfo; if it does not, account is null and
                     // reading Roleinfo throws.
-                    AccountInfo account = (AccountInfo)(Session["AccountInfo"]);
-                    // XZZRY keeps every exam, and so does any role not matched below.
+                    AccountInfo account = (AccountInfo)Session["AccountInfo"];
+                    // SchoolMaster keeps every exam, and so does any role not matched below.
                     if (!account.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
                         if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             // Collect the distinct grades this account manages; an empty list
                             // removes every exam.
-                            IList<int> paramGradeList = new List<int>();
-                            foreach (GradeMasterInfo paramGradeMaster in account.Permissioninfo.GradeMasterList)
+                            IList<int> gradeList = new List<int>();
+                            foreach (GradeMasterInfo gradeMaster in account.Permissioninfo.GradeMasterList)
                             {
-                                if (!paramGradeList.Contains(paramGradeMaster.Grade))
+                                if (!gradeList.Contains(gradeMaster.Grade))
                                 {
-                                    paramGradeList.Add(paramGradeMaster.Grade);
+                                    gradeList.Add(gradeMaster.Grade);
                                 }
                             }
-                            if (!paramGradeList.Contains(exam.Grade))
+                            if (!gradeList.Contains(exam.Grade))
                             {
                                 // Removing at i shifts the next exam into slot i, so i is stepped
                                 // back to check it. Removing index 2 of 5 sets i to 1, and the
@@ -94,15 +94,15 @@ namespace ExameAnalysis.Pages.QuickReports
                         else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             // Same grade filter, taken from GradeSubjectMasterList.
-                            IList<int> paramGradeList = new List<int>();
-                            foreach (GradeSubjectMasterInfo paramGradeMaster in account.Permissioninfo.GradeSubjectMasterList)
+                            IList<int> gradeList = new List<int>();
+                            foreach (GradeSubjectMasterInfo gradeSubjectMaster in account.Permissioninfo.GradeSubjectMasterList)
                             {
-                                if (!paramGradeList.Contains(paramGradeMaster.Grade))
+                                if (!gradeList.Contains(gradeSubjectMaster.Grade))
                                 {
-                                    paramGradeList.Add(paramGradeMaster.Grade);
+                                    gradeList.Add(gradeSubjectMaster.Grade);
                                 }
                             }
-                            if (!paramGradeList.Contains(exam.Grade))
+                            if (!gradeList.Contains(exam.Grade))
                             {
                                 exams.Remove(exam);
                                 i--;
@@ -111,15 +111,15 @@ namespace ExameAnalysis.Pages.QuickReports
                         else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             // Same grade filter, taken from HeadTeacherList.
-                            IList<int> paramGradeList = new List<int>();
-                            foreach (HeadTeacher paramGradeMaster in account.Permissioninfo.HeadTeacherList)
+                            IList<int> gradeList = new List<int>();
+                            foreach (HeadTeacher headTeacher in account.Permissioninfo.HeadTeacherList)
                             {
-                                if(!paramGradeList.Contains(paramGradeMaster.Grade))
+                                if(!gradeList.Contains(headTeacher.Grade))
                                 {
-                                    paramGradeList.Add(paramGradeMaster.Grade);
+                                    gradeList.Add(headTeacher.Grade);
                                 }
                             }
-                            if (!paramGradeList.Contains(exam.Grade))
+                            if (!gradeList.Contains(exam.Grade))
                             {
                                 exams.Remove(exam);
                                 i--;
@@ -128,15 +128,15 @@ namespace ExameAnalysis.Pages.QuickReports
                         else if (account.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             // Same grade filter, taken from NormalTeacherList.
-                            IList<int> paramGradeList = new List<int>();
-                            foreach (NormalTeacher paramGradeMaster in account.Permissioninfo.NormalTeacherList)
+                            IList<int> gradeList = new List<int>();
+                            foreach (NormalTeacher normalTeacher in account.Permissioninfo.NormalTeacherList)
                             {
-                                if (!paramGradeList.Contains(paramGradeMaster.Grade))
+                                if (!gradeList.Contains(normalTeacher.Grade))
                                 {
-                                    paramGradeList.Add(paramGradeMaster.Grade);
+                                    gradeList.Add(normalTeacher.Grade);
                                 }
                             }
-                            if (!paramGradeList.Contains(exam.Grade))
+                            if (!gradeList.Contains(exam.Grade))
                             {
                                 exams.Remove(exam);
                                 i--;

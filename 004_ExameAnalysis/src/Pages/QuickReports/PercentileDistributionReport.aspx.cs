@@ -26,8 +26,8 @@ namespace ExameAnalysis.Pages.QuickReports
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> examList = new List<ExamInfo>();
-            int author;
-            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, examList, out author))
+            int errorcode;
+            if (BLL.ExamBLL.Instance.GetExamByAyid(ayid, examList, out errorcode))
             {
                 StringBuilder sb = new StringBuilder("");
 
@@ -35,15 +35,15 @@ namespace ExameAnalysis.Pages.QuickReports
                 {
                     ExamInfo item = examList[i];
 
-                    AccountInfo accountnfo = (AccountInfo)Session["AccountInfo"];
+                    AccountInfo accountInfo = (AccountInfo)Session["AccountInfo"];
 
-                    if (!accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
+                    if (!accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.SchoolMaster))
                     {
-                        if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
+                        if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeMaster))
                         {
                             IList<int> gradeCol = new List<int>();
 
-                            foreach (GradeMasterInfo gradeInfo in accountnfo.Permissioninfo.GradeMasterList)
+                            foreach (GradeMasterInfo gradeInfo in accountInfo.Permissioninfo.GradeMasterList)
                             {
                                 if (!gradeCol.Contains(gradeInfo.Grade))
                                     gradeCol.Add(gradeInfo.Grade);
@@ -55,11 +55,11 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.GradeSubjectMaster))
                         {
                             IList<int> gradeCol = new List<int>();
 
-                            foreach (GradeSubjectMasterInfo gradeInfo in accountnfo.Permissioninfo.GradeSubjectMasterList)
+                            foreach (GradeSubjectMasterInfo gradeInfo in accountInfo.Permissioninfo.GradeSubjectMasterList)
                             {
                                 if (!gradeCol.Contains(gradeInfo.Grade))
                                     gradeCol.Add(gradeInfo.Grade);
@@ -71,11 +71,11 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.HeadTeacher))
                         {
                             IList<int> gradeCol = new List<int>();
 
-                            foreach (HeadTeacher gradeInfo in accountnfo.Permissioninfo.HeadTeacherList)
+                            foreach (HeadTeacher gradeInfo in accountInfo.Permissioninfo.HeadTeacherList)
                             {
                                 if (!gradeCol.Contains(gradeInfo.Grade))
                                     gradeCol.Add(gradeInfo.Grade);
@@ -87,11 +87,11 @@ namespace ExameAnalysis.Pages.QuickReports
                                 i--;
                             }
                         }
-                        else if (accountnfo.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
+                        else if (accountInfo.Roleinfo.RoleType.Equals(RoleTypeEnum.NormalTeacher))
                         {
                             IList<int> gradeCol = new List<int>();
 
-                            foreach (NormalTeacher gradeInfo in accountnfo.Permissioninfo.NormalTeacherList)
+                            foreach (NormalTeacher gradeInfo in accountInfo.Permissioninfo.NormalTeacherList)
                             {
                                 if (!gradeCol.Contains(gradeInfo.Grade))
                                     gradeCol.Add(gradeInfo.Grade);

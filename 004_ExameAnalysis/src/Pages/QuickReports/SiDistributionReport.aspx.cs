@@ -28,8 +28,8 @@ namespace ExameAnalysis.Pages.QuickReports
         public void BindExam(Guid ayid)
         {
             IList<ExamInfo> examList = new List<ExamInfo>();
-            int recordCount;
-            if (ExamBLL.Instance.GetExamByAyid(ayid, examList, out recordCount))
+            int errorcode;
+            if (ExamBLL.Instance.GetExamByAyid(ayid, examList, out errorcode))
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder("");
                 for (int i = 0; i < examList.Count; ++i)
